@@ -1,0 +1,62 @@
+using System;
+using System.Windows.Forms;
+using PLUSManaged;
+
+using QuickBuilder.ProjectResources;
+
+namespace QuickBuilder.ProjectResources {
+    public class QS4Property {
+        public string name;
+        public string description;
+        public ResourceObjectNode.oType? type;
+        public bool isReadOnly;
+
+        public QS4Property(String name, String description, ResourceObjectNode.oType? type, bool isReadOnly) {
+            this.name = name;
+            this.description = description;
+            this.type = type;
+            this.isReadOnly = isReadOnly;
+            this.hasInitialValue = false;
+        }
+
+        public QS4Property(String name, String description, ResourceObjectNode.oType? type, bool isReadOnly, Attribute[] attr) {
+            this.name = name;
+            this.description = description;
+            this.type = type;
+            this.isReadOnly = isReadOnly;
+            this.hasInitialValue = true;
+            this.attr= attr;
+        }
+
+        public QS4Property(String name, String description, ResourceObjectNode.oType? type, bool isReadOnly, object ival) {
+            this.name = name;
+            this.description = description;
+            this.type = type;
+            this.isReadOnly = isReadOnly;
+            this.hasInitialValue = true;
+            this.initialValue = ival;
+        }
+
+        private readonly bool hasInitialValue;
+        private readonly object initialValue;
+        public object InitialValue {
+            get {
+                if (this.hasInitialValue)
+                    return this.initialValue;
+                else
+                    return 0;
+            }
+        }
+
+        private readonly Attribute[] attr = new Attribute[0];
+
+        public bool HasAttribute(Attribute a) {
+            foreach (Attribute myattr in attr) {
+                if (a.Equals(myattr)) {
+                    return true;
+                }
+            }
+            return false;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using ActiproSoftware.SyntaxEditor;
+
+namespace QuickBuilder.QS
+{
+	public interface DragDropRep
+	{
+		bool takesDrop();
+	}
+
+
+}
