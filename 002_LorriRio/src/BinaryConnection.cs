@@ -70,6 +70,12 @@ namespace LorriRio
 		public static int defaultTimeout = 1000;
 
 		/// <summary>
+		/// Where discoverControllers sends its request: the broadcast address, or the
+		/// LORRIRIO_DISCOVERY_ADDRESS environment variable where it is set.
+		/// </summary>
+		public static string discoveryAddress = Environment.GetEnvironmentVariable("LORRIRIO_DISCOVERY_ADDRESS") ?? IPAddress.Broadcast.ToString();
+
+		/// <summary>
 		/// maximum number of connections held open
 		/// </summary>
 		public static int maxConnections = 32767;
@@ -443,19 +449,20 @@ namespace LorriRio
 		public static string[] discoverControllers()
 		{
 			List<string> alist = new List<string>();
+			UdpClient u = null;
 
 			try
 			{
 				// Binds local port 21892, the port named in the challenge text, so the replies
 				// arrive on this socket. The broadcast goes to port 21896.
-				UdpClient u = new UdpClient(21892);
+				u = new UdpClient(21892);
 				u.EnableBroadcast = true;
 				u.Client.ReceiveTimeout = 1000;
 
 				string challenge = "TELBEZO_DISCOVERY_REQUEST V1.00: Port - " + 21892 + ".";
 				byte[] challengebytes = System.Text.Encoding.ASCII.GetBytes(challenge);
 
-				u.Send(challengebytes, challengebytes.Length, IPAddress.Broadcast.ToString(), 21896);
+				u.Send(challengebytes, challengebytes.Length, discoveryAddress, 21896);
 
 				// Ends on the first receive exception. A one-second silence raises the timeout, so
 				// the scan lasts at least one second after the last reply. Replies without the
@@ -486,6 +493,10 @@ namespace LorriRio
 				// Any setup failure, such as the port already being in use, yields an empty array
 				// rather than an exception.
 				alist = new List<string>();
+			}
+			finally
+			{
+				if (u != null) u.Close();
 			}
 			return alist.ToArray();
 		}
