@@ -82,10 +82,7 @@ namespace LorriRio
 
 		public override object[] getN(object[] reg)
 		{
-			if (reg == null) return null;
-			object[] values = new object[reg.Length];
-			for (int i = 0; i < reg.Length; i++) values[i] = get1(reg[i]);
-			return values;
+			return read(() => Inner.getN(reg));
 		}
 
 		public override void put1(object reg, object val)

@@ -187,8 +187,8 @@ namespace LorriRio
 			{
 				// Example: QS4_CAPTURE_DEPTH 5000 with a 173-element limit gives 28 full chunks
 				// (4844 values) and a last chunk of 156, so 29 calls. If a call throws or returns
-				// null, the loop stops and the remaining entries stay 0.0. On a BinaryDLL
-				// connection getvector always throws, so the result is all zeros.
+				// null, the loop stops and the result holds only the values read before it. On a
+				// BinaryDLL connection getvector always throws, so the result is empty.
 				int chunk = (left > maxlimitfortype(VARIANT_DOUBLE)) ? maxlimitfortype(VARIANT_DOUBLE) : left;
 				left -= chunk;
 
@@ -208,6 +208,7 @@ namespace LorriRio
 
 				idx += chunk;
 			}
+			if (idx < capset.Length) Array.Resize(ref capset, idx);
 
 			return capset;
 		}
@@ -221,8 +222,8 @@ namespace LorriRio
 			while (left > 0)
 			{
 				// Example: 5000 with a 346-element limit gives 14 full chunks (4844) and a last
-				// chunk of 156, so 15 calls. A failed call ends the loop and leaves the remaining
-				// entries at 0.
+				// chunk of 156, so 15 calls. A failed call ends the loop and the result holds only
+				// the values read before it.
 				int chunk = (left > maxlimitfortype(VARIANT_UINTEGER)) ? maxlimitfortype(VARIANT_UINTEGER) : left;
 				left -= chunk;
 
@@ -243,6 +244,7 @@ namespace LorriRio
 
 				idx += chunk;
 			}
+			if (idx < capset.Length) Array.Resize(ref capset, idx);
 
 			return capset;
 		}

@@ -177,12 +177,13 @@ namespace QuickScope
 			}
 			for (int i = 1; i < captureReadLength; i++) {
 				if (scope.capres.time[i] == 0) {
-					// This length stops one sample before the last nonzero entry, e.g. a zero at
-					// index 5 gives length 4.
-					captureReadLength = i - 1;
+					// The samples end before the first zero after the start, e.g. a zero at
+					// index 5 gives length 5.
+					captureReadLength = i;
 					break;
 				}
 			}
+			Array.Resize<double>(ref scope.capres.time, captureReadLength);
 			// Results now contains the actual length of the capture
 			
 			scope.capres.datalength = captureReadLength;

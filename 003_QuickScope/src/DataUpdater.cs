@@ -207,8 +207,10 @@ namespace QuickScope
 			// if empty, report and leave
 			if( symcnt == 0 )
 			{
-				view.count.Text = "";
-				view.updateTime.Text = DateTime.Now.ToLongTimeString();
+				view.Invoke(new MethodInvoker(delegate() {
+					view.count.Text = "";
+					view.updateTime.Text = DateTime.Now.ToLongTimeString();
+				}));
 				return;
 			} // end if no symbol was selected
 			

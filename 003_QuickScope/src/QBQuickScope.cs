@@ -707,7 +707,7 @@ namespace QuickScope
 			main.ChartArea.AxisX.ValueLabels["B"].Value = main.ChartArea.AxisX.Max;
 			// The unnamed X value label is the crosshair. It is parked at the midpoint of the span
 			// while A and B sit at the ends.
-			main.ChartArea.AxisX.ValueLabels[""].Value = (main.ChartArea.AxisX.Max - main.ChartArea.AxisX.Min) / 2;
+			main.ChartArea.AxisX.ValueLabels[""].Value = (main.ChartArea.AxisX.Max + main.ChartArea.AxisX.Min) / 2;
 		}
 
 		internal void processTimeoutCapture()
@@ -838,7 +838,7 @@ namespace QuickScope
 			// Moves A and B to the axis ends so they no longer mark a region.
 			main.ChartArea.AxisX.ValueLabels["A"].Value = main.ChartArea.AxisX.Min;
 			main.ChartArea.AxisX.ValueLabels["B"].Value = main.ChartArea.AxisX.Max;
-			main.ChartArea.AxisX.ValueLabels[""].Value = (main.ChartArea.AxisX.Max - main.ChartArea.AxisX.Min) / 2;
+			main.ChartArea.AxisX.ValueLabels[""].Value = (main.ChartArea.AxisX.Max + main.ChartArea.AxisX.Min) / 2;
 		}
 
 		private void QBQuickScope_FormClosing(object sender, FormClosingEventArgs e)
@@ -1177,6 +1177,10 @@ namespace QuickScope
 				previousSelection = cb2.SelectedIndex;
 			});
 
+			// A failure (a locked file, say) still restores the form and closes the progress window.
+			Exception failure = null;
+			try
+			{
 			int si = 0;
 			int n = 0;
 			float xoff = 48;
@@ -1198,9 +1202,9 @@ namespace QuickScope
 				mr = new RectangleF(pagerect.X + xoff / 2, logHeight + top, pagerect.Width - xoff / 2, mainHeight);
 				mimg = GetHighResMetafile(this.main, "<main>", mr);
 				// reset to normal
-				this.main.ChartArea.AxisX.ValueLabels[""].Value = (this.main.ChartArea.AxisX.Max - this.main.ChartArea.AxisX.Min) / 2;
-				this.main.ChartArea.AxisY.ValueLabels[0].Value = (this.main.ChartArea.AxisY.Max - this.main.ChartArea.AxisY.Min) / 2;
-				this.main.ChartArea.AxisY2.ValueLabels[0].Value = (this.main.ChartArea.AxisY2.Max - this.main.ChartArea.AxisY2.Min) / 2;
+				this.main.ChartArea.AxisX.ValueLabels[""].Value = (this.main.ChartArea.AxisX.Max + this.main.ChartArea.AxisX.Min) / 2;
+				this.main.ChartArea.AxisY.ValueLabels[0].Value = (this.main.ChartArea.AxisY.Max + this.main.ChartArea.AxisY.Min) / 2;
+				this.main.ChartArea.AxisY2.ValueLabels[0].Value = (this.main.ChartArea.AxisY2.Max + this.main.ChartArea.AxisY2.Min) / 2;
 				this.main.UseAntiAliasedGraphics = false;
 				this.main.UseAntiAliasedText = false;
 				this.main.ChartArea.AxisX.ScrollBar.Visible = true;
@@ -1282,6 +1286,11 @@ namespace QuickScope
 			}
 
 			doc.Save(savePDF.FileName);
+			}
+			catch (Exception ex)
+			{
+				failure = ex;
+			}
 
 			Invoke((MethodInvoker)delegate()
 			{
@@ -1312,6 +1321,13 @@ namespace QuickScope
 			});
 
 			cb.End();
+			if (failure != null)
+			{
+				Invoke((MethodInvoker)delegate()
+				{
+					MessageBox.Show(this, "Unable to write the PDF: " + failure.Message, "QuickScope", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				});
+			}
 		}
 
 		internal void hideShowLogicals(bool show)
@@ -1384,30 +1400,23 @@ namespace QuickScope
 
 		private static System.Drawing.Image GetHighResMetafile(C1.Win.C1Chart.C1Chart chart, String description, RectangleF rect)
 		{
-			System.Drawing.Imaging.Metafile img1;
-			using (System.Drawing.Printing.PrintDocument doc = new System.Drawing.Printing.PrintDocument())
+			// Mono has no printer measurement context and does not play back recorded metafiles,
+			// so the chart is drawn into a bitmap at four times the screen resolution instead.
+			System.Drawing.Size size = rect == RectangleF.Empty ? chart.Size : new System.Drawing.Size((int)rect.Width, (int)rect.Height);
+			System.Drawing.Bitmap img1 = new System.Drawing.Bitmap(Math.Max(1, size.Width * 4), Math.Max(1, size.Height * 4));
+			img1.SetResolution(384, 384);
+			using (System.Drawing.Graphics drawingGraph = System.Drawing.Graphics.FromImage(img1))
 			{
-				using (System.Drawing.Graphics g = doc.PrinterSettings.CreateMeasurementGraphics())
+				drawingGraph.ScaleTransform(4, 4);
+				// Then we ask the entire control to paint itself
+				if (rect == RectangleF.Empty)
 				{
-					IntPtr hDC = g.GetHdc();
-					// The metafile is based on a printer measurement device context, which gives
-					// it a finer resolution than the screen.
-					img1 = new System.Drawing.Imaging.Metafile(hDC, System.Drawing.Imaging.EmfType.EmfPlusOnly, description);
-					using (System.Drawing.Graphics drawingGraph = System.Drawing.Graphics.FromImage(img1))
-					{
-						// Then we ask the entire control to paint itself
-						if (rect == RectangleF.Empty)
-						{
-							// An empty rectangle means the chart is drawn at its on-screen size.
-							chart.Draw(drawingGraph, new System.Drawing.Rectangle(System.Drawing.Point.Empty, chart.Size));
-						}
-						else
-						{
-							chart.Draw(drawingGraph, new System.Drawing.Rectangle(0, 0, (int)rect.Width, (int)rect.Height));
-						}
-					}
-					// The device context is released only after drawing has finished.
-					g.ReleaseHdc(hDC);
+					// An empty rectangle means the chart is drawn at its on-screen size.
+					chart.Draw(drawingGraph, new System.Drawing.Rectangle(System.Drawing.Point.Empty, chart.Size));
+				}
+				else
+				{
+					chart.Draw(drawingGraph, new System.Drawing.Rectangle(0, 0, (int)rect.Width, (int)rect.Height));
 				}
 			}
 			return img1;
@@ -1542,7 +1551,7 @@ namespace QuickScope
 			this.innerPanel.Controls.Add(this.log4, 1, 3);
 			this.innerPanel.Controls.Add(this.logcb3, 0, 2);
 			this.innerPanel.Controls.Add(this.logcb2, 0, 1);
-			this.innerPanel.Controls.Add(this.log3, 2, 2);
+			this.innerPanel.Controls.Add(this.log3, 1, 2);
 			this.innerPanel.Controls.Add(this.log2, 1, 1);
 			this.innerPanel.Controls.Add(this.main, 1, 8);
 			this.innerPanel.Controls.Add(this.log1, 1, 0);

@@ -201,6 +201,8 @@ namespace QuickScope {
                     // DoEvents between controller calls keeps the window responsive while each
                     // symbol is read; handlers can run here, re-entering this form mid-update.
                     System.Windows.Forms.Application.DoEvents();
+                    // A controller that could not be reached at open is tried again here.
+                    if (con == null && initialController != null) con = BinaryConnection.getConnection(initialController);
                     String newGuid = con.getSymbolTableGUID();
                     // An empty GUID means the controller has no symbol table yet: the list stays
                     // empty and state goes back to INIT without reading a count.

@@ -2,7 +2,9 @@
 // the register link over UDP and TCP (framing in 002_LorriRio/src/BinaryNetwork.cs, port 21900 or
 // --port N) and discovery on UDP 21896. Registers, objects and axis properties live in memory;
 // the symbol table is read from --symbols FILE (lines "register,property,type,name"), read again
-// when the file changes, and each read gives the table a new GUID.
+// when the file changes, and each read gives the table a new GUID. A capture samples, once a
+// tick (register 9989, ms), the eight channels named by the capture settings and the digital
+// inputs 2001..2064 and outputs 1001..1064; a triggered one waits until input 2001 is set.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,6 +27,10 @@ namespace Controller
 		string guid = "";
 		string symbolFile;
 		DateTime symbolFileTime;
+		double[] captureTime = new double[0];
+		uint[][] captureIO = new uint[4][];
+		double[][] captureData = new double[8][];
+		int captureRun = 0;
 
 		public static void Main(string[] args)
 		{
@@ -118,6 +124,7 @@ namespace Controller
 					return new object[] { cell(p.reg, p.x, p.y, p.type) };
 				case BinaryPacket.OP_PUT:
 					cells[Tuple.Create(p.reg, p.x, p.y)] = p.values[0];
+					if (p.reg == 0x8CCC || p.reg == 501) startCapture(p.reg, Convert.ToInt32(p.values[0]));
 					return new object[0];
 				case BinaryPacket.OP_GETVECTOR:
 					return getvector(p);
@@ -166,6 +173,12 @@ namespace Controller
 			{
 				foreach (char c in guid + "\0") v.Add((int)c);
 			}
+			else if (p.reg == OBJ && p.x >= BinaryConnection.QS4_OBJECT_CAPTURE_DATA && p.x <= BinaryConnection.QS4_OBJECT_CAPTURE_TIME_DELTAS)
+			{
+				Array column = p.x == BinaryConnection.QS4_OBJECT_CAPTURE_TIME_DELTAS ? captureTime
+					: p.x == BinaryConnection.QS4_OBJECT_CAPTURE_IO ? (Array)captureIO[p.y] : captureData[p.y];
+				for (int k = p.xinc; k < p.xinc + p.n; k++) v.Add(BinaryPacket.toType(column != null && k < column.Length ? column.GetValue(k) : 0, p.type));
+			}
 			else if (p.reg == BinaryConnection.QS4_MOTION_AXISMSB_INFO_REGISTER)
 			{
 				foreach (byte b in msbInfo(p.x)) v.Add(b);
@@ -194,6 +207,85 @@ namespace Controller
 			w.Seek(52, SeekOrigin.Begin);
 			w.Write((ushort)prop(269)); w.Write((ushort)prop(270)); w.Write((ushort)prop(271)); w.Write((ushort)prop(273));
 			return block;
+		}
+
+		/// <summary>
+		/// START written: 0 stops a capture, 1 captures at once, 3 waits for input 2001 first
+		/// (START reads 3, then 2 while capturing); START reads 0 when the DEPTH samples are in.
+		/// </summary>
+		void startCapture(int start, int mode)
+		{
+			int run = ++captureRun;
+			if (mode != 1 && mode != 3) return;
+			int depth = Math.Min(5000, Convert.ToInt32(cell(start + 1, 0, 0, BinaryConnection.VARIANT_INTEGER)));
+			int tick = Math.Max(1, Convert.ToInt32(cell(9989, 0, 0, BinaryConnection.VARIANT_INTEGER)));
+			captureTime = new double[depth];
+			for (int w = 0; w < 4; w++) captureIO[w] = new uint[depth];
+			for (int a = 0; a < 8; a++) captureData[a] = new double[depth];
+			new Thread(() =>
+			{
+				while (mode == 3)
+				{
+					lock (this)
+					{
+						if (run != captureRun) return;
+						if (number(2001, 0, 0) != 0)
+						{
+							cells[Tuple.Create(start, 0, 0)] = 2;
+							break;
+						}
+					}
+					Thread.Sleep(tick);
+				}
+				for (int k = 0; k < depth; k++)
+				{
+					lock (this)
+					{
+						if (run != captureRun) return;
+						sample(k, k * tick / 1000.0);
+					}
+					Thread.Sleep(tick);
+				}
+				lock (this)
+				{
+					if (run == captureRun) cells[Tuple.Create(start, 0, 0)] = 0;
+				}
+			}) { IsBackground = true }.Start();
+		}
+
+		void sample(int k, double time)
+		{
+			captureTime[k] = time;
+			for (int bit = 0; bit < 64; bit++)
+			{
+				if (number(2001 + bit, 0, 0) != 0) captureIO[bit / 32][k] |= 1u << (bit % 32);
+				if (number(1001 + bit, 0, 0) != 0) captureIO[2 + bit / 32][k] |= 1u << (bit % 32);
+			}
+			for (int a = 0; a < 8; a++)
+			{
+				int reg = captureSettings[a * 3], prop = captureSettings[a * 3 + 1];
+				switch (captureSettings[a * 3 + 2])
+				{
+					case 0: captureData[a][k] = number(reg, 0, 0); break;
+					case 1: captureData[a][k] = number(OBJ, reg, prop); break;
+					case 2: captureData[a][k] = number(AXIS, reg, prop); break;
+				}
+			}
+		}
+
+		/// <summary>
+		/// A cell as a number; text that is no number samples as 0.
+		/// </summary>
+		double number(int reg, int x, int y)
+		{
+			try
+			{
+				return (double)cell(reg, x, y, BinaryConnection.VARIANT_DOUBLE);
+			}
+			catch (DataError)
+			{
+				return 0;
+			}
 		}
 
 		void readSymbols()
