@@ -17,9 +17,6 @@ namespace QuickBuilder
 {
 	public partial class QBMain : System.Windows.Forms.Form
 	{
-		private Infragistics.Win.UltraWinTabControl.UltraTabControl edit_tabControl;
-		public static QBMain MainForm;
-
 		/// <summary>
 		/// Hover handler. While an online controller is set and no connection is held, it connects
 		/// and syncs the symbol table. It then rebuilds the full dotted or indexed name around the
@@ -70,9 +67,9 @@ namespace QuickBuilder
 								if ((count != this.controllerSymbols.Count) || (!this.projectVerified))
 								{
 									if (count != this.controllerSymbols.Count)
-										QBMain.MainForm.Info("INFO:  Local symbols and controller symbol count do not match, loading symbols from controller.");
+										QBMain.Info("INFO:  Local symbols and controller symbol count do not match, loading symbols from controller.");
 									else
-										QBMain.MainForm.Info("INFO:  CRC of local project and remote controller do not match, loading symbols from controller.");
+										QBMain.Info("INFO:  CRC of local project and remote controller do not match, loading symbols from controller.");
 									this.controllerSymbols.Clear();
 									MainForm.setStatusMessage("Loading Symbols...");
 									// Lets the status message paint before the blocking upload
@@ -92,7 +89,7 @@ namespace QuickBuilder
 											debugConnection = null;
 											this.controllerSymbols.Clear();
 											debuggerEnabled = false;
-											QBMain.MainForm.Info("INFO:  Controller disconnected during symbol upload, aborted, hover over variable to try again.");
+											QBMain.Info("INFO:  Controller disconnected during symbol upload, aborted, hover over variable to try again.");
 											break;
 										}
 										else 
@@ -105,7 +102,7 @@ namespace QuickBuilder
 									// i is 0 when count is zero or the first read fails, and then
 									// no completion message is shown.
 									if (i != 0)
-										QBMain.MainForm.Info("INFO:  Symbol upload complete, ready for debugging.");
+										QBMain.Info("INFO:  Symbol upload complete, ready for debugging.");
 									Application.DoEvents();
 								}
 								else
@@ -584,22 +581,5 @@ namespace QuickBuilder
 				}
 			}
 		}
-		/// <summary>
-		/// The symbol count last reported by the controller.
-		/// </summary>
-		public int hoverVars;
-		internal LorriRio.BinaryConnection debugConnection;
-		private bool debuggerEnabled;
-		public bool projectVerified;
-		private QuickBuilder.ProjectResources.ControllerResource onlineControllerResource;
-		/// <summary>
-		/// Set to 1 through 5 as the connection steps proceed, so after a failure it holds the last
-		/// step reached.
-		/// </summary>
-		public int debugVar;
-		/// <summary>
-		/// Symbols in controller table order. Cleared whenever the upload or connection fails.
-		/// </summary>
-		public ArrayList controllerSymbols;
 	}
 }

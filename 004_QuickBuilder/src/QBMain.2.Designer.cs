@@ -38,22 +38,22 @@ namespace QuickBuilder {
           this.activeSyntaxEditor = syntaxEditor1;
           QBProject.Instance = QBProject.NewInstance();
           this.postOpen(null);
-          this.Info("Please add a controller.  Project pages do not exist until a controller is present.\nYou are presently in the scratch pad view.");
+          Info("Please add a controller.  Project pages do not exist until a controller is present.\nYou are presently in the scratch pad view.");
           break;
         case "Quickstep Project":
           offlineDebugger();
           if (edit_tabControl.SelectedTab.Index == edit_tabControl.Tabs.IndexOf("Editor"))
             edit_tabControl.SelectedTab = edit_tabControl.Tabs[edit_tabControl.Tabs.IndexOf("Project")];
           if (QBProject.Instance.edited && QBProject.Instance.Document.Document.Count > 0) {
-            this.Info("Please save existing project and create a new empty project with a controller prior to importing a Quickstep project.");
+            Info("Please save existing project and create a new empty project with a controller prior to importing a Quickstep project.");
             return;
           }
           if (QBProject.Instance.ControllerName == null) {
-            this.Info("Please add a controller with the proper IO prior to importing a Quickstep project.");
+            Info("Please add a controller with the proper IO prior to importing a Quickstep project.");
             return;
           }
           if (!QBProject.Instance.SelectedController.Text.Contains("[")) {
-            this.Info("Please select a controller and assign a name to it prior to importing a Quickstep project.");
+            Info("Please select a controller and assign a name to it prior to importing a Quickstep project.");
             return;
           }
           // clear editors
@@ -84,15 +84,15 @@ namespace QuickBuilder {
           if (edit_tabControl.SelectedTab.Index == edit_tabControl.Tabs.IndexOf("Editor"))
             edit_tabControl.SelectedTab = edit_tabControl.Tabs[edit_tabControl.Tabs.IndexOf("Project")];
           if (QBProject.Instance.edited && QBProject.Instance.Document.Document.Count > 0) {
-            this.Info("Please save existing project and create a new empty project with a controller prior to importing Quickstep symbols.");
+            Info("Please save existing project and create a new empty project with a controller prior to importing Quickstep symbols.");
             return;
           }
           if (QBProject.Instance.ControllerName == null) {
-            this.Info("Please add a controller with the proper IO prior to importing Quickstep symbols.");
+            Info("Please add a controller with the proper IO prior to importing Quickstep symbols.");
             return;
           }
           if (!QBProject.Instance.SelectedController.Text.Contains("[")) {
-            this.Info("Please select a controller and assign a name to it prior to importing Quickstep symbols.");
+            Info("Please select a controller and assign a name to it prior to importing Quickstep symbols.");
             return;
           }
           // clear editors

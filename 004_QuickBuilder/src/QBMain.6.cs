@@ -4,7 +4,7 @@ namespace QuickBuilder
     using Infragistics.Win.UltraWinToolbars;
     using QuickBuilder.Project;
     using QuickBuilder.ProjectResources;
-    using QuickBuilder.QS.QS4Translate;
+    using static QuickBuilder.QS.QS4Translate;
     using QuickBuilder.Util;
     using System;
     using System.Collections.Generic;

@@ -6,7 +6,7 @@ using QuickBuilder.Project;
 using QuickBuilder.SFC;
 using QuickBuilder.ProjectResources;
 using QuickBuilder.QS;
-using QuickBuilder.QS.QS4Translate;
+using static QuickBuilder.QS.QS4Translate;
 using QuickBuilder.Util;
 using Northwoods.Go;
 using System.Collections;

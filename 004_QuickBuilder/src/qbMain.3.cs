@@ -22,13 +22,6 @@ namespace QuickBuilder
 {
     public partial class QBMain: Form
     {
-        public ImageList resIL;
-
-        private Point resTreeMDP;
-        public UltraTree resTree;
-        public UltraToolbarsManager utm;
-        private ControllerResource onlineControllerResource;
-
         /// <summary>
         /// Starts a drag while the left button is held. The test rectangle is DragSize in size and
         /// centred on the press point: with a 4x4 drag size and a press at (100,50) it spans

@@ -11,7 +11,7 @@ using LorriRio;
 using System.Collections;
 using System.Diagnostics;
 using LorsaLia;
-using QuickBuilder.QS.QS4Translate;
+using static QuickBuilder.QS.QS4Translate;
 using QuickBuilder.Util;
 
 namespace QuickBuilder.Project
@@ -797,12 +797,12 @@ namespace QuickBuilder.Project
 												this.Invoke ((MethodInvoker)delegate ()
 												{
 													activeLinePriorStep = lstep;
-													DocumentLine line;
+													DocumentLine line = null;
 													// Runs on the UI thread because it moves the editor
 													// selection; as the comment above says, this can
 													// open a save dialog and block this worker while it
 													// holds the mutex.
-													QBMain.MainForm.makeMonitorWindowSelectionCurrent (task, lstep, out line);
+													QBMain.MainForm.makeMonitorWindowSelectionCurrent (task, lstep, ref line);
 
 												});
 											}
@@ -1142,10 +1142,10 @@ namespace QuickBuilder.Project
 
 						if (msbmaptitle.Length > 0)
 						{
-							int asdir;
-							int asline;
-							string asfullpath;
-							string asline2 = Translator.getMSBLine (axis, msbmap, (int)re6, out asfullpath, out asdir, out asline);
+							int asdir = 0;
+							int asline = 0;
+							string asfullpath = null;
+							string asline2 = Translator.getMSBLine (axis, msbmap, (int)re6, ref asfullpath, ref asdir, ref asline);
 							if (asline2 != null)
 								l.Add (new object[] { axis + 1, "ERROR in '"	+ msbmaptitle + "' at line " + (int)re6 + ":  " + asline2 });
 						}
@@ -1302,8 +1302,8 @@ namespace QuickBuilder.Project
 
 				this.Invoke ((MethodInvoker)delegate ()
 				{
-					DocumentLine line;
-					QBMain.MainForm.makeMonitorWindowSelectionCurrent (task, step, out line);
+					DocumentLine line = null;
+					QBMain.MainForm.makeMonitorWindowSelectionCurrent (task, step, ref line);
 				});
 				grid.CurrentCell.Selected = grid.CurrentRow.Selected;
 

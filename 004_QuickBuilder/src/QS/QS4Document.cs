@@ -97,7 +97,7 @@ namespace QuickBuilder.QS
         /// parse.
         /// </summary>
         public QS4Document(string semanticParserType, string text)
-            : this(semanticParserType, null)
+            : this(semanticParserType, (IVObject)null)
         {
             this.CanSelfParse = false;
             this.Text = text;
@@ -269,13 +269,13 @@ namespace QuickBuilder.QS
 
                     if (QBMain.MainForm.activeSyntaxEditor.Focused == true)
                     {
-                        QBProject.editorTask _outListWhich;
-                        DocumentLine _outStepLine;
-                        string _outHalfStepType;
-                        Infragistics.Win.UltraWinTree.UltraTreeNode _outSelectedNode;
+                        QBProject.editorTask _outListWhich = null;
+                        DocumentLine _outStepLine = null;
+                        string _outHalfStepType = null;
+                        Infragistics.Win.UltraWinTree.UltraTreeNode _outSelectedNode = null;
 
                         // ensure that we have a step to add to
-                        this.visualObject = QBMain.MainForm.projView.getCurrentEditorStep(QBMain.MainForm.activeSyntaxEditor, out _outListWhich, out _outStepLine, out _outHalfStepType, out _outSelectedNode) as IVObject;
+                        this.visualObject = QBMain.MainForm.projView.getCurrentEditorStep(QBMain.MainForm.activeSyntaxEditor, ref _outListWhich, ref _outStepLine, ref _outHalfStepType, ref _outSelectedNode) as IVObject;
                     }
                 }
 

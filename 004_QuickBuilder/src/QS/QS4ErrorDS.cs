@@ -111,7 +111,7 @@ namespace QuickBuilder.QS
 		bool ErrorsExist()
 		{
 			foreach(QS4ErrorInfo info in errorList)
-				if((info.ErrorNo >= 8000) && ((int)info.Severity > (int)QS4ErrorInfo.sType.info))
+				if((info.ErrorNo >= 8000) && ((int)info.Severity > (int)QS4ErrorType.informational))
 					return true;
 			return false;
 		}
@@ -132,7 +132,7 @@ namespace QuickBuilder.QS
 					_ListChanged(this, new ListChangedEventArgs(ListChangedType.Reset, null));
 				else
 					_ListChanged(this, new ListChangedEventArgs(ListChangedType.ItemChanged, i, i));
-			if((int)item.Severity > (int)QS4ErrorInfo.sType.info)
+			if((int)item.Severity > (int)QS4ErrorType.informational)
 				errorCount++;
 		}
 

@@ -4,7 +4,6 @@ namespace QuickBuilder.QS
     using ActiproSoftware.SyntaxEditor;
     using CTCommunications.Devices.IPM;
     using CTExceptionProcessing;
-    using QS2;
     using QuickBuilder;
     using QuickBuilder.Info;
     using QuickBuilder.Project;
@@ -48,7 +47,7 @@ namespace QuickBuilder.QS
                         // Only scalar resources of a concrete type get accessor macros. Table and
                         // array storage, and the untyped 'any', are skipped here, and so is any
                         // type outside the four cases below.
-                        if ((varInfo.storage == ResourceObjectNode.oArray.any) && (varInfo.type != ResourceObjectNode.oType.any))
+                        if ((varInfo.storage == ResourceObjectNode.oArray.scalar) && (varInfo.type != ResourceObjectNode.oType.any))
                         {
                             switch (varInfo.type)
                             {
@@ -412,7 +411,7 @@ namespace QuickBuilder.QS
                             // non-scalar storage. The low bits give the value type: 1 for
                             // int/bool, 8 for float32, 0x10 for float64, 4 for string. 0x4000 is
                             // set on register entries.
-                            if (resource.storage != ResourceObjectNode.oArray.any)
+                            if (resource.storage != ResourceObjectNode.oArray.scalar)
                             {
                                 if (resource.storage == ResourceObjectNode.oArray.table)
                                 {

@@ -134,7 +134,7 @@ namespace QuickBuilder.QS
                 // Integer and boolean variables share the INT lists. float32 values go to the
                 // FLOAT lists and float64 values go to the DOUBLE lists. Any other type is not
                 // listed.
-                if (node.ObjectType == ResourceObjectNode.oType.int32 ||
+                if (node.ObjectType == ResourceObjectNode.oType.@int ||
                     node.ObjectType == ResourceObjectNode.oType.boolean)
                 {
                     if (((Variable)node).EtherCAT_Slave == EtherCAT_SlaveEnum.Read)
@@ -204,7 +204,7 @@ namespace QuickBuilder.QS
             }
             else if (node is NVVariable)
             {
-                if (node.ObjectType == ResourceObjectNode.oType.int32 ||
+                if (node.ObjectType == ResourceObjectNode.oType.@int ||
                     node.ObjectType == ResourceObjectNode.oType.boolean)
                 {
                     if (((NVVariable)node).EtherCAT_Slave == EtherCAT_SlaveEnum.Read)
@@ -298,10 +298,10 @@ namespace QuickBuilder.QS
             //allocate register
             do
             {
-                if (node.ObjectType == ResourceObjectNode.oType.int32 ||
+                if (node.ObjectType == ResourceObjectNode.oType.@int ||
                     node.ObjectType == ResourceObjectNode.oType.boolean)
                 {
-                    if (node.ObjectStorage == ResourceObjectNode.storageType.ram)
+                    if (node.ObjectStorage == ResourceObjectNode.oArray.scalar)
                     {
                         // An override is used as is, with no range check and no check against
                         // usedRegisters.
@@ -467,10 +467,10 @@ namespace QuickBuilder.QS
             //allocate register
             do
             {
-                if (node.ObjectType == ResourceObjectNode.oType.int32 ||
+                if (node.ObjectType == ResourceObjectNode.oType.@int ||
                     node.ObjectType == ResourceObjectNode.oType.boolean)
                 {
-                    if (node.ObjectStorage == ResourceObjectNode.storageType.ram)
+                    if (node.ObjectStorage == ResourceObjectNode.oArray.scalar)
                     {
                         if (node.QS2RegisterOverride > 0)
                         {

@@ -15,36 +15,8 @@ namespace QuickBuilder.QS
 {
 	public partial class QS4Translate
 	{
-		private Dictionary<String, int> QS2Labels;
-		private Dictionary<String, QS2Resource> rtable;
-		private List<String> atable;
-		private List<String> ctable;
-		// for QS4 Objects
-		private Dictionary<string, IQS4Object> QS4Objects;
-        public SortedList<string, IPO> ipos;
-        private string controllerName;
-        private ControllerNode activeController;
-        public TFE parentTFE;
-		private SFCBase translatingObject;
-		private QS4Statement translatingStatement;
-
 		#region declaration and assignment of variables
 
-        private readonly double[] aiScale = new double[65];
-        private readonly double[] aiOffset = new double[65];
-        private readonly int[] aiCT = new int[65];
-        private readonly int[] aiRS = new int[65];
-        private readonly int[] aiEtherCAT = new int[65];
-        private readonly double[] aoScale = new double[33];
-        private readonly double[] aoOffset = new double[33];
-        private readonly int[] aoCM = new int[33];
-        private readonly int[] aoEtherCAT = new int[33];
-        private ArrayList e_slave_read_DIN;
-        private ArrayList e_slave_read_DOUT;
-        private ArrayList e_slave_read_AIN;
-        private ArrayList e_slave_read_AOUT;
-        private ArrayList e_slave_write_DOUT;
-        private ArrayList e_slave_write_AOUT;
 
 
         /// <summary>
@@ -156,12 +128,12 @@ namespace QuickBuilder.QS
                 // "M3-41A" module.
                 if (resource.References.Count > 0 && this.activeController.Controller.Compiler != ControllerResource.compilerTypes.PC_Realtime && this.activeController.Controller.Compiler != ControllerResource.compilerTypes.PC_Realtime6_3 && this.activeController.Controller.Compiler != ControllerResource.compilerTypes.PC_Realtime7_0 && !resource.ModuleName.Contains("M3-41A"))
                 {
-                    if (((AnalogInput)resource).ThermocoupleType == AnalogInput.ThermocoupleTypes.Unknown && ((AnalogInput)resource).IsThermocouple)
+                    if (((AnalogInput)resource).ThermocoupleType == AnalogInputThermocoupleEnum.NA && ((AnalogInput)resource).IsThermocouple)
                     {
                         QS4ErrorDS.Instance.addError(new QS4ErrorInfo(QS4ErrorType.error, "Thermocouple input 'type' must be specified: " + resource, 100));
                         return false;
                     }
-                    if (((AnalogInput)resource).TemperatureFormat == AnalogInput.TemperatureFormats.Unknown && ((AnalogInput)resource).IsTemperature)
+                    if (((AnalogInput)resource).TemperatureFormat == AnalogInputTemperatureEnum.NA && ((AnalogInput)resource).IsTemperature)
                     {
                         QS4ErrorDS.Instance.addError(new QS4ErrorInfo(QS4ErrorType.error, "Temperature format must be specified: " + resource, 100));
                         return false;

@@ -5,15 +5,8 @@ using System.Collections;
 using System.Windows.Forms;
 using SKCL;
 using TXTextControl;
-using QuickBuilder.QS.QSStandardIFC;
-using QuickBuilder.QS.QSExtIFC;
-using QuickBuilder.QS.MCTCTRLIFC;
 using QuickBuilder.Project;
 using QuickBuilder.ProjectResources;
-using QuickBuilder.ViewsWindow;
-using QuickBuilder.ViewsWindow.SystemModelWindow;
-using QuickBuilder.QS.TestVectorIFC;
-using QuickBuilder.QS.TestSetupIFC;
 using System.Text.RegularExpressions;
 using QuickBuilder.SFC;
 
@@ -24,7 +17,7 @@ namespace QuickBuilder.QS
         /// <summary>
         /// QS4Translate Class - QS4 Project translation methods
         /// </summary>
-        public class QS4Translate
+        public partial class QS4Translate
         {
             #region Register Allocation Methods
             /// <summary>
@@ -410,7 +403,7 @@ namespace QuickBuilder.QS
                                 _e_slave_RxPDO[(west_REAL - 1) / 16].Add(west);
                             }
                         }
-                        else if (tempR.ObjectType == QuickBuilder.ProjectResources.ResourceObjectNode.oType.int32)
+                        else if (tempR.ObjectType == QuickBuilder.ProjectResources.ResourceObjectNode.oType.@int)
                         {
                             //Read variable
                             if (((Variable)tempR).ECAT_RD_IDX != "NA" && ((Variable)tempR).ECAT_RD_IDX.Length > 0)
@@ -495,7 +488,7 @@ namespace QuickBuilder.QS
                                     _e_slave_RxPDO[(west_REAL - 1) / 16].Add(west);
                                 }
                             }
-                            else if (tempR.ObjectType == QuickBuilder.ProjectResources.ResourceObjectNode.oType.int32)
+                            else if (tempR.ObjectType == QuickBuilder.ProjectResources.ResourceObjectNode.oType.@int)
                             {
                                 //Read variable
                                 if (((NVVariable)tempR).ECAT_RD_IDX != "NA" && ((NVVariable)tempR).ECAT_RD_IDX.Length > 0)

@@ -82,7 +82,7 @@ namespace QuickBuilder.SFC
             if (childchanged is GoTextQB)  // must be the text object
             {
                 // minsize width must be kept up to date in case of calcSize calls
-                Graphics g = Graphics.FromHwnd(QBMain.QBMain.MainForm.Handle);
+                Graphics g = Graphics.FromHwnd(QBMain.MainForm.Handle);
                 if (stepname == null)
                     return;
                 SizeF ss =g.MeasureString(stepname.Text, stepname.Font);

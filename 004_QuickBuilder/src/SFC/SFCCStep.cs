@@ -2,6 +2,7 @@ using Northwoods.Go;
 using ActiproSoftware.SyntaxEditor;
 using System;
 using System.Drawing;
+using QuickBuilder.QS;
 
 
 namespace QuickBuilder.SFC

@@ -20,7 +20,7 @@ namespace QuickBuilder.SFC {
             e.ClearItems();
             e.Brush = null;
             e.BorderPen = new System.Drawing.Pen(System.Drawing.Color.Blue, 1f);
-            GoText text = GoTextQB.CreateText("Motion Sequence", false);
+            GoText text = GoTextQB.CreateText("Motion Sequence", false, -1);
             text.Font = new System.Drawing.Font("Arial", 8f);
             text.TextColor = System.Drawing.Color.White;
             text.BackgroundColor = System.Drawing.Color.Blue;
