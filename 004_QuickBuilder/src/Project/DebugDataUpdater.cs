@@ -4,7 +4,7 @@ using CTCThreadLib;
 using System.Threading;
 using System.Data;
 using QuickBuilder.ProjectResources;
-using DebugWatch;
+using static DebugWatch;
 
 namespace QuickBuilder.Project
 {

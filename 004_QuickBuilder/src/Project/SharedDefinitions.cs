@@ -161,14 +161,6 @@ namespace QuickBuilder.ProjectResources
 		R,
 		S
 	}
-	
-	public enum EtherCAT_SlaveEnum
-	{
-		NA,
-		Read,
-		Write,
-		Read_Write,
-	}
 }
 
 namespace com.softwarekey.Client.Sample

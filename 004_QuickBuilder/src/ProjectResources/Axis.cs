@@ -145,7 +145,7 @@ namespace QuickBuilder.ProjectResources {
             if (isStepper()) {
                 // Each hidden property gets its attribute list replaced outright, not merged, so
                 // any other attributes it carried are dropped.
-                foreach (Util.PropertySpec ps in ptbl.Properties) {
+                foreach (global::Util.PropertySpec ps in ptbl.Properties) {
                     if (ps.Name.Equals("cmode")) {
                         ps.Attributes = new Attribute[] { System.ComponentModel.ReadOnlyAttribute.Yes };
                     } else if (notInStepper.Contains(ps.Name)) {
@@ -156,7 +156,7 @@ namespace QuickBuilder.ProjectResources {
                 // cannot switch the command mode.
                 this.properties["cmode"] = 2.0;
             } else if (isNetwork()) {
-                foreach (Util.PropertySpec ps in ptbl.Properties) {
+                foreach (global::Util.PropertySpec ps in ptbl.Properties) {
                     if (notLocal.Contains(ps.Name)) {
                         ps.Attributes = new Attribute[] { System.ComponentModel.BrowsableAttribute.No };
                     }

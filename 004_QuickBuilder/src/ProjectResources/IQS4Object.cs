@@ -13,10 +13,10 @@ namespace QuickBuilder.ProjectResources
 	public abstract class IQS4Object : ResourceObjectNode, ILogical
 	{
 		private readonly QS4Property[]						_QS4Properties;
-		private readonly Util.PropertySpec[]				_QS4InternalProperties;
+		private readonly global::Util.PropertySpec[]				_QS4InternalProperties;
 		private readonly Dictionary<string, QS4Property>	_QS4PropertyLookup;
 
-		public IQS4Object(QS4Property[] properties, Util.PropertySpec[] internalpropertyspecs)
+		public IQS4Object(QS4Property[] properties, global::Util.PropertySpec[] internalpropertyspecs)
 		{
 			_QS4Properties = properties;
 			_QS4InternalProperties = internalpropertyspecs;
@@ -48,7 +48,7 @@ namespace QuickBuilder.ProjectResources
 
 			// Internal properties get editor entries and default values but are not C struct
 			// fields; their types must resolve via Type.GetType or the stored type is null.
-			foreach (Util.PropertySpec pspec in _QS4InternalProperties)
+			foreach (global::Util.PropertySpec pspec in _QS4InternalProperties)
 			{
 				ptbl.Properties.Add(pspec);
 
@@ -417,13 +417,13 @@ namespace QuickBuilder.ProjectResources
 	{
 		static readonly QS4Property[] _QS4Properties = new QS4Property[0];
 
-		static readonly Util.PropertySpec[] _QS4InternalProperties = new Util.PropertySpec[]
+		static readonly global::Util.PropertySpec[] _QS4InternalProperties = new global::Util.PropertySpec[]
 		{
-			new Util.PropertySpec("value", typeof(String), "Object Properties", "value", 0),
-			new Util.PropertySpec("access as", typeof(accessTypes), "Object Properties", "access", accessTypes.variable),
-			new Util.PropertySpec("type", typeof(XVarTypes), "Object Properties", "type", XVarTypes.@int),
-			new Util.PropertySpec(System.ComponentModel.RefreshPropertiesAttribute.Repaint, "filter (read)", typeof(UICodeEditorCode), "Object Properties", "read filter", new UICodeEditorCode(""), typeof(UICodeEditor), typeof(UICodeEditorConverter)),
-			new Util.PropertySpec(System.ComponentModel.RefreshPropertiesAttribute.Repaint, "filter (write)", typeof(UICodeEditorCode), "Object Properties", "write filter", new UICodeEditorCode(""), typeof(UICodeEditor), typeof(UICodeEditorConverter)),
+			new global::Util.PropertySpec("value", typeof(String), "Object Properties", "value", 0),
+			new global::Util.PropertySpec("access as", typeof(accessTypes), "Object Properties", "access", accessTypes.variable),
+			new global::Util.PropertySpec("type", typeof(XVarTypes), "Object Properties", "type", XVarTypes.@int),
+			new global::Util.PropertySpec(System.ComponentModel.RefreshPropertiesAttribute.Repaint, "filter (read)", typeof(UICodeEditorCode), "Object Properties", "read filter", new UICodeEditorCode(""), typeof(UICodeEditor), typeof(UICodeEditorConverter)),
+			new global::Util.PropertySpec(System.ComponentModel.RefreshPropertiesAttribute.Repaint, "filter (write)", typeof(UICodeEditorCode), "Object Properties", "write filter", new UICodeEditorCode(""), typeof(UICodeEditor), typeof(UICodeEditorConverter)),
 		};
 
 		public XVar() : base(_QS4Properties, _QS4InternalProperties)

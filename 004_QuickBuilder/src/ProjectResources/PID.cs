@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using Util.Layout;
 
 using QuickBuilder.QS;
 
@@ -67,10 +66,10 @@ namespace QuickBuilder.ProjectResources
 		/// Bindings stored as resource names. The feedback may be any float resource; the output
 		/// must be a writeable float, because the loop writes to it.
 		/// </summary>
-		static readonly Util.PropertySpec [] _QS4InternalProperties = {
+		static readonly global::Util.PropertySpec [] _QS4InternalProperties = {
 		
-			new Util.PropertySpec((Attribute)ResourceObjectFilterAttribute.AnyFloat,			"resource_feedback",	typeof(System.String),	"Object Properties", "resource used for feedback",	"",		typeof(System.ComponentModel.Design.CollectionEditor), typeof(IQS4ResourceConverter) )
-		,	new Util.PropertySpec((Attribute)ResourceObjectFilterAttribute.WriteableFloat,		"resource_output",		typeof(System.String),	"Object Properties", "resource used for output",	"",		typeof(System.ComponentModel.Design.CollectionEditor), typeof(IQS4ResourceConverter) )
+			new global::Util.PropertySpec((Attribute)ResourceObjectFilterAttribute.AnyFloat,			"resource_feedback",	typeof(System.String),	"Object Properties", "resource used for feedback",	"",		typeof(System.ComponentModel.Design.CollectionEditor), typeof(IQS4ResourceConverter) )
+		,	new global::Util.PropertySpec((Attribute)ResourceObjectFilterAttribute.WriteableFloat,		"resource_output",		typeof(System.String),	"Object Properties", "resource used for output",	"",		typeof(System.ComponentModel.Design.CollectionEditor), typeof(IQS4ResourceConverter) )
 				
 		};
 

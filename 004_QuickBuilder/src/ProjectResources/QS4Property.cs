@@ -37,6 +37,20 @@ namespace QuickBuilder.ProjectResources {
             this.initialValue = ival;
         }
 
+        /// <summary>
+        /// Named-argument form: a property given no DefaultValue starts at 0.
+        /// </summary>
+        public QS4Property(String name, String description, ResourceObjectNode.oType? type, bool IsReadOnly, object DefaultValue = null, Attribute[] Attributes = null) {
+            this.name = name;
+            this.description = description;
+            this.type = type;
+            this.isReadOnly = IsReadOnly;
+            this.hasInitialValue = DefaultValue != null;
+            this.initialValue = DefaultValue;
+            if (Attributes != null)
+                this.attr = Attributes;
+        }
+
         private readonly bool hasInitialValue;
         private readonly object initialValue;
         public object InitialValue {

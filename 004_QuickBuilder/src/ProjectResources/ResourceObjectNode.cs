@@ -49,6 +49,7 @@ namespace QuickBuilder.ProjectResources
         public enum oAccessTypes {variable=0,constant=1}
         public enum oArray {scalar=0, vector=1, table=2}
         public enum oType {@int, float32, float64, @string, boolean, any }
+        public enum EtherCAT_SlaveEnum {NA, Read, Write, Read_Write}
 
         const int    QS4_OBJECT_REGISTER = 36820;
 
@@ -1484,7 +1485,7 @@ namespace QuickBuilder.ProjectResources
 
                 try
                 {
-                    if (r.storage == QS2Resource.qs2Storage.scalar)
+                    if (r.storage == oArray.scalar)
                     {
                         object o = null;
                         
@@ -1570,7 +1571,7 @@ namespace QuickBuilder.ProjectResources
 
                 try
                 {
-                        if (r.storage == QS2Resource.qs2Storage.scalar)
+                        if (r.storage == oArray.scalar)
                         {
                             // Only scalar registers are written; array registers are left
                             // unchanged.
@@ -1775,7 +1776,7 @@ namespace QuickBuilder.ProjectResources
 
             try
             {
-                if (r.storage == QS2Resource.qs2Storage.scalar)
+                if (r.storage == oArray.scalar)
                 {
                     return bc.get1vWithError(r.QS2RegNum, r.BinaryConnectionVariantType, 0, 0);
                 }

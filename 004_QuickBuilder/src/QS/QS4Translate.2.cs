@@ -70,7 +70,7 @@ namespace QuickBuilder.QS {
                         // each breach reports error 1103 without stopping the loop.
                         if ((obj.QS2RegisterOverride < 36000) ||
                             (obj.QS2RegisterOverride > 36999)) {
-                            if (pair.Value.storage != QS2Resource.StorageType.Scalar) {
+                            if (pair.Value.storage != ResourceObjectNode.oArray.scalar) {
                                 QS4ErrorDS.Instance.addError(new QS4ErrorInfo(QS4ErrorType.error,
                                                                                "Cannot 'override' scalar only storage to " +
                                                                                pair.Value.storage +
@@ -96,7 +96,7 @@ namespace QuickBuilder.QS {
                     if (obj.QS2RegisterOverride != 0) {
                         if ((obj.QS2RegisterOverride < 36000) ||
                             (obj.QS2RegisterOverride > 36999)) {
-                            if (pair.Value.storage != QS2Resource.StorageType.Scalar) {
+                            if (pair.Value.storage != ResourceObjectNode.oArray.scalar) {
                                 QS4ErrorDS.Instance.addError(new QS4ErrorInfo(QS4ErrorType.error,
                                                                                "Cannot 'override' scalar only storage to " +
                                                                                pair.Value.storage +

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using QuickBuilder.Project;
 using QuickBuilder.ProjectResources;
+using EtherCAT_SlaveEnum = QuickBuilder.ProjectResources.ResourceObjectNode.EtherCAT_SlaveEnum;
 
 namespace QuickBuilder.QS
 {
