@@ -130,7 +130,7 @@ namespace QuickBuilder
 								
 												// At Statement optimization or above, only the .cex
 												// CRC is stored and the .dso is not part of it.
-												if ((int)(c.Controller.Optimization)>=(int)(QuickBuilder.ProjectResources.ControllerResource.optimizations.Statement))
+												if ((int)(c.Controller.Optimization)>=(int)(QuickBuilder.ProjectResources.ControllerResource.optimizeTypes.optimized_no_debug))
 												{
 													c.Controller.CRC = cexresult;
 													break;

@@ -2401,7 +2401,7 @@ namespace QuickBuilder
                     QS4ErrorDS.Instance.addError(new QS4ErrorInfo(QS.QS4ErrorType.error, String.Format("Attempting to load older compiled program into newer controller, compile in 'OS5_5' mode or downgrade firmware."), 0));
                 }
 
-                if (ctlr.Controller.Optimization >= ControllerResource.optimizationTypes.StaticFixedSize)
+                if (ctlr.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                 {
                     if (firmware.CompareTo(QBRequirements.MinFirmwareVersionOptimized) < 0)
                     {

@@ -29,7 +29,7 @@ namespace QuickBuilder.QS
                 // A trailing '|' marks the end of the line, so a label is only matched when it is
                 // the last token on the line.
                 string stmt = QS2code[y] + "|";
-                if (activeController.Controller.Optimization >= LorriRio.OptimizationLevel.Basic)
+                if (activeController.Controller.Optimization >= ProjectResources.ControllerResource.optimizeTypes.optimized_no_debug)
                 {
                     // The '|' sentinel anchors the match to the end of the line, so only a label
                     // ending the line matches; " L1;" inside "goto L1; x" is left alone.
@@ -67,7 +67,7 @@ namespace QuickBuilder.QS
                 {
                     string stepname = makeStepName(statement.stepname);
                     codeArray.Add(stepname);
-                    if (activeController.Controller.Optimization >= LorriRio.OptimizationLevel.Basic)
+                    if (activeController.Controller.Optimization >= ProjectResources.ControllerResource.optimizeTypes.optimized_no_debug)
                     {
                         // In optimized output, each step label is followed by a reset of the step
                         // lock, first-pass and timeout flags, plus a second "_ctc_01" label. The
@@ -113,7 +113,7 @@ namespace QuickBuilder.QS
                 {
                     cname = makeStepName(gcode.ToString());
                     codeArray.Add(cname);
-                    if (activeController.Controller.Optimization >= LorriRio.OptimizationLevel.Basic)
+                    if (activeController.Controller.Optimization >= ProjectResources.ControllerResource.optimizeTypes.optimized_no_debug)
                     {
 
                         codeArray.Add("\t\tif (stepUnlocked) {\r\n\t\t\tif (task->state != TASK_LL_RUN) { if (stepYield(task)) { /* kill thread */ goto ___exitThread; } } \r\n\t\t}\r\n\t\telse { /* release lock */ stepUnlocked = 1; }");
@@ -139,7 +139,7 @@ namespace QuickBuilder.QS
                         {
                             cname = makeStepName(gcode.ToString());
                             codeArray.Add(cname);
-                            if (activeController.Controller.Optimization >= LorriRio.OptimizationLevel.Basic)
+                            if (activeController.Controller.Optimization >= ProjectResources.ControllerResource.optimizeTypes.optimized_no_debug)
                             {
 
                                 codeArray.Add("\t\tif (stepUnlocked) {\r\n\t\t\tif (task->state != TASK_LL_RUN) { if (stepYield(task)) { /* kill thread */ goto ___exitThread; } } \r\n\t\t}\r\n\t\telse { /* release lock */ stepUnlocked = 1; }");

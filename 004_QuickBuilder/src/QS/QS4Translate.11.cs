@@ -616,7 +616,7 @@ namespace QuickBuilder.QS
                         }
                         else
                         {
-                            if (controller.Controller.ECATMode == CTCommunications.Devices.EtherCAT.ModeEnum.Fieldbus)
+                            if (controller.Controller.ECATMode == ControllerResource.ecatModeTypes.TwinCAT_Standalone)
                             {
                                 // Digital bits are packed into bytes and rounded up. For example,
                                 // 10 bits need 1 + 1 = 2 bytes.
@@ -643,7 +643,7 @@ namespace QuickBuilder.QS
                         }
                         else
                         {
-                            if (controller.Controller.ECATMode == CTCommunications.Devices.EtherCAT.ModeEnum.Fieldbus)
+                            if (controller.Controller.ECATMode == ControllerResource.ecatModeTypes.TwinCAT_Standalone)
                             {
                                 PDO_READ_TOTAL_SIZE += this.e_slave_read_DOUT.Count / 8; //bits to bytes
                                 if (this.e_slave_read_DOUT.Count % 8 != 0)
@@ -666,7 +666,7 @@ namespace QuickBuilder.QS
                         }
                         else
                         {
-                            if (controller.Controller.ECATMode == CTCommunications.Devices.EtherCAT.ModeEnum.Fieldbus)
+                            if (controller.Controller.ECATMode == ControllerResource.ecatModeTypes.TwinCAT_Standalone)
                             {
                                 // Analog channels take 4 bytes each.
                                 PDO_READ_TOTAL_SIZE += this.e_slave_read_AIN.Count * 4; //float
@@ -686,7 +686,7 @@ namespace QuickBuilder.QS
                         }
                         else
                         {
-                            if (controller.Controller.ECATMode == CTCommunications.Devices.EtherCAT.ModeEnum.Fieldbus)
+                            if (controller.Controller.ECATMode == ControllerResource.ecatModeTypes.TwinCAT_Standalone)
                             {
                                 PDO_READ_TOTAL_SIZE += this.e_slave_read_AOUT.Count * 4; //float
                                 for (int sit = 0; sit != this.e_slave_read_AOUT.Count; sit++)
@@ -758,7 +758,7 @@ namespace QuickBuilder.QS
                         }
                         else
                         {
-                            if (controller.Controller.ECATMode == CTCommunications.Devices.EtherCAT.ModeEnum.Fieldbus)
+                            if (controller.Controller.ECATMode == ControllerResource.ecatModeTypes.TwinCAT_Standalone)
                             {
                                 PDO_WRITE_TOTAL_SIZE += this.e_slave_write_DOUT.Count / 8; //bits to bytes
                                 if (this.e_slave_write_DOUT.Count % 8 != 0)
@@ -781,7 +781,7 @@ namespace QuickBuilder.QS
                         }
                         else
                         {
-                            if (controller.Controller.ECATMode == CTCommunications.Devices.EtherCAT.ModeEnum.Fieldbus)
+                            if (controller.Controller.ECATMode == ControllerResource.ecatModeTypes.TwinCAT_Standalone)
                             {
                                 PDO_WRITE_TOTAL_SIZE += this.e_slave_write_AOUT.Count * 4; //float
                                 for (int sit = 0; sit != this.e_slave_write_AOUT.Count; sit++)

@@ -135,7 +135,7 @@ namespace QuickBuilder.QS {
             // With OptimizeStepNames or higher, the number moves into a comment line and the name
             // becomes a label ending in a colon; otherwise the number prefixes the name after a
             // tab.
-            if (activeController.Controller.Optimization >= Controller.OptimizationType.OptimizeStepNames) { 
+            if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug) { 
                 return string.Format("// [{0:0000}]\r\n", 2 + stepnumbers.IndexOf(name)) + name + @":";
             }
             return string.Format("[{0:0000}]\t",2 + stepnumbers.IndexOf(name)) + name;
@@ -165,7 +165,7 @@ namespace QuickBuilder.QS {
             }
             // Byte limits are checked only when optimization is None; any optimized setting skips
             // the step-size error entirely.
-            if (activeController.Controller.Optimization == Controller.OptimizationType.None) {
+            if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none) {
                 checkByteLimits(sfc, code);
             }
         }

@@ -101,7 +101,7 @@ namespace QuickBuilder.QS
                         // At Lazy or higher, a debug info item is emitted before the code so the
                         // controller can show which source statement is running. Every case below
                         // follows this pattern.
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "");
                             code.Add(new QS2_INFO(debugHeaderUpdate(h + ss.sd[0] + " <- " + ss.sd[1], true) + debugTrailer(true)));
@@ -137,7 +137,7 @@ namespace QuickBuilder.QS
                             }
                         }
 
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "");
                             code.Add(new QS2_INFO(debugHeaderUpdate(h + ss.sd[0] + " = " + ss.sd[1], true) + debugTrailer(true)));
@@ -164,7 +164,7 @@ namespace QuickBuilder.QS
                             return;
                         }
 
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "");
                             // Unlike "-=", this header is built with false. That value changes
@@ -192,7 +192,7 @@ namespace QuickBuilder.QS
                             return;
                         }
 
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "");
                             code.Add(new QS2_INFO(debugHeaderUpdate(h + ss.sd[0] + " -= " + ss.sd[1], true) + debugTrailer(true)));
@@ -226,7 +226,7 @@ namespace QuickBuilder.QS
                             }
                         }
 
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "");
                             code.Add(new QS2_INFO(debugHeaderUpdate(h + ss.sd[1] + " = " + ss.sd[0], true) + debugTrailer(true)));
@@ -250,7 +250,7 @@ namespace QuickBuilder.QS
                         // null and the loop below throws.
                         string[] targets = ss.sd[0] as string[];
 
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "set ");
                             // Concatenating the array puts its type name into the debug text, not
@@ -358,7 +358,7 @@ namespace QuickBuilder.QS
                             return;
                         }
 
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             if (ss.id == Q4.SFC4_SETBIT)
                             {
@@ -437,7 +437,7 @@ namespace QuickBuilder.QS
                         // << i+1)".
                         string mask = "(1 << (" + bit + "))";
 
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             if (ss.id == Q4.SFC4_SETEBIT)
                             {
@@ -574,7 +574,7 @@ namespace QuickBuilder.QS
                         // reports through _IW, clears the flag and returns, so the caller does not
                         // wait on a task that never started.
                         string inl = "{ TASK* t; ";
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             inl += " Q4T(task)->waitFunction = 1; t = CREATEFUNCTION(task, \x0001" + fname + "\x0001); if (t == NULL) { _IW(NULL, 200, 0, 0, 9999); Q4T(task)->waitFunction = 0; return; } ";
                         }
@@ -589,7 +589,7 @@ namespace QuickBuilder.QS
                         // c is the zero-based parameter index. It only advances after an argument
                         // has been written successfully.
                         int c = 0;
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
 
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "call ");
@@ -721,7 +721,7 @@ namespace QuickBuilder.QS
                         // result leaves the loop, and zero stays in it.
                         string iret = inlineConditional("return waitFunction(task)");
 
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "call ");
                             switch (ss.id)
@@ -769,9 +769,9 @@ namespace QuickBuilder.QS
                         // Inside a non-module chart with a marker present, at PsuedoEagerPlus or
                         // higher, the jump uses QS2_TGoto to the current sfc instead of a plain
                         // jump to the destination step.
-                        if (!(sfc is SFCModule) && ss.sd[1] != null && activeController.Controller.Optimization >= OptimizationModeEnumeration.PsuedoEagerPlus)
+                        if (!(sfc is SFCModule) && ss.sd[1] != null && activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
-                            if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                            if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                             {
                                 string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "goto ");
                                 switch (ss.id)
@@ -788,7 +788,7 @@ namespace QuickBuilder.QS
                         }
                         else
                         {
-                            if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                            if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                             {
                                 string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "goto ");
                                 switch (ss.id)
@@ -829,7 +829,7 @@ namespace QuickBuilder.QS
                         {
                             return;
                         }
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "goto ");
                             code.Add(new QS2_INFO(debugHeaderUpdate(h + "next", false) + debugTrailer(false)));
@@ -854,7 +854,7 @@ namespace QuickBuilder.QS
                             else
                                 what = ss.sd[0] as string;
 
-                            if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                            if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                             {
                                 string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "return");
                                 if (ss.id == Q4.SFC4_SCRIPT)
@@ -907,7 +907,7 @@ namespace QuickBuilder.QS
                         // The debug info is built now but added inside the evaluation block, so it
                         // is shown each time the condition is evaluated, not only once.
                         QS2_INFO ifeep = null;
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "if ");
                             switch (ss.id)
@@ -967,7 +967,7 @@ namespace QuickBuilder.QS
                         }
 
                         QS2_INFO ifeep = null;
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "if ");
                             switch (ss.id)
@@ -1017,7 +1017,7 @@ namespace QuickBuilder.QS
                         QS2_Label x = new QS2_Label(uniqueSN);
 
                         QS2_INFO ifeep = null;
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "if ");
                             switch (ss.id)
@@ -1043,7 +1043,7 @@ namespace QuickBuilder.QS
                         e.ecode.Add(new QS2_IfNZ36991(d));
                         // At Lazy or higher an extra lock is added on the false path and at the
                         // end of each branch, so both branches re-enter x holding the lock.
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             e.ecode.Add(new QS2_TLOCK());
                         }
@@ -1053,7 +1053,7 @@ namespace QuickBuilder.QS
 
                         translate(sfc, ss.sd[1] as QS4Statement, d.ecode, true);
 
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             d.ecode.Add(new QS2_TLOCK());
                         }
@@ -1061,7 +1061,7 @@ namespace QuickBuilder.QS
 
                         code.Add(g);
                         translate(sfc, ss.sd[2] as QS4Statement, g.ecode, true);
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             g.ecode.Add(new QS2_TLOCK());
                         }
@@ -1087,7 +1087,7 @@ namespace QuickBuilder.QS
                         QS2_Label x = new QS2_Label(uniqueSN);
 
 
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "while ");
                             switch (ss.id)
@@ -1101,13 +1101,13 @@ namespace QuickBuilder.QS
                         breakStack.Push(new QS2_Goto(x));
                         continueStack.Push(new QS2_Goto(e));
 
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             code.Add(new QS2_TLOCK());
                         }
                         code.Add(new QS2_Goto(e));
                         code.Add(e);
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "while ");
                             switch (ss.id)
@@ -1162,7 +1162,7 @@ namespace QuickBuilder.QS
                         {
                             asg = ss.sd[3] as QS4Statement;
 
-                            if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                            if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                             {
                                 code.Add(new QS2_INFO(debugHeaderUpdate(h + ss.sd[0] + " = " + ss.sd[1] + " to " + ss.sd[2] + " repeat", false) + debugTrailer(false)));// 2531 Legacy Debug Header
                             }
@@ -1172,7 +1172,7 @@ namespace QuickBuilder.QS
                             by = ss.sd[3] as string;
                             asg = ss.sd[4] as QS4Statement;
 
-                            if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                            if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                             {
                                 code.Add(new QS2_INFO(debugHeaderUpdate(h + ss.sd[0] + " = " + ss.sd[1] + " to " + ss.sd[2] + " by " + ss.sd[3] + " repeat", false) + debugTrailer(false)));// 2551 Legacy Debug Header
                             }
@@ -1204,7 +1204,7 @@ namespace QuickBuilder.QS
                         if (ss.id == Q4.SFC4_FOR)
                         {
                             asg = ss.sd[3] as QS4Statement;
-                            if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                            if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                             {
                                 c.ecode.Add(new QS2_INFO(debugHeaderUpdate(h + ss.sd[0] + " = " + ss.sd[1] + " to " + ss.sd[2] + " repeat", false) + debugTrailer(false)));// 2689 Legacy Debug Header
                             }
@@ -1213,7 +1213,7 @@ namespace QuickBuilder.QS
                         {
                             by = ss.sd[3] as string;
                             asg = ss.sd[4] as QS4Statement;
-                            if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                            if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                             {
                                 c.ecode.Add(new QS2_INFO(debugHeaderUpdate(h + ss.sd[0] + " = " + ss.sd[1] + " to " + ss.sd[2] + " by " + ss.sd[3] + " repeat", false) + debugTrailer(false)));// 2690 Legacy Debug Header
                             }
@@ -1276,13 +1276,13 @@ namespace QuickBuilder.QS
                         continueStack.Push(new QS2_Goto(b));
 
 
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "repeat ( ");
                             code.Add(new QS2_INFO(debugHeaderUpdate(h + ss.sd[0] + ") until (" + ss.sd[1] + ")", false) + debugTrailer(false)));
                         }
 
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             code.Add(new QS2_TLOCK());
                         }
@@ -1290,7 +1290,7 @@ namespace QuickBuilder.QS
 
                         code.Add(c);
                         translate(sfc, ss.sd[0] as QS4Statement, c.ecode, true);
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             c.ecode.Add(new QS2_TLOCK());
                         }
@@ -1305,12 +1305,12 @@ namespace QuickBuilder.QS
                         // statements. An empty body goes straight to the test.
                         if ((ss.sd[0] as QS4Statement).statements.Count != 0)
                         {
-                            if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                            if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                             {
                                 string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "repeat ( ");
                                 b.ecode.Add(new QS2_INFO(debugHeaderUpdate(h + ss.sd[0] + ") until (" + ss.sd[1] + ")", false) + debugTrailer(false)));// 2800 Legacy Debug Header
                             }
-                            if (activeController.Controller.Optimization == OptimizationModeEnumeration.Legacy)
+                            if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)
                             {
                                 b.ecode.Add(new QS2_TLOCK());
                             }
@@ -1318,7 +1318,7 @@ namespace QuickBuilder.QS
 
                         // A zero (false) result repeats the body c. A true result leaves to x.
                         b.ecode.Add(new QS2_IfZ36991(c));
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             b.ecode.Add(new QS2_TLOCK());
                         }
@@ -1342,7 +1342,7 @@ namespace QuickBuilder.QS
                                 "'break' encountered outside a loop"));
                             return;
                         }
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "break");
                             code.Add(new QS2_INFO(debugHeaderUpdate(h, false) + debugTrailer(false)));
@@ -1361,7 +1361,7 @@ namespace QuickBuilder.QS
                             return;
                         }
 
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "continue");
                             code.Add(new QS2_INFO(debugHeaderUpdate(h, false) + debugTrailer(false)));
@@ -1383,7 +1383,7 @@ namespace QuickBuilder.QS
                         QS2ES e = new QS2ES(uniqueSN);
                         QS2_Label x = new QS2_Label(uniqueSN);
 
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "delay = ");
                             code.Add(new QS2_INFO(debugHeaderUpdate(h + ss.sd[0], 0)));
@@ -1392,7 +1392,7 @@ namespace QuickBuilder.QS
                         code.Add(new QS2_TLOCK());
                         // Outside Legacy mode, the reset uses the noFirstPass form, so the timer
                         // reset is not repeated on the first pass.
-                        if (activeController.Controller.Optimization == OptimizationModeEnumeration.Legacy)//ZZZ2776 Legacy Opt Check
+                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//ZZZ2776 Legacy Opt Check
                             code.Add(new QS2_Store36990(assign(
                                 "$_DELAYTIMER",
                                 "=", "0")));
@@ -1407,7 +1407,7 @@ namespace QuickBuilder.QS
 
                         code.Add(new QS2_Goto(e));
                         code.Add(e);
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "delay = ");
                             e.ecode.Add(new QS2_INFO(debugHeaderUpdate(h + ss.sd[0], false) + debugTrailer(false)));
@@ -1428,7 +1428,7 @@ namespace QuickBuilder.QS
                 // rejected in Legacy mode.
                 case Q4.SFC4_TIMEOUT:
                     {
-                        if (activeController.Controller.Optimization == OptimizationModeEnumeration.Legacy)//ZZZ2776 Legacy Opt Check
+                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//ZZZ2776 Legacy Opt Check
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "'timeout' not supported in Legacy Mode."));
@@ -1449,7 +1449,7 @@ namespace QuickBuilder.QS
                             return;
                         }
 
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "timeout = ");
                             code.Add(new QS2_INFO(debugHeaderUpdate(h + ss.sd[0], 0)));
@@ -1459,7 +1459,7 @@ namespace QuickBuilder.QS
                         code.Add(new QS2_TLOCK());
                         code.Add(new QS2_Goto(e));
                         code.Add(e);
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "timeout = ");
                             e.ecode.Add(new QS2_INFO(debugHeaderUpdate(h + ss.sd[0], false) + debugTrailer(false)));
@@ -1487,7 +1487,7 @@ namespace QuickBuilder.QS
                 case Q4.SFC4_ROTATE:
                 case Q4.SFC4_SHIFT:
                     {
-                        if (activeController.Controller.Optimization == OptimizationModeEnumeration.Legacy)//ZZZ2776 Legacy Opt Check
+                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//ZZZ2776 Legacy Opt Check
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "'rotate' not supported in Legacy Mode."));
@@ -1628,7 +1628,7 @@ namespace QuickBuilder.QS
                         }
 
                         string comt = "";
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, verb);
                             code.Add(new QS2_INFO(debugHeaderUpdate(comt = h + ss.sd[1] + op + ss.sd[2] + timesText, true) + debugTrailer(true)));
@@ -1654,7 +1654,7 @@ namespace QuickBuilder.QS
                 case Q4.SFC4_COUNTERUP:
                     {
 
-                        if (activeController.Controller.Optimization == OptimizationModeEnumeration.Legacy)//ZZZ2776 Legacy Opt Check
+                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//ZZZ2776 Legacy Opt Check
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "'counter' not supported in Legacy Mode."));
@@ -1707,7 +1707,7 @@ namespace QuickBuilder.QS
                         }
 
                         string h = "";
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string pfeh = debugHeaderEmbedded(parentTFE, sfc, stmt, "count up ");
                             code.Add(new QS2_INFO(debugHeaderUpdate(h = pfeh + ss.sd[0], true) + debugTrailer(true)));
@@ -1722,7 +1722,7 @@ namespace QuickBuilder.QS
                 case Q4.SFC4_COUNTERDOWN:
                     {
 
-                        if (activeController.Controller.Optimization == OptimizationModeEnumeration.Legacy)//ZZZ2776 Legacy Opt Check
+                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//ZZZ2776 Legacy Opt Check
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "'counter' not supported in Legacy Mode."));
@@ -1773,7 +1773,7 @@ namespace QuickBuilder.QS
                         }
 
                         string h = "";
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string pfeh = debugHeaderEmbedded(parentTFE, sfc, stmt, "count up ");
                             code.Add(new QS2_INFO(debugHeaderUpdate(h = pfeh + ss.sd[0], true) + debugTrailer(true)));
@@ -1788,7 +1788,7 @@ namespace QuickBuilder.QS
                 case Q4.SFC4_COUNTERDISABLE:
                     {
 
-                        if (activeController.Controller.Optimization == OptimizationModeEnumeration.Legacy)//ZZZ2776 Legacy Opt Check
+                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//ZZZ2776 Legacy Opt Check
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "'counter' not supported in Legacy Mode."));
@@ -1839,7 +1839,7 @@ namespace QuickBuilder.QS
                         }
 
                         string h = "";
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string pfeh = debugHeaderEmbedded(parentTFE, sfc, stmt, "count up ");
                             code.Add(new QS2_INFO(debugHeaderUpdate(h = pfeh + ss.sd[0], true) + debugTrailer(true)));
@@ -1854,7 +1854,7 @@ namespace QuickBuilder.QS
                 case Q4.SFC4_COUNTERENABLE:
                     {
 
-                        if (activeController.Controller.Optimization == OptimizationModeEnumeration.Legacy)//ZZZ2776 Legacy Opt Check
+                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//ZZZ2776 Legacy Opt Check
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "'counter' not supported in Legacy Mode."));
@@ -1905,7 +1905,7 @@ namespace QuickBuilder.QS
                         }
 
                         string h = "";
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string pfeh = debugHeaderEmbedded(parentTFE, sfc, stmt, "count up ");
                             code.Add(new QS2_INFO(debugHeaderUpdate(h = pfeh + ss.sd[0], true) + debugTrailer(true)));
@@ -1920,7 +1920,7 @@ namespace QuickBuilder.QS
                 case Q4.SFC4_COUNTERRESET:
                     {
 
-                        if (activeController.Controller.Optimization == OptimizationModeEnumeration.Legacy)//ZZZ2776 Legacy Opt Check
+                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//ZZZ2776 Legacy Opt Check
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "'counter' not supported in Legacy Mode."));
@@ -1971,7 +1971,7 @@ namespace QuickBuilder.QS
                         }
 
                         string h = "";
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string pfeh = debugHeaderEmbedded(parentTFE, sfc, stmt, "count up ");
                             code.Add(new QS2_INFO(debugHeaderUpdate(h = pfeh + ss.sd[0], true) + debugTrailer(true)));
@@ -1989,7 +1989,7 @@ namespace QuickBuilder.QS
                 case Q4.SFC4_COUNTERSTART:
                     {
 
-                        if (activeController.Controller.Optimization == OptimizationModeEnumeration.Legacy)//ZZZ2776 Legacy Opt Check
+                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//ZZZ2776 Legacy Opt Check
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "'counter' not supported in Legacy Mode."));
@@ -2112,7 +2112,7 @@ namespace QuickBuilder.QS
                         }
 
                         string fh = "";
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string pfeh = debugHeaderEmbedded(parentTFE, sfc, stmt, "count start ");
                             code.Add(new QS2_INFO(debugHeaderUpdate(fh = pfeh + ss.sd[0] + h, true) + debugTrailer(true)));
@@ -2128,7 +2128,7 @@ namespace QuickBuilder.QS
                 // value a hard stop.
                 case Q4.SFC4_START_MOTION:
                     {
-                        if (activeController.Controller.Optimization == OptimizationModeEnumeration.Legacy)//ZZZ2776 Legacy Opt Check
+                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//ZZZ2776 Legacy Opt Check
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "'motion' not supported in Legacy Mode."));
@@ -2181,7 +2181,7 @@ namespace QuickBuilder.QS
                         }
 
                         string comt = "";
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string ssth = debugHeaderEmbedded(parentTFE, sfc, stmt, "motion ");
                             code.Add(new QS2_INFO(debugHeaderUpdate(comt = ssth + ss.sd[0] + " " + softStopType, true) + debugTrailer(true)));
@@ -2196,7 +2196,7 @@ namespace QuickBuilder.QS
                 // Search-and-home uses the same axis lookup and only changes the command constant.
                 case Q4.SFC4_SEARCH_AND_HOME_MOTION:
                     {
-                        if (activeController.Controller.Optimization == OptimizationModeEnumeration.Legacy)//ZZZ2776 Legacy Opt Check
+                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//ZZZ2776 Legacy Opt Check
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "'motion' not supported in Legacy Mode."));
@@ -2234,7 +2234,7 @@ namespace QuickBuilder.QS
                         }
 
                         string comt = "";
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string ssth = debugHeaderEmbedded(parentTFE, sfc, stmt, "search and zero ");
                             code.Add(new QS2_INFO(debugHeaderUpdate(comt = ssth + ss.sd[0], true) + debugTrailer(true)));
@@ -2249,7 +2249,7 @@ namespace QuickBuilder.QS
                 // Zero motion uses the same axis lookup.
                 case Q4.SFC4_ZERO_MOTION:
                     {
-                        if (activeController.Controller.Optimization == OptimizationModeEnumeration.Legacy)//ZZZ2776 Legacy Opt Check
+                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//ZZZ2776 Legacy Opt Check
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "'motion' not supported in Legacy Mode."));
@@ -2287,7 +2287,7 @@ namespace QuickBuilder.QS
                         }
 
                         string comt = "";
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string ssth = debugHeaderEmbedded(parentTFE, sfc, stmt, "zero ");
                             code.Add(new QS2_INFO(debugHeaderUpdate(comt = ssth + ss.sd[0], true) + debugTrailer(true)));
@@ -2304,7 +2304,7 @@ namespace QuickBuilder.QS
                 case Q4.SFC4_TURN_MOTION:
                     {
 
-                        if (activeController.Controller.Optimization == OptimizationModeEnumeration.Legacy)//ZZZ2776 Legacy Opt Check
+                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//ZZZ2776 Legacy Opt Check
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "'motion' not supported in Legacy Mode."));
@@ -2343,7 +2343,7 @@ namespace QuickBuilder.QS
                         }
 
                         string comt = "";
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string ssth = debugHeaderEmbedded(parentTFE, sfc, stmt, "turn ");
                             code.Add(new QS2_INFO(debugHeaderUpdate(comt = ssth + ss.sd[0] + " to " + ss.sd[1], true) + debugTrailer(true)));
@@ -2364,7 +2364,7 @@ namespace QuickBuilder.QS
                 case Q4.SFC4_RTURN_MOTION:
                     {
 
-                        if (activeController.Controller.Optimization == OptimizationModeEnumeration.Legacy)//ZZZ2776 Legacy Opt Check
+                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//ZZZ2776 Legacy Opt Check
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "'motion' not supported in Legacy Mode."));
@@ -2411,7 +2411,7 @@ namespace QuickBuilder.QS
                         }
 
                         string comt = "";
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string ssth = debugHeaderEmbedded(parentTFE, sfc, stmt, "turn ");
                             code.Add(new QS2_INFO(debugHeaderUpdate(comt = ssth + ss.sd[0] + " to " + ss.sd[1], true) + debugTrailer(true)));
@@ -2430,7 +2430,7 @@ namespace QuickBuilder.QS
                 // Every field is then rewritten as an int expression.
                 case Q4.SFC4_PROFILE_SERVO_POSITION:
                     {
-                        if (activeController.Controller.Optimization == OptimizationModeEnumeration.Legacy)//ZZZ2776 Legacy Opt Check
+                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//ZZZ2776 Legacy Opt Check
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "'motion' not supported in Legacy Mode."));
@@ -2527,7 +2527,7 @@ namespace QuickBuilder.QS
                         }
 
                         string comt = "";
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string ssth = debugHeaderEmbedded(parentTFE, sfc, stmt, "profile ");
                             code.Add(new QS2_INFO(debugHeaderUpdate(comt = ssth + ss.sd[0] + " servo at position", true) + debugTrailer(true)));
@@ -2546,7 +2546,7 @@ namespace QuickBuilder.QS
                 // servo-at-position.
                 case Q4.SFC4_PROFILE_OFF_POSITION:
                     {
-                        if (activeController.Controller.Optimization == OptimizationModeEnumeration.Legacy)//ZZZ2776 Legacy Opt Check
+                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//ZZZ2776 Legacy Opt Check
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "'motion' not supported in Legacy Mode."));
@@ -2643,7 +2643,7 @@ namespace QuickBuilder.QS
                         }
 
                         string comt = "";
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string ssth = debugHeaderEmbedded(parentTFE, sfc, stmt, "profile ");
                             code.Add(new QS2_INFO(debugHeaderUpdate(comt = ssth + ss.sd[0] + " motor off at position", true) + debugTrailer(true)));
@@ -2660,7 +2660,7 @@ namespace QuickBuilder.QS
                 // slot instead of a 0, and ratio is last.
                 case Q4.SFC4_PROFILE_DEADBAND_POSITION:
                     {
-                        if (activeController.Controller.Optimization == OptimizationModeEnumeration.Legacy)//ZZZ2776 Legacy Opt Check
+                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//ZZZ2776 Legacy Opt Check
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "'motion' not supported in Legacy Mode."));
@@ -2768,7 +2768,7 @@ namespace QuickBuilder.QS
                         }
 
                         string comt = "";
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string ssth = debugHeaderEmbedded(parentTFE, sfc, stmt, "profile ");
                             code.Add(new QS2_INFO(debugHeaderUpdate(comt = ssth + ss.sd[0] + " deadband", true) + debugTrailer(true)));
@@ -2784,7 +2784,7 @@ namespace QuickBuilder.QS
                 // Tension profile. It uses the same layout as servo-at-position.
                 case Q4.SFC4_PROFILE_TENSION_POSITION:
                     {
-                        if (activeController.Controller.Optimization == OptimizationModeEnumeration.Legacy)//ZZZ2776 Legacy Opt Check
+                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//ZZZ2776 Legacy Opt Check
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "'motion' not supported in Legacy Mode."));
@@ -2881,7 +2881,7 @@ namespace QuickBuilder.QS
                         }
 
                         string comt = "";
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string ssth = debugHeaderEmbedded(parentTFE, sfc, stmt, "profile ");
                             code.Add(new QS2_INFO(debugHeaderUpdate(comt = ssth + ss.sd[0], true) + debugTrailer(true)));
@@ -2924,7 +2924,7 @@ namespace QuickBuilder.QS
 
                         string et = inline("__ENABLE_EVENT(" + evt.evtID + "," + (ss.id == Q4.SFC4_ENABLE ? "1" : "0") + ")");
 
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             if (ss.id == Q4.SFC4_ENABLE)
                             {
@@ -2965,7 +2965,7 @@ namespace QuickBuilder.QS
 
                         string s2 = "IPM_STOP_QS4(" + fid + ",1," + cstr + ")";
 
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "stop ");
                             code.Add(new QS2_INFO(debugHeaderUpdate(h + ss.sd[0] + " " + ss.sd[1], true) + debugTrailer(true)));
@@ -3028,7 +3028,7 @@ namespace QuickBuilder.QS
                         string s2 = "IPM_START_SB(" + fid + "," + ipiece.sbs.IndexOf(sbx) +
                             "," + comma + ")";
 
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "start ");
                             code.Add(new QS2_INFO(debugHeaderUpdate(h + ss.sd[0] + " " + ss.sd[1] + comma, true) + debugTrailer(true)));
@@ -3071,7 +3071,7 @@ namespace QuickBuilder.QS
 
                         string dx = "";
 
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             dx = "{ TASK* t = CREATETASK(task, \x0001" + ss.sd[0] + "\x0001); if (t == NULL) { return; } Q4T(task)->doTT[0]=t->taskHandle; Q4T(task)->doTTCount=1; _tx_thread_resume(&TASK_THREADS[Q4T(t)->taskThread_index].thread); }";
 
@@ -3146,7 +3146,7 @@ namespace QuickBuilder.QS
 
                         string sx = "{ TASK* t; ";
 
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             sx += "t = CREATETASK(task, \x0001" + ss.sd[0] + "\x0001); _tx_thread_resume(&TASK_THREADS[Q4T(t)->taskThread_index].thread);";
                         }
@@ -3179,7 +3179,7 @@ namespace QuickBuilder.QS
 
                         sx += "}";
 
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "begin ");// 4135 Legacy Debug Header
                             code.Add(new QS2_INFO(debugHeaderUpdate(h + ss.sd[0] + " task to " + ss.sd[1], true) + debugTrailer(true)));
@@ -3245,7 +3245,7 @@ namespace QuickBuilder.QS
                         }
 
                         string inl = "{ TASK* t; ";
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             inl = inl + "t = CREATETASK(task, \x0001" + fname + "\x0001); Q4T(task)->doTT[0]=t->taskHandle; Q4T(task)->doTTCount=1; _tx_thread_resume(&TASK_THREADS[Q4T(t)->taskThread_index].thread);";
                         }
@@ -3348,7 +3348,7 @@ namespace QuickBuilder.QS
 
                         inl += "}";
 
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             if (ss.id == Q4.SFC4_CALLW)
                             {
@@ -3440,7 +3440,7 @@ namespace QuickBuilder.QS
 
 
                         string sx = "{ TASK *t;";
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             foreach (string sz in ss.sd as string[])
                                 sx += "t=CREATETASK(task, \x0001" + sz + "\x0001); _tx_thread_resume(&TASK_THREADS[Q4T(t)->taskThread_index].thread);";
@@ -3453,7 +3453,7 @@ namespace QuickBuilder.QS
 
                         sx += "}";
 
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "begin ");
                             code.Add(new QS2_INFO(debugHeaderUpdate(h + "(" + ss.sd[0] + ")", true) + debugTrailer(true)));// 3968 Legacy Debug Header
@@ -3525,7 +3525,7 @@ namespace QuickBuilder.QS
 
                         int index = 0;
                         string sx = "{ TASK* t; ";
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             foreach (string sz in ss.sd[0] as string[])
                             {
@@ -3551,7 +3551,7 @@ namespace QuickBuilder.QS
 
                         sx += "}";
 
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "begin ");
                             code.Add(new QS2_INFO(debugHeaderUpdate(h + "(" + ss.sd[0] + ") tasks to " + ss.sd[1], true) + debugTrailer(true)));// 4092 Legacy Debug Header
@@ -3612,7 +3612,7 @@ namespace QuickBuilder.QS
 
                         int index = 0;
                         string sx = "{ TASK* t; ";
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             foreach (string sz in abc)
                                 sx += "t = CREATETASK(task, \x0001" + sz + "\x0001); Q4T(task)->doTT[" + (index++) +
@@ -3628,7 +3628,7 @@ namespace QuickBuilder.QS
                         QS2ES es = new QS2ES(uniqueSN);
                         QS2_Label l = new QS2_Label(uniqueSN);
 
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "do ");
                             if (ss.id == Q4.SFC4_JOIN)
@@ -3669,7 +3669,7 @@ namespace QuickBuilder.QS
                 case Q4.SFC4_DONE:
                     {
                         QS2ES es = new QS2ES(uniqueSN);
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "done");
                             code.Add(new QS2_INFO(debugHeaderUpdate(h, false) + debugTrailer(false)));
@@ -3701,7 +3701,7 @@ namespace QuickBuilder.QS
 
                         QS2ES e = new QS2ES(uniqueSN);
 
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "when ");
                             code.Add(new QS2_INFO(debugHeaderUpdate(h + ss.sd[0] + " goto " + ss.sd[1], 0)));
@@ -3712,7 +3712,7 @@ namespace QuickBuilder.QS
                         code.Add(e);
 
                         QS2_INFO ifeep = null;
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "when ");
                             switch (ss.id)
@@ -3783,7 +3783,7 @@ namespace QuickBuilder.QS
                             }
                         }
 
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "cancel ");
                             code.Add(new QS2_INFO(debugHeaderUpdate(h + ss.sd[0], true) + debugTrailer(true)));
@@ -3798,7 +3798,7 @@ namespace QuickBuilder.QS
                 case Q4.SFC4_CANCELALL:
                     {
                         QS2ES es = new QS2ES(uniqueSN), es2 = new QS2ES(uniqueSN);
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "cancel all tasks");
                             code.Add(new QS2_INFO(debugHeaderUpdate(h, false) + debugTrailer(false)));
@@ -3823,7 +3823,7 @@ namespace QuickBuilder.QS
                         QS2ES es = new QS2ES(uniqueSN);
                         QS2_Label lx = new QS2_Label(uniqueSN);
 
-                        if (activeController.Controller.Optimization >= OptimizationModeEnumeration.Lazy)
+                        if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "cancel other tasks");
                             code.Add(new QS2_INFO(debugHeaderUpdate(h, false) + debugTrailer(false)));

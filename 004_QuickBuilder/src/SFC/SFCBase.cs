@@ -942,7 +942,7 @@ namespace QuickBuilder.SFC
                 // the done/return/goto-parent text from DoneAsText.
                 if (this.myBottomPort() == null)
                 {
-                    if (QS2.optimization >= output_optimization.full) // 3
+                    if (QS2.optimization >= ProjectResources.ControllerResource.optimizeTypes.optimized_Quickstep_no_debug) // 3
                     {
                         IVObject dest = Destination;
                         if (dest == null)
@@ -972,7 +972,7 @@ namespace QuickBuilder.SFC
                 IVObject o1 = Destination;
                 if (o1 == null)
                 {
-                    if (QS2.optimization >= output_optimization.full) // 3 
+                    if (QS2.optimization >= ProjectResources.ControllerResource.optimizeTypes.optimized_Quickstep_no_debug) // 3 
                     {
                         return this.BottomDestinationCondition + "tgoto " + this.ID + ";\n";
                     } 
@@ -1110,7 +1110,7 @@ namespace QuickBuilder.SFC
             {
                 if (!complete)
                     return "";
-                if (QS2.optimization >= output_optimization.full) // 3 
+                if (QS2.optimization >= ProjectResources.ControllerResource.optimizeTypes.optimized_Quickstep_no_debug) // 3 
                     return this.Code.Text + "\n" + TransitionCodeAsText;
                 else
                     return this.Code.Text + "\n" + TransitionCodeAsText;
