@@ -44,7 +44,7 @@ namespace QuickBuilder
         {
             projds.Clear();
             QBProject p = QBProject.Instance;
-            projds.Tables["project"].Rows.Add(p.ProjectName);
+            projds.Tables["project"].Rows.Add(new object[] { p.ProjectName });
             ArrayList nodes = new ArrayList(p.Controllers.ResObjCollection);
             nodes.AddRange(p.UnassignedResources.ResObjCollection);
             int id = 0;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Data;
 
 /// <summary>
@@ -18,7 +19,7 @@ public class DebugWatch : DataSet
         Relations.Add("ResourceTable_PropertyTable", resources.Columns["GUID"], properties.Columns["GUID"]);
     }
 
-    public class ResourceTableDataTable : TypedTableBase<ResourceTableRow>
+    public class ResourceTableDataTable : DataTable, IEnumerable
     {
         public ResourceTableDataTable()
         {
@@ -58,6 +59,11 @@ public class DebugWatch : DataSet
         {
             return new ResourceTableRow(builder);
         }
+
+        public IEnumerator GetEnumerator()
+        {
+            return Rows.GetEnumerator();
+        }
     }
 
     public class ResourceTableRow : DataRow
@@ -83,7 +89,7 @@ public class DebugWatch : DataSet
         }
     }
 
-    public class PropertyTableDataTable : TypedTableBase<PropertyTableRow>
+    public class PropertyTableDataTable : DataTable, IEnumerable
     {
         public PropertyTableDataTable()
         {
@@ -123,6 +129,11 @@ public class DebugWatch : DataSet
         protected override DataRow NewRowFromBuilder(DataRowBuilder builder)
         {
             return new PropertyTableRow(builder);
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            return Rows.GetEnumerator();
         }
     }
 
