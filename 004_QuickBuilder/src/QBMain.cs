@@ -7,7 +7,6 @@ using Infragistics.Win.UltraWinStatusBar;
 using Infragistics.Win.UltraWinTree;
 using ActiproSoftware.SyntaxEditor;
 using System.Diagnostics;
-using PLUSManagedGui;
 using QuickBuilder.Visual;
 using QuickBuilder.Dialogs;
 using QuickBuilder.Util;

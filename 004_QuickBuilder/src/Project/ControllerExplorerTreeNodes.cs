@@ -10,7 +10,6 @@ using Xceed.GZip;
 using Xceed.Zip;
 using System.Drawing;
 using System.Diagnostics;
-using PLUSManaged;
 using QuickBuilder.ProjectResources;
 using QuickBuilder.QS;
 using QuickBuilder.Parsers;

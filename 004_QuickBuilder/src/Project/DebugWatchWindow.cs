@@ -25,7 +25,7 @@ using QuickBuilder.Util;
 
 using ActiproSoftware.SyntaxEditor;
 
-using TELBEZOThreadLib;
+using CTCThreadLib;
 
 namespace QuickBuilder.Project
 {

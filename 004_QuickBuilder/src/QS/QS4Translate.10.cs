@@ -10,7 +10,6 @@ using ActiproSoftware.SyntaxEditor;
 using QuickBuilder.Panes.CsCode;
 using Token = ActiproSoftware.SyntaxEditor.Token;
 using NotSupportedException = System.NotSupportedException;
-using LengthException = PLUSManaged.LengthException;
 
 namespace QuickBuilder.QS
 {

@@ -4,7 +4,6 @@ using System.Reflection;
 using Microsoft.Win32;
 using System.Collections.Generic;
 using com.softwarekey.Client.Licensing;
-using com.softwarekey.Client.Exceptions;
 using com.softwarekey.Client.Utils;
 
 namespace com.softwarekey.Client.Sample
