@@ -212,11 +212,13 @@ namespace Xceed.Ftp
 	/// </summary>
 	public class FtpFolder : AbstractFolder
 	{
+		private FtpConnection connection;
 		private FluentFTP.FtpClient ftp;
 		private string path;
 
 		public FtpFolder(FtpConnection connection, string path)
 		{
+			this.connection = connection;
 			ftp = connection.ftp;
 			this.path = "/" + path.Trim('/');
 		}
@@ -248,9 +250,7 @@ namespace Xceed.Ftp
 
 		internal FtpFolder GetFolder(string name)
 		{
-			FtpFolder folder = (FtpFolder)MemberwiseClone();
-			folder.path = path.TrimEnd('/') + "/" + name;
-			return folder;
+			return new FtpFolder(connection, path + "/" + name);
 		}
 	}
 
