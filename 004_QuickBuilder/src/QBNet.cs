@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using Northwoods.Go;
-using TELBEZO;
 using ActiproSoftware.SyntaxEditor;
 using LorsaLia;
 using QuickBuilder.Util;

@@ -11,7 +11,6 @@ using Xceed.Ftp;
 using Xceed.GZip;
 
 using LorsaLia;
-using LorsaLia.Ftp;
 using CTCThreadLib.Threading;
 using Infragistics.Shared;
 using Infragistics.Win;
