@@ -17,7 +17,7 @@ namespace QuickBuilder.QS
         protected override void OnSyntaxEditorTriggerActivated(SyntaxEditor syntaxEditor, TriggerEventArgs e) {
             Trigger trigger = e.Trigger;
             if (trigger.Key.Equals("PropertyTrigger")) {
-                QuickScope.Editor editor = QBMain.MainForm.code;
+                QuickBuilder.QS.Editor editor = QBMain.MainForm.code;
 
                 // Completion needs a document with a base folder to resolve names against, so it
                 // silently does nothing otherwise.

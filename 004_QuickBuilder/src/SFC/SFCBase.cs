@@ -874,7 +874,7 @@ namespace QuickBuilder.SFC
 
         public virtual RenderObject generatePic(C1PrintDocument doc, List<String> options)
         {
-            QBView picView = QBMain.MainView;
+            QBView picView = QBMain.MainForm.projView;
 
             RenderGraphics rg = new RenderGraphics(doc);
 
@@ -942,7 +942,7 @@ namespace QuickBuilder.SFC
                 // the done/return/goto-parent text from DoneAsText.
                 if (this.myBottomPort() == null)
                 {
-                    if (QS2.optimization >= output_optimization.full) // 3
+                    if ((int)QS2.optimization >= 3) // 3
                     {
                         IVObject dest = Destination;
                         if (dest == null)
@@ -972,7 +972,7 @@ namespace QuickBuilder.SFC
                 IVObject o1 = Destination;
                 if (o1 == null)
                 {
-                    if (QS2.optimization >= output_optimization.full) // 3 
+                    if ((int)QS2.optimization >= 3) // 3 
                     {
                         return this.BottomDestinationCondition + "tgoto " + this.ID + ";\n";
                     } 
@@ -1110,7 +1110,7 @@ namespace QuickBuilder.SFC
             {
                 if (!complete)
                     return "";
-                if (QS2.optimization >= output_optimization.full) // 3 
+                if ((int)QS2.optimization >= 3) // 3 
                     return this.Code.Text + "\n" + TransitionCodeAsText;
                 else
                     return this.Code.Text + "\n" + TransitionCodeAsText;
