@@ -61,24 +61,16 @@ namespace QuickBuilder.Project
             }
         }
 
-        public override void ReadXml(XmlReader r)
+        protected override void readBaseElements(XmlReader r)
         {
-            r.Read();
-            readBaseElements(r);
+            base.readBaseElements(r);
             guid = r.ReadElementString("controller");
-            Nodes.Clear();
-            readNodes("nodes", r);
-            r.ReadEndElement();
         }
 
-        public override void WriteXml(XmlWriter w)
+        protected override void writeBaseElements(XmlWriter w)
         {
-            w.WriteStartElement("pnode");
-            w.WriteAttributeString("class", GetType().ToString());
-            writeBaseElements(w);
+            base.writeBaseElements(w);
             w.WriteElementString("controller", controller.Guid);
-            writeNodes("nodes", w);
-            w.WriteEndElement();
         }
     }
 }

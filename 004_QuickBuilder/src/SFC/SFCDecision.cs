@@ -82,14 +82,8 @@ namespace QuickBuilder.SFC
         protected override void OnObservedChanged(GoObject observed, int subhint, int oldI, object oldVal, RectangleF oldRect, int newI, object newVal, RectangleF newRect)
         {
             base.OnObservedChanged(observed, subhint, oldI, oldVal, oldRect, newI, newVal, newRect);
-            // A renamed decision keeps its place and grows to fit the name.
             if (observed.Equals(stepname) && subhint == GoText.ChangedText)
-            {
-                PointF loc = Location;
-                using (Graphics g = Graphics.FromHwnd(QBMain.MainForm.Handle))
-                    ItemWidth = Math.Max(initialWidth, g.MeasureString(stepname.Text, stepname.Font).Width);
-                Location = loc;
-            }
+                SFCDoBegin.fitName(this, stepname);
         }
 
         public override void colorCodeAsError(bool err)

@@ -54,14 +54,19 @@ namespace QuickBuilder.SFC
         protected override void OnObservedChanged(GoObject observed, int subhint, int oldI, object oldVal, RectangleF oldRect, int newI, object newVal, RectangleF newRect)
         {
             base.OnObservedChanged(observed, subhint, oldI, oldVal, oldRect, newI, newVal, newRect);
-            // A renamed step keeps its place and grows to fit the name.
             if (observed.Equals(stepname) && subhint == GoText.ChangedText)
-            {
-                PointF loc = Location;
-                using (Graphics g = Graphics.FromHwnd(QBMain.MainForm.Handle))
-                    ItemWidth = Math.Max(initialWidth, g.MeasureString(stepname.Text, stepname.Font).Width);
-                Location = loc;
-            }
+                fitName(this, stepname);
+        }
+
+        /// <summary>
+        /// A renamed step keeps its place and grows to fit the name.
+        /// </summary>
+        internal static void fitName(SFCBase node, GoText name)
+        {
+            PointF loc = node.Location;
+            using (Graphics g = Graphics.FromHwnd(QBMain.MainForm.Handle))
+                node.ItemWidth = Math.Max(node.initialWidth, g.MeasureString(name.Text, name.Font).Width);
+            node.Location = loc;
         }
 
         public override void colorCodeAsError(bool err)
