@@ -8,8 +8,6 @@ using Infragistics.Win.UltraWinTree;
 using Infragistics.Win.UltraWinStatusBar;
 using Infragistics.Win.UltraWinToolbars;
 using ActiproSoftware.SyntaxEditor;
-using ActiproSoftware.SyntaxEditor.AutoOutlining;
-using ActiproSoftware.SyntaxEditor.Documents.ExportProviders;
 using System.Data.SqlClient;
 using System.Collections.Generic;
 using QuickBuilder.Project;

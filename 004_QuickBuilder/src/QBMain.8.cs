@@ -18,7 +18,6 @@ using Infragistics.Win.UltraWinTree;
 using Infragistics.Win.UltraWinTabControl;
 using Infragistics.Win.UltraWinToolbars;
 using Infragistics.Win.UltraWinDock;
-using ActiproSoftware.Shared.Text;
 using CTExceptionProcessing;
 using LorsaLia;
 

@@ -2,8 +2,6 @@ using System;
 
 using ActiproSoftware.SyntaxEditor;
 using ActiproSoftware.SyntaxEditor.Addons.Dynamic;
-using ActiproSoftware.SyntaxEditor.Addons.Lexers;
-using ActiproSoftware.SyntaxEditor.Html;
 
 using QuickBuilder.ProjectResources;
 using QuickBuilder.Project;

@@ -1,6 +1,5 @@
 namespace QuickBuilder.QS
 {
-    using ActiproSoftware.Shared;
     using ActiproSoftware.SyntaxEditor;
     using CTCommunications.Devices.IPM;
     using CTExceptionProcessing;

@@ -1,4 +1,3 @@
-using Actipro.SyntaxEditor.Documents;
 using ADZ.Localization;
 using ADZ.Localization.TypeGeneration;
 using LorriRio;

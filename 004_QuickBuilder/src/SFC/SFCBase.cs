@@ -13,7 +13,6 @@ using Northwoods.Go;
 using QuickScope;
 using C1.C1Preview;
 
-using ActiproSoftware.Shared;
 using ActiproSoftware.SyntaxEditor;
 using QuickBuilder.QS;
 using QuickBuilder.QS.computer;

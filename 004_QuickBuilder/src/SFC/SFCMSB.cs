@@ -1,5 +1,4 @@
 using ActiproSoftware.SyntaxEditor;
-using ActiproSoftware.SyntaxEditor.Addons.DotNet;
 using System;
 using System.Windows.Forms;
 using Northwoods.Go;
