@@ -35,7 +35,6 @@ namespace ActiproSoftware.SyntaxEditor
 	public class DocumentPosition
 	{
 		public int Line;
-		public int Character;
 	}
 
 	public class TextRange
@@ -129,7 +128,6 @@ namespace ActiproSoftware.SyntaxEditor
 		{
 			DocumentPosition p = new DocumentPosition();
 			p.Line = Lines.IndexOf(offset);
-			p.Character = offset - Lines[p.Line].StartOffset;
 			return p;
 		}
 
@@ -183,17 +181,18 @@ namespace ActiproSoftware.SyntaxEditor
 
 		/// <summary>
 		/// Replaces length characters at offset. A line keeps its object, with its colours and line
-		/// indicators, while text around it changes; lines joined into the line before are
-		/// dropped with their line indicators. Spans move with the text, and a span's end does
+		/// indicators, while text around it changes. Lines the change joins lose their objects
+		/// and line indicators: those after the first, or, when offset is at a line start, those
+		/// before the last. Spans move with the text, and a span's end does
 		/// not grow over text inserted at it.
 		/// </summary>
 		internal void Change(int offset, int length, string s)
 		{
 			s = s.Replace("\r", "");
 			int a = Lines.IndexOf(offset), b = Lines.IndexOf(offset + length);
-			int at = length == 0 && offset == Lines[a].StartOffset ? a : a + 1;
+			int at = offset == Lines[a].StartOffset ? a : a + 1;
 			text = text.Substring(0, offset) + s + text.Substring(offset + length);
-			for (int i = b; i > a; i--)
+			for (int i = at + b - a - 1; i >= at; i--)
 			{
 				for (int j = LineIndicators.Count - 1; j >= 0; j--)
 				{
@@ -377,7 +376,7 @@ namespace ActiproSoftware.SyntaxEditor
 				{
 					foreach (SpanIndicator si in layer)
 					{
-						if (si.start <= EndOffset && si.end >= start)
+						if (si.start <= EndOffset && si.end > start)
 							c.Add(si);
 					}
 				}
@@ -434,7 +433,7 @@ namespace ActiproSoftware.SyntaxEditor
 		private int length;
 		private bool end;
 
-		public Token(string key, int start, int length, bool documentEnd)
+		internal Token(string key, int start, int length, bool documentEnd)
 		{
 			this.key = key;
 			this.start = start;
@@ -497,7 +496,7 @@ namespace ActiproSoftware.SyntaxEditor
 		private TokenCollection tokens;
 		public int Position;
 
-		public TokenStream(TokenCollection tokens, int position)
+		internal TokenStream(TokenCollection tokens, int position)
 		{
 			this.tokens = tokens;
 			Position = position;
@@ -531,8 +530,8 @@ namespace ActiproSoftware.SyntaxEditor
 		internal int start;
 		internal int end;
 		internal SpanIndicatorLayer layer;
-		public Color ForeColor;
-		public Color BackColor;
+		internal Color ForeColor;
+		internal Color BackColor;
 
 		public TextRange TextRange
 		{
@@ -602,8 +601,8 @@ namespace ActiproSoftware.SyntaxEditor
 
 	public class SpanIndicatorLayer : SpanIndicatorCollection
 	{
-		public string Key;
-		public int DisplayPriority;
+		internal string Key;
+		internal int DisplayPriority;
 
 		public SpanIndicatorLayer(string key, int displayPriority)
 		{
@@ -654,8 +653,8 @@ namespace ActiproSoftware.SyntaxEditor
 	public class LineIndicator : Indicator
 	{
 		internal DocumentLine line;
-		public Color ForeColor;
-		public Color BackColor;
+		internal Color ForeColor;
+		internal Color BackColor;
 
 		public int DocumentLineIndex
 		{
@@ -705,11 +704,6 @@ namespace ActiproSoftware.SyntaxEditor
 	{
 		public int StartOffset;
 		public int Length;
-
-		public int EndOffset
-		{
-			get { return StartOffset + Length; }
-		}
 	}
 
 	public class FindReplaceResultSet : List<FindReplaceResult>

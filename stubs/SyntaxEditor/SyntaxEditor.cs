@@ -1,9 +1,11 @@
 // Stand-in for ActiproSoftware SyntaxEditor's editor control (ActiproSoftware.SyntaxEditor): a RichTextBox that
 // shows and edits a Document, draws its indicators over the text and pops an IntelliPrompt member list.
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Drawing;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 
 namespace ActiproSoftware.SyntaxEditor
@@ -20,7 +22,6 @@ namespace ActiproSoftware.SyntaxEditor
 	{
 		public SyntaxEditorHitTestTarget Target;
 		public DocumentLine DocumentLine;
-		public int Offset;
 		public int TokenIndex;
 		public IToken Token;
 	}
@@ -53,7 +54,6 @@ namespace ActiproSoftware.SyntaxEditor
 		public int Offset
 		{
 			get { return editor.SelectionStart + editor.SelectionLength; }
-			set { editor.Select(value, 0); }
 		}
 	}
 
@@ -180,8 +180,9 @@ namespace ActiproSoftware.SyntaxEditor
 
 	/// <summary>
 	/// Shown under the text from an offset to the caret, which selects the first item that starts
-	/// with it. Return, Tab or a double click puts the selected item in place of that text;
-	/// Escape, or the caret going before the offset, closes the list without. Closing can be
+	/// with it; the selected item's description shows beside the list. Return, Tab or a double
+	/// click puts the selected item in place of that text. Escape, a click in the editor, or an
+	/// edit that leaves the caret before the offset closes the list without. Closing can be
 	/// cancelled by IntelliPromptMemberListClosing; Closed tells Cancel true when nothing was put
 	/// in. Abort hides the list without events.
 	/// </summary>
@@ -223,6 +224,11 @@ namespace ActiproSoftware.SyntaxEditor
 				box.Size = new Size(240, 150);
 				box.DrawItem += DrawItem;
 				box.DoubleClick += delegate { Close(true); };
+				box.SelectedIndexChanged += delegate
+				{
+					if (SelectedItem != null && SelectedItem.Description != null)
+						editor.toolTip.Show(Regex.Replace(SelectedItem.Description, "<[^>]*>", ""), box, box.Width + 2, 0, 4000);
+				};
 				editor.Controls.Add(box);
 			}
 			box.Items.Clear();
@@ -263,7 +269,7 @@ namespace ActiproSoftware.SyntaxEditor
 				Close(false);
 				return;
 			}
-			string typed = editor.Document.Text.Substring(offset, caret - offset);
+			string typed = editor.Text.Substring(offset, caret - offset);
 			for (int i = 0; i < box.Items.Count; i++)
 			{
 				if (((IntelliPromptMemberListItem)box.Items[i]).Text.StartsWith(typed, StringComparison.OrdinalIgnoreCase))
@@ -288,6 +294,7 @@ namespace ActiproSoftware.SyntaxEditor
 			if (e.Cancel)
 				return;
 			box.Visible = false;
+			editor.toolTip.Hide(box);
 			if (commit && SelectedItem != null)
 			{
 				int caret = Math.Max(offset, editor.Caret.Offset);
@@ -312,14 +319,16 @@ namespace ActiproSoftware.SyntaxEditor
 	/// <summary>
 	/// The text box holds a copy of the document's text and both follow each other's changes.
 	/// Undo and redo are the document's. Line colours, current-line highlight, span indicators
-	/// and line indicator marks are drawn over the text.
+	/// (higher display priority over lower) and line indicator marks are drawn over the text.
+	/// Split views, line numbers and bracket highlighting are only kept as settings.
 	/// </summary>
 	public class SyntaxEditor : RichTextBox
 	{
 		private static ImageList reflectionImageList;
 		private Document document;
 		private bool syncing;
-		private ToolTip toolTip = new ToolTip();
+		internal ToolTip toolTip = new ToolTip();
+		private Timer hoverTimer = new Timer();
 		public readonly EditorView SelectedView;
 		public readonly EditorCaret Caret;
 		public readonly EditorIntelliPrompt IntelliPrompt;
@@ -342,6 +351,8 @@ namespace ActiproSoftware.SyntaxEditor
 			Caret = new EditorCaret(this);
 			IntelliPrompt = new EditorIntelliPrompt(this);
 			Document = new Document();
+			hoverTimer.Interval = SystemInformation.MouseHoverTime;
+			hoverTimer.Tick += MouseRested;
 		}
 
 		/// <summary>
@@ -441,6 +452,8 @@ namespace ActiproSoftware.SyntaxEditor
 		/// </summary>
 		private bool IsReadOnly(int offset, int length)
 		{
+			if (document == null)
+				return false;
 			foreach (SpanIndicatorLayer layer in document.SpanIndicatorLayers)
 			{
 				foreach (SpanIndicator si in layer)
@@ -510,8 +523,6 @@ namespace ActiproSoftware.SyntaxEditor
 		protected override void OnSelectionChanged(EventArgs e)
 		{
 			base.OnSelectionChanged(e);
-			if (IntelliPrompt.MemberList.Visible && Caret.Offset < document.Length)
-				IntelliPrompt.MemberList.Filter();
 			Invalidate();
 		}
 
@@ -546,35 +557,48 @@ namespace ActiproSoftware.SyntaxEditor
 
 		protected override void OnMouseDown(MouseEventArgs e)
 		{
+			if (IntelliPrompt.MemberList.Visible)
+				IntelliPrompt.MemberList.Close(false);
 			if (e.Button == MouseButtons.Right && ContextMenuRequested != null)
 				ContextMenuRequested(this, new ContextMenuRequestEventArgs());
 			base.OnMouseDown(e);
 		}
 
-		/// <summary>
-		/// Raises ViewMouseHover with what lies under the mouse, each time the mouse rests, and shows
-		/// the ToolTipText a handler gives.
-		/// </summary>
-		protected override void OnMouseHover(EventArgs e)
+		protected override void OnMouseMove(MouseEventArgs e)
 		{
-			base.OnMouseHover(e);
-			if (ViewMouseHover != null && document != null)
-			{
-				Point p = PointToClient(Cursor.Position);
-				EditorHitTestResult h = new EditorHitTestResult();
-				h.Offset = GetCharIndexFromPosition(p);
-				h.DocumentLine = document.Lines[document.Lines.IndexOf(h.Offset)];
-				h.TokenIndex = document.Tokens.IndexOf(h.Offset);
-				h.Token = document.Tokens[h.TokenIndex];
-				Point c = GetPositionFromCharIndex(h.Offset);
-				h.Target = h.Offset < document.Length && new Rectangle(c.X - 2, c.Y, Font.Height, Font.Height).Contains(p) ? SyntaxEditorHitTestTarget.Text : SyntaxEditorHitTestTarget.None;
-				EditorViewMouseEventArgs args = new EditorViewMouseEventArgs();
-				args.HitTestResult = h;
-				ViewMouseHover(this, args);
-				if (!string.IsNullOrEmpty(args.ToolTipText))
-					toolTip.Show(args.ToolTipText, this, p.X, p.Y + Font.Height, 5000);
-			}
-			ResetMouseEventArgs();
+			base.OnMouseMove(e);
+			hoverTimer.Stop();
+			hoverTimer.Start();
+		}
+
+		protected override void OnMouseLeave(EventArgs e)
+		{
+			base.OnMouseLeave(e);
+			hoverTimer.Stop();
+		}
+
+		/// <summary>
+		/// Raises ViewMouseHover with what lies under the mouse each time it rests, and shows the
+		/// ToolTipText a handler gives.
+		/// </summary>
+		private void MouseRested(object sender, EventArgs e)
+		{
+			hoverTimer.Stop();
+			if (ViewMouseHover == null || document == null)
+				return;
+			Point p = PointToClient(Cursor.Position);
+			EditorHitTestResult h = new EditorHitTestResult();
+			int o = GetCharIndexFromPosition(p);
+			h.DocumentLine = document.Lines[document.Lines.IndexOf(o)];
+			h.TokenIndex = document.Tokens.IndexOf(o);
+			h.Token = document.Tokens[h.TokenIndex];
+			Point c = GetPositionFromCharIndex(o);
+			h.Target = o < document.Length && new Rectangle(c.X - 2, c.Y, Font.Height, Font.Height).Contains(p) ? SyntaxEditorHitTestTarget.Text : SyntaxEditorHitTestTarget.None;
+			EditorViewMouseEventArgs args = new EditorViewMouseEventArgs();
+			args.HitTestResult = h;
+			ViewMouseHover(this, args);
+			if (!string.IsNullOrEmpty(args.ToolTipText))
+				toolTip.Show(args.ToolTipText, this, p.X, p.Y + Font.Height, 5000);
 		}
 
 		protected override void WndProc(ref Message m)
@@ -599,7 +623,9 @@ namespace ActiproSoftware.SyntaxEditor
 				using (Pen p = new Pen(c))
 					g.DrawRectangle(p, 0, GetPositionFromCharIndex(line.StartOffset).Y, w - 1, h - 1);
 			}
-			foreach (SpanIndicatorLayer layer in document.SpanIndicatorLayers)
+			List<SpanIndicatorLayer> layers = new List<SpanIndicatorLayer>(document.SpanIndicatorLayers);
+			layers.Sort((x, y) => x.DisplayPriority - y.DisplayPriority);
+			foreach (SpanIndicatorLayer layer in layers)
 			{
 				foreach (SpanIndicator si in layer)
 				{
