@@ -57,7 +57,7 @@ namespace ActiproSoftware.SyntaxEditor
 	public class Document
 	{
 		private string text = "";
-		private DynamicOutliningSyntaxLanguage language = new DynamicOutliningSyntaxLanguage();
+		internal DynamicOutliningSyntaxLanguage language = new DynamicOutliningSyntaxLanguage();
 		public readonly DocumentLineCollection Lines = new DocumentLineCollection();
 		public readonly SpanIndicatorLayerCollection SpanIndicatorLayers = new SpanIndicatorLayerCollection();
 		public readonly LineIndicatorCollection LineIndicators = new LineIndicatorCollection();
@@ -79,11 +79,6 @@ namespace ActiproSoftware.SyntaxEditor
 			FindReplace = new DocumentFindReplace(this);
 			Lines.Add(new DocumentLine(this));
 			Tokens = language.Lex(text);
-		}
-
-		internal DynamicOutliningSyntaxLanguage Language
-		{
-			get { return language; }
 		}
 
 		/// <summary>
@@ -143,8 +138,9 @@ namespace ActiproSoftware.SyntaxEditor
 
 		public void ReplaceText(DocumentModificationType type, int offset, int length, string text)
 		{
-			UndoRedo.Record(type, offset, this.text.Substring(offset, length), text.Replace("\r", ""));
+			string removed = this.text.Substring(offset, length);
 			Change(offset, length, text);
+			UndoRedo.Record(type, offset, removed, text.Replace("\r", ""));
 		}
 
 		public void InsertText(DocumentModificationType type, int offset, string text)
@@ -183,8 +179,8 @@ namespace ActiproSoftware.SyntaxEditor
 		/// Replaces length characters at offset. A line keeps its object, with its colours and line
 		/// indicators, while text around it changes. Lines the change joins lose their objects
 		/// and line indicators: those after the first, or, when offset is at a line start, those
-		/// before the last. Spans move with the text, and a span's end does
-		/// not grow over text inserted at it.
+		/// before the last. Spans move with the text; a span's end does not grow over text
+		/// inserted at it.
 		/// </summary>
 		internal void Change(int offset, int length, string s)
 		{
@@ -428,47 +424,27 @@ namespace ActiproSoftware.SyntaxEditor
 	/// </summary>
 	public class Token : IToken
 	{
-		private string key;
-		private int start;
-		private int length;
-		private bool end;
-
 		internal Token(string key, int start, int length, bool documentEnd)
 		{
-			this.key = key;
-			this.start = start;
-			this.length = length;
-			end = documentEnd;
+			Key = key;
+			StartOffset = start;
+			Length = length;
+			IsDocumentEnd = documentEnd;
 		}
 
-		public string Key
-		{
-			get { return key; }
-		}
-
-		public int StartOffset
-		{
-			get { return start; }
-		}
+		public string Key { get; }
+		public int StartOffset { get; }
+		public int Length { get; }
+		public bool IsDocumentEnd { get; }
 
 		public int EndOffset
 		{
-			get { return start + length; }
-		}
-
-		public int Length
-		{
-			get { return length; }
+			get { return StartOffset + Length; }
 		}
 
 		public bool IsWhitespace
 		{
-			get { return key == "WhitespaceToken" || key == "LineTerminatorToken"; }
-		}
-
-		public bool IsDocumentEnd
-		{
-			get { return end; }
+			get { return Key == "WhitespaceToken" || Key == "LineTerminatorToken"; }
 		}
 	}
 

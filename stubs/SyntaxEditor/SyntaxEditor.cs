@@ -513,8 +513,8 @@ namespace ActiproSoftware.SyntaxEditor
 				if (IntelliPrompt.MemberList.Visible)
 					IntelliPrompt.MemberList.Filter();
 				Trigger t;
-				if (d[2] == 1 && document.Language.triggers.TryGetValue(text[d[0]], out t))
-					document.Language.OnSyntaxEditorTriggerActivated(this, new TriggerEventArgs(t));
+				if (d[2] == 1 && document.language.triggers.TryGetValue(text[d[0]], out t))
+					document.language.OnSyntaxEditorTriggerActivated(this, new TriggerEventArgs(t));
 			}
 			base.OnTextChanged(e);
 			Invalidate();
