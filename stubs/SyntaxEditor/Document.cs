@@ -509,6 +509,13 @@ namespace ActiproSoftware.SyntaxEditor
 		internal Color ForeColor;
 		internal Color BackColor;
 
+		protected SpanIndicator(string name, Color foreColor, Color backColor)
+		{
+			Name = name;
+			ForeColor = foreColor;
+			BackColor = backColor;
+		}
+
 		public TextRange TextRange
 		{
 			get { return new TextRange(start, end); }
@@ -526,11 +533,8 @@ namespace ActiproSoftware.SyntaxEditor
 
 	public class HighlightIndicator : SpanIndicator
 	{
-		public HighlightIndicator(string name, Color foreColor, Color backColor)
+		public HighlightIndicator(string name, Color foreColor, Color backColor) : base(name, foreColor, backColor)
 		{
-			Name = name;
-			ForeColor = foreColor;
-			BackColor = backColor;
 		}
 	}
 
@@ -539,19 +543,15 @@ namespace ActiproSoftware.SyntaxEditor
 	/// </summary>
 	public class ReadOnlySpanIndicator : SpanIndicator
 	{
-		public ReadOnlySpanIndicator(string name, Color backColor)
+		public ReadOnlySpanIndicator(string name, Color backColor) : base(name, Color.Empty, backColor)
 		{
-			Name = name;
-			BackColor = backColor;
 		}
 	}
 
 	public class SquiggleLineIndicator : SpanIndicator
 	{
-		public SquiggleLineIndicator(string name, Color color)
+		public SquiggleLineIndicator(string name, Color color) : base(name, color, Color.Empty)
 		{
-			Name = name;
-			ForeColor = color;
 		}
 
 		internal override void Draw(Graphics g, Rectangle r)
