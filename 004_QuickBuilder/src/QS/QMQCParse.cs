@@ -21,8 +21,8 @@ namespace QuickBuilder.QS
 		// private function to initialize this object.
 		static QMQCParse()
 		{
-			string[] arrList = {};
-			string[] a2 = {};
+			string[] arrList = { "Label" };
+			string[] a2 = { "Primary->Variable or Constant" };
 
 			InterKWs = new ArrayList();
 			InterKWMapping = new Hashtable();
@@ -101,21 +101,21 @@ namespace QuickBuilder.QS
 			// Check to see if the stack trace says we're in an autoparser procedure.
 			// This method reduces reflection usage over other methods.
 			string stackTrace = System.Environment.StackTrace;
-			// Splitting on '\r' leaves a leading '\n' on each frame after the first. The IndexOf
-			// searches below do not depend on where a frame starts.
-			string[] stackArr = stackTrace.Split('\r');
+			// One frame per line (Mono ends lines with '\n' only). The QC parser's frames name
+			// the QM parser, whose methods it inherits.
+			string[] stackArr = stackTrace.Split('\n');
 			foreach( string s in stackArr )
 			{
-				int nRightPos = s.IndexOf( "QS.QM.Parser." );
+				int nRightPos = System.Math.Max( s.IndexOf( "QS.QM.Parser." ), s.IndexOf( "QS.QC.Parser." ) );
 				if( nRightPos >= 0 )
 				{
-					// Skips past the 13-character marker plus one more character to reach the
-					// procedure name, which ends at the first '('.
-					nRightPos += 14;
+					// Skips past the 13-character marker to reach the procedure name, which ends
+					// at the first '(' (after a space on Mono).
+					nRightPos += 13;
 					int nLeftPos = s.IndexOf( "(" );
 					if( nLeftPos >= 0 && nRightPos <= nLeftPos )
 					{
-						string fn = s.Substring( nRightPos, nLeftPos - nRightPos );
+						string fn = s.Substring( nRightPos, nLeftPos - nRightPos ).Trim();
 
 						// A grammar procedure found on the current call stack names what was
 						// expected, and this takes priority over the message text.

@@ -26,7 +26,7 @@ namespace QuickBuilder.QS {
                     break;
                 case "MultiLineCommentEndToken":
                     outliningKey = "MultiLineComment";
-                    tokenAction = OutliningNodeAction.Stop;
+                    tokenAction = OutliningNodeAction.End;
                     break;
 
                 case "RegionPreProcessorDirectiveStartToken":
@@ -35,7 +35,7 @@ namespace QuickBuilder.QS {
                     break;
                 case "EndRegionPreProcessorDirectiveStartToken":
                     outliningKey = "RegionPreProcessorDirective";
-                    tokenAction = OutliningNodeAction.Stop;
+                    tokenAction = OutliningNodeAction.End;
                     break;
             }
         }
