@@ -6,7 +6,6 @@ using Northwoods.Go;
 using Northwoods.Go.Layout;
 using Infragistics.Shared;
 using Infragistics.Win;
-using Infragistics.Win.Layout;
 using Infragistics.Win.UltraWinTree;
 using Infragistics.Win.UltraWinToolbars;
 using Infragistics.Win.UltraWinDock;

@@ -10,7 +10,6 @@ using Infragistics.Win.UltraWinTree;
 using Infragistics.Win.UltraWinTabControl;
 using Infragistics.Win.UltraWinToolbars;
 using Infragistics.Win.UltraWinGrid;
-using Infragistics.Win.UltraWinEditors;
 using Northwoods.Go;
 using Northwoods.Go.Layout;
 using ActiproSoftware.SyntaxEditor;

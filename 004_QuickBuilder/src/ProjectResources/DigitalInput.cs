@@ -1,6 +1,5 @@
 using System;
 
-using Infragistics.Win.Misc;
 using Infragistics.Win.UltraWinTree;
 using QuickBuilder.FileIO;
 

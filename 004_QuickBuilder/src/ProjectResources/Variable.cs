@@ -5,7 +5,6 @@ using Infragistics.Win.UltraWinTree;
 using QuickBuilder.Project;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using Infragistics.Shared.Serialization;
 
 namespace QuickBuilder.ProjectResources
 {

@@ -5,7 +5,6 @@ using LorriRio;
 using CTExceptionProcessing;
 using CTLocalization;
 using Infragistics.Win;
-using Infragistics.Win.Misc;
 using Infragistics.Win.UltraWinToolbars;
 using Infragistics.Win.UltraWinTree;
 using Microsoft.Win32;
