@@ -141,21 +141,22 @@ namespace Infragistics.Win.UltraWinToolbars
 		}
 
 		/// <summary>
-		/// On a toolbar a tool with an image shows only its image, unless it asks for both.
+		/// On a toolbar a tool with an image shows only its image, unless it asks for both; a
+		/// main menu bar shows both.
 		/// </summary>
 		private void Apply(ToolStripItem i)
 		{
-			bool bar = !(i.Owner is ToolStripDropDown || i.Owner is MenuStrip);
-			Appearance a = bar && AppearancesSmall.AppearanceOnToolbar.Image != null ? AppearancesSmall.AppearanceOnToolbar : AppearancesSmall.Appearance;
+			bool menu = i.Owner is ToolStripDropDown;
+			Appearance a = !menu && AppearancesSmall.AppearanceOnToolbar.Image != null ? AppearancesSmall.AppearanceOnToolbar : AppearancesSmall.Appearance;
 			i.Image = a.GetImage(i.Owner.ImageList);
 			if (!(i is ToolStripControlHost))
 				i.Text = caption;
 			i.ToolTipText = toolTipText;
 			i.Enabled = enabled;
 			i.Available = visible;
-			if (bar && i.Image != null && DisplayStyle != ToolDisplayStyle.ImageAndText)
+			if (!menu && !(i.Owner is MenuStrip) && i.Image != null && DisplayStyle != ToolDisplayStyle.ImageAndText)
 				i.DisplayStyle = ToolStripItemDisplayStyle.Image;
-			else if (!bar && DisplayStyle == ToolDisplayStyle.TextOnlyInMenus)
+			else if (menu && DisplayStyle == ToolDisplayStyle.TextOnlyInMenus)
 				i.DisplayStyle = ToolStripItemDisplayStyle.Text;
 			if (i is ToolStripMenuItem)
 				((ToolStripMenuItem)i).ShortcutKeys = (Keys)Shortcut;
@@ -274,6 +275,7 @@ namespace Infragistics.Win.UltraWinToolbars
 			i.DropDownOpening += delegate
 			{
 				m.Dropdown(this, true);
+				i.DropDownItems.Clear();
 				m.Fill(i.DropDownItems, Tools, false);
 			};
 			i.DropDownClosed += delegate { m.Dropdown(this, false); };
@@ -387,19 +389,19 @@ namespace Infragistics.Win.UltraWinToolbars
 			c.DropDownStyle = DropDownStyle == DropDownStyle.DropDownList ? ComboBoxStyle.DropDownList : ComboBoxStyle.DropDown;
 			c.DropDown += delegate
 			{
+				quiet = true;
 				c.Items.Clear();
 				foreach (ValueListItem item in ValueList.ValueListItems)
 					c.Items.Add(item.DisplayText);
+				c.Text = Convert.ToString(value);
+				quiet = false;
 			};
-			EventHandler changed = delegate
+			c.TextUpdate += delegate { Changed(m, c.Text); };
+			c.SelectedIndexChanged += delegate
 			{
-				if (quiet)
-					return;
-				value = c.Text;
-				m.ValueChanged(this);
+				if (c.SelectedIndex >= 0)
+					Changed(m, Convert.ToString(c.SelectedItem));
 			};
-			c.TextUpdate += changed;
-			c.SelectedIndexChanged += changed;
 			c.KeyDown += delegate(object s, KeyEventArgs e)
 			{
 				value = c.Text;
@@ -409,7 +411,15 @@ namespace Infragistics.Win.UltraWinToolbars
 			};
 			boxes.Add(c);
 			Add(m, items, c);
-			c.Text = Convert.ToString(value);
+			Value = value;
+		}
+
+		private void Changed(UltraToolbarsManager m, string text)
+		{
+			if (quiet)
+				return;
+			value = text;
+			m.ValueChanged(this);
 		}
 	}
 
@@ -561,14 +571,13 @@ namespace Infragistics.Win.UltraWinToolbars
 	/// <summary>
 	/// The strip along one side of a container where the manager's toolbars sit.
 	/// </summary>
-	public class UltraToolbarsDockArea : ToolStripPanel
+	public class UltraToolbarsDockArea : Panel
 	{
 		private UltraToolbarsManager manager;
 
 		public DockedPosition DockedPosition
 		{
-			get { return (DockedPosition)Array.IndexOf(new[] { DockStyle.Left, DockStyle.Right, DockStyle.Top, DockStyle.Bottom }, Dock); }
-			set { Dock = value == DockedPosition.Left ? DockStyle.Left : value == DockedPosition.Right ? DockStyle.Right : value == DockedPosition.Bottom ? DockStyle.Bottom : DockStyle.Top; }
+			set { Dock = new[] { DockStyle.Left, DockStyle.Right, DockStyle.Top, DockStyle.Bottom, DockStyle.None }[(int)value]; }
 		}
 
 		public UltraToolbarsManager ToolbarsManager
@@ -620,6 +629,10 @@ namespace Infragistics.Win.UltraWinToolbars
 		{
 		}
 
+		/// <summary>
+		/// Shows the toolbars in the top dock area, one strip a row, toolbars of one row side by
+		/// side in column order.
+		/// </summary>
 		public void EndInit()
 		{
 			UltraToolbarsDockArea top = areas.Find(a => a.Dock == DockStyle.Top);
@@ -627,16 +640,27 @@ namespace Infragistics.Win.UltraWinToolbars
 				return;
 			List<UltraToolbar> bars = new List<UltraToolbar>(Toolbars);
 			bars.Sort((x, y) => x.DockedRow != y.DockedRow ? x.DockedRow - y.DockedRow : x.DockedColumn - y.DockedColumn);
-			foreach (UltraToolbar t in bars)
+			ToolStrip s = null;
+			for (int i = 0; i < bars.Count; i++)
 			{
-				ToolStrip s = t.IsMainMenuBar ? new MenuStrip() : new ToolStrip();
-				s.ImageList = ImageListSmall;
-				s.Text = t.Text;
-				if (t.Settings.GrabHandleStyle == GrabHandleStyle.None)
-					s.GripStyle = ToolStripGripStyle.Hidden;
+				UltraToolbar t = bars[i];
+				if (i > 0 && !t.IsMainMenuBar && !(s is MenuStrip) && t.DockedRow == bars[i - 1].DockedRow)
+					s.Items.Add(new ToolStripSeparator());
+				else
+				{
+					s = t.IsMainMenuBar ? new MenuStrip() : new ToolStrip();
+					s.ImageList = ImageListSmall;
+					s.Dock = DockStyle.Top;
+					if (t.Settings.GrabHandleStyle == GrabHandleStyle.None)
+						s.GripStyle = ToolStripGripStyle.Hidden;
+					top.Controls.Add(s);
+					s.BringToFront();
+				}
 				Fill(s.Items, t.NonInheritedTools, !t.IsMainMenuBar);
-				top.Join(s, t.DockedRow);
 			}
+			top.Height = 0;
+			foreach (Control c in top.Controls)
+				top.Height += c.Height;
 		}
 
 		/// <summary>
@@ -652,7 +676,6 @@ namespace Infragistics.Win.UltraWinToolbars
 
 		internal void Fill(ToolStripItemCollection items, ToolsCollection tools, bool bar)
 		{
-			items.Clear();
 			foreach (ToolBase t in tools)
 			{
 				if (t.InstanceProps.IsFirstInGroup && items.Count > 0)
