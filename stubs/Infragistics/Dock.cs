@@ -269,12 +269,17 @@ namespace Infragistics.Win.UltraWinDock
 	}
 
 	/// <summary>
-	/// Where the real suite slides unpinned panes out; here an unpinned pane's window shows in its
-	/// own area instead, so this stays empty.
+	/// Where unpinned panes would slide out; here an unpinned pane's window shows in its own area
+	/// instead, so this stays hidden.
 	/// </summary>
 	public class AutoHideControl : Control
 	{
 		public UltraDockManager Owner;
+
+		public AutoHideControl()
+		{
+			Visible = false;
+		}
 	}
 
 	/// <summary>

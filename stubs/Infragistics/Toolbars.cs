@@ -91,7 +91,7 @@ namespace Infragistics.Win.UltraWinToolbars
 	{
 		private readonly List<ToolStripItem> items = new List<ToolStripItem>();
 		private string caption, toolTipText;
-		private bool enabled = true, visible = true;
+		private bool enabled = true;
 		public object Tag;
 		public int Width;
 		public ToolDisplayStyle DisplayStyle;
@@ -121,12 +121,6 @@ namespace Infragistics.Win.UltraWinToolbars
 			set { enabled = value; Apply(); }
 		}
 
-		public bool Visible
-		{
-			get { return visible; }
-			set { visible = value; Apply(); }
-		}
-
 		internal void Show(ToolStripItem item)
 		{
 			items.Add(item);
@@ -153,7 +147,6 @@ namespace Infragistics.Win.UltraWinToolbars
 				i.Text = caption;
 			i.ToolTipText = toolTipText;
 			i.Enabled = enabled;
-			i.Available = visible;
 			if (!menu && !(i.Owner is MenuStrip) && i.Image != null && DisplayStyle != ToolDisplayStyle.ImageAndText)
 				i.DisplayStyle = ToolStripItemDisplayStyle.Image;
 			else if (menu && DisplayStyle == ToolDisplayStyle.TextOnlyInMenus)
