@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using ActiproSoftware.SyntaxEditor;
 using Northwoods.Go;
 
-using CT.PLUS.Event;
 using QuickBuilder.Project;
 using QuickBuilder.ProjectResources;
 using QuickBuilder.QS;

@@ -15,7 +15,6 @@ using QuickBuilder.ProjectResources;
 using QuickBuilder.QS;
 using Infragistics.Win.UltraWinTabControl;
 using System.Reflection;
-using ApplicationLogging;
 using QuickScope;
 using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Views.BandedGrid;

@@ -21,7 +21,6 @@ using Microsoft.Win32;
 using Infragistics.Win.UltraWinTree;
 using Infragistics.Win.UltraWinToolbars;
 using Xceed.FileSystem;
-using QuickBuilder.ExceptionProcessing;
 using QuickBuilder.QS;
 using CTApplicationLogging;
 

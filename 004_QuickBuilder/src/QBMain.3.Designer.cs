@@ -10,8 +10,6 @@ using CTCThreadLib;
 using Northwoods.Go;
 using QuickBuilder.QS;
 using QuickBuilder.Properties;
-using CT.ApplicationExtensions;
-using CT.CTControls;
 using ProjectResources = QuickBuilder.ProjectResources;
 using CTCCommunicationLib = QuickBuilder.ProjectResources.CTCCommunicationLib;
 using CTCException = QuickBuilder.ProjectResources.CTCException;

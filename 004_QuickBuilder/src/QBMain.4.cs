@@ -14,12 +14,8 @@ using Infragistics.Win.UltraWinGrid;
 using LorsaLia;
 using QuickScope;
 using QuickBuilder.ProjectResources;
-using QuickBuilder.HWResource;
 using QuickBuilder.Project;
-using QuickBuilder.Components;
 using QuickBuilder.Util;
-using QuickBuilder.Dialogs;
-using QuickBuilder.Editors;
 
 namespace QuickBuilder
 {

@@ -9,18 +9,7 @@ using Infragistics.Win.UltraWinToolbars;
 using Infragistics.Win.UltraWinTree;
 using Infragistics.Win.UltraWinDock;
 using Infragistics.Win.UltraWinStatusBar;
-using QuickBuilder.ProjectStatistics;
-using QuickBuilder.RecordBits;
-using QuickBuilder.ServiceTemplates;
-using QuickBuilder.Debugging;
 using QuickBuilder.ProjectResources;
-using QuickBuilder.Scheduling;
-using QuickBuilder.Types;
-using QuickBuilder.Printout;
-using QuickBuilder.Render;
-using QuickBuilder.Networks;
-using QuickBuilder.Publication;
-using QuickBuilder.Building;
 using QuickBuilder.Util;
 using System;
 

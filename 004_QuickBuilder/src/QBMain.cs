@@ -7,13 +7,10 @@ using Infragistics.Win.UltraWinStatusBar;
 using Infragistics.Win.UltraWinTree;
 using ActiproSoftware.SyntaxEditor;
 using System.Diagnostics;
-using QuickBuilder.Visual;
-using QuickBuilder.Dialogs;
 using QuickBuilder.Util;
 using CTCThreadLib;
 
 using Infragistics.Win.UltraWinTabControl;
-using QuickBuilder.Network;
 using QuickBuilder.ProjectResources;
 
 namespace QuickBuilder

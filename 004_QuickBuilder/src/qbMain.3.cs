@@ -10,13 +10,11 @@ using Infragistics.Win.UltraWinTabControl;
 using Infragistics.Win.UltraWinToolbars;
 using Infragistics.Win.UltraWinTree;
 using QuickBuilder.ProjectResources;
-using QuickBuilder.QuickView;
 using QuickBuilder.Util;
 using C1.C1Report;
 using Action = System.Action;
 using CTApplicationLogging;
 
-using QuickBuilder.Util.QB2SSIF;
 
 namespace QuickBuilder
 {

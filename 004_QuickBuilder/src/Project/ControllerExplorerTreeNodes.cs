@@ -12,7 +12,6 @@ using System.Drawing;
 using System.Diagnostics;
 using QuickBuilder.ProjectResources;
 using QuickBuilder.QS;
-using QuickBuilder.Parsers;
 using LorsaLia;
 using QuickBuilder.SFC;
 using System.IO;

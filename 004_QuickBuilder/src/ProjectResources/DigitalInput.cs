@@ -1,7 +1,6 @@
 using System;
 
 using Infragistics.Win.UltraWinTree;
-using QuickBuilder.FileIO;
 
 namespace QuickBuilder.ProjectResources
 {

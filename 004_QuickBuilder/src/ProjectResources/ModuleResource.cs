@@ -12,7 +12,6 @@ using LorsaLia;
 using QuickBuilder.Util;
 using Util;
 
-using DS_ResTbl;
 
 namespace QuickBuilder.ProjectResources
 {

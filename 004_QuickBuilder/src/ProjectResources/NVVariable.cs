@@ -3,7 +3,6 @@ using System.Drawing;
 using Northwoods.Go;
 using System.Windows.Forms;
 using QuickBuilder.Project;
-using QuickBuilder.QS.QSCD;
 
 namespace QuickBuilder.ProjectResources
 {

@@ -3,7 +3,6 @@ using Northwoods.Go;
 
 using QuickBuilder.QS;
 using ActiproSoftware.SyntaxEditor;
-using QuickBuilder.CommunicationConfiguration;
 
 
 namespace QuickBuilder.ProjectResources

@@ -13,8 +13,6 @@ using DevExpress.XtraGrid.Views.BandedGrid;
 using DevExpress.XtraGrid.Views.Layout;
 using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraGrid.Menu;
-using QueryParser;
-using ProjectTreeNodes;
 
 namespace QuickBuilder.ProjectResources
 {

@@ -12,13 +12,10 @@ using Infragistics.Win.UltraWinTree;
 using Infragistics.Shared;
 using LorsaLia;
 
-using QuickBuilder.ProjectDocuments;
-using QuickBuilder.ProjectPrograms;
 using QuickBuilder.Util;
 
 using Util;
 
-using DS_ResTbl;
 
 namespace QuickBuilder.ProjectResources
 {

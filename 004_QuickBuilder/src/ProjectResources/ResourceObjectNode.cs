@@ -18,8 +18,6 @@ using Util;
 
 using QuickScope;
 using QuickBuilder;
-using QuickBuilder.Diagnostics;
-using QuickBuilder.Commands;
 using QuickBuilder.QS;
 using QuickBuilder.Util;
 using QuickBuilder.Project;

@@ -8,12 +8,8 @@ using C1.C1Preview;
 using QuickBuilder;
 using QuickBuilder.QS;
 using QuickBuilder.SFC;
-using QuickBuilder.Dialogs;
 using QuickBuilder.Project;
-using QuickBuilder.Document;
-using QuickBuilder.Grid;
 using QuickBuilder.ProjectResources;
-using QuickBuilder.Simulation;
 using ActiproSoftware.SyntaxEditor;
 using QuickBuilder.Util;
 

@@ -1,13 +1,10 @@
 using System.Collections.Generic;
 using QuickBuilder.Project;
-using QuickBuilder.CNCrib;
-using UpgradeHelpers.Helpers;
 using QuickBuilder.SFC;
 using System.Windows.Forms;
 using System;
 using QuickScope;
 using ActiproSoftware.SyntaxEditor;
-using QuickBuilder.Panes.CsCode;
 using Token = ActiproSoftware.SyntaxEditor.Token;
 using NotSupportedException = System.NotSupportedException;
 

@@ -1,10 +1,8 @@
 namespace QuickBuilder.QS
 {
     using ActiproSoftware.SyntaxEditor;
-    using CTCommunications.Devices.IPM;
     using CTExceptionProcessing;
     using QuickBuilder;
-    using QuickBuilder.Info;
     using QuickBuilder.Project;
     using QuickBuilder.ProjectResources;
     using System;

@@ -17,11 +17,7 @@ using QuickBuilder;
 using QuickBuilder.Util;
 using QuickBuilder.ProjectResources;
 using QuickBuilder.Project;
-using QuickBuilder.Document;
-using QuickBuilder.Dialogs;
-using QuickBuilder.Simulation;
 using QuickBuilder.QS;
-using QuickBuilder.Grid;
 using QuickBuilder.SFC;
 
 using ActiproSoftware.SyntaxEditor;

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using QuickBuilder.ProjectResources;
 using QuickBuilder.SFC;
 using CTExceptionProcessing;
-using QS4Gui;
 using QuickScope;
 
 namespace QuickBuilder.QS

@@ -4,7 +4,6 @@ using System.IO;
 using System.Collections;
 using System.Collections.Generic;
 
-using QS4CFParser;
 using QuickBuilder.ProjectResources;
 using QuickBuilder.SFC;
 using QuickBuilder.Project;

@@ -1,28 +1,16 @@
-using ADZ.Localization;
-using ADZ.Localization.TypeGeneration;
 using LorriRio;
 using CTExceptionProcessing;
-using CTLocalization;
 using Infragistics.Win;
 using Infragistics.Win.UltraWinToolbars;
 using Infragistics.Win.UltraWinTree;
 using Microsoft.Win32;
-using PlusLib;
-using QuickBuilder.Dialogs;
-using QuickBuilder.Menus;
 using QuickBuilder.QS;
 using System;
 using System.Diagnostics;
 using System.Drawing.Design;
 using System.IO;
 using System.Resources;
-using VtcNetLib;
 using system = System.Windows.Forms;
-using CTCSecurityLib;
-using CTCResources;
-using CTCPersistLib;
-using CTCUILib;
-using CT.PersistDef.Objects;
 
 namespace QuickBuilder.QS
 {

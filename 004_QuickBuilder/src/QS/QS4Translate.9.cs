@@ -3,7 +3,6 @@ namespace QuickBuilder.QS
   using System;
   using System.Collections.Generic;
   using QuickBuilder.ProjectResources;
-  using QuickBuilder.ProjectData;
   using QuickBuilder.QS.QS4;
   using QuickBuilder.SFC;
   using QuickBuilder.Project;

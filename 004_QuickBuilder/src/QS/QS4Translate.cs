@@ -7,7 +7,6 @@ using System.Windows.Forms;
 
 using QuickBuilder;
 using QuickBuilder.Project;
-using QuickBuilder.Utilities;
 using QuickBuilder.ProjectResources;
 using QuickBuilder.SFC;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Collections;
 using System.Windows.Forms;
-using SKCL;
 using TXTextControl;
 using QuickBuilder.Project;
 using QuickBuilder.ProjectResources;

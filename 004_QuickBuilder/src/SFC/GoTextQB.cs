@@ -4,7 +4,6 @@ using Northwoods.Go;
 using System.Drawing;
 using QuickBuilder;
 using System.Windows.Forms;
-using PLUSHelperLib;
 
 namespace QuickBuilder.SFC {
     /// <summary>

@@ -15,11 +15,8 @@ using C1.C1Preview;
 
 using ActiproSoftware.SyntaxEditor;
 using QuickBuilder.QS;
-using QuickBuilder.QS.computer;
-using QuickBuilder.Cmd;
 using QuickBuilder.Project;
 using QuickBuilder.Util;
-using QuickScope.StructEditor;
 
 namespace QuickBuilder.SFC
 {

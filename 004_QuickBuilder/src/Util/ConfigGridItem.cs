@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Drawing.Printing;
 using System.Collections.Generic;
 using QuickBuilder.Project;
-using QuickBuilder.QS.QSCD;
 
 namespace QuickBuilder.Util
 {

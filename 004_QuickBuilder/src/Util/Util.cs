@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.Net.Sockets;
 
 using Infragistics.Win.UltraWinTree;
-using QuickBuilder.Administration;
 using Infragistics.Win.UltraWinToolbars;
 using ActiproSoftware.SyntaxEditor;
 
