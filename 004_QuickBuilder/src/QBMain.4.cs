@@ -6,7 +6,6 @@ using Northwoods.Go;
 using Northwoods.Go.Layout;
 using Infragistics.Shared;
 using Infragistics.Win;
-using Infragistics.Win.Layout;
 using Infragistics.Win.UltraWinTree;
 using Infragistics.Win.UltraWinToolbars;
 using Infragistics.Win.UltraWinDock;
@@ -15,12 +14,8 @@ using Infragistics.Win.UltraWinGrid;
 using LorsaLia;
 using QuickScope;
 using QuickBuilder.ProjectResources;
-using QuickBuilder.HWResource;
 using QuickBuilder.Project;
-using QuickBuilder.Components;
 using QuickBuilder.Util;
-using QuickBuilder.Dialogs;
-using QuickBuilder.Editors;
 
 namespace QuickBuilder
 {

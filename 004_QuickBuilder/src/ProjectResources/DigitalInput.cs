@@ -1,8 +1,6 @@
 using System;
 
-using Infragistics.Win.Misc;
 using Infragistics.Win.UltraWinTree;
-using QuickBuilder.FileIO;
 
 namespace QuickBuilder.ProjectResources
 {

@@ -1,16 +1,12 @@
 using System.Collections.Generic;
 using QuickBuilder.Project;
-using QuickBuilder.CNCrib;
-using UpgradeHelpers.Helpers;
 using QuickBuilder.SFC;
 using System.Windows.Forms;
 using System;
 using QuickScope;
 using ActiproSoftware.SyntaxEditor;
-using QuickBuilder.Panes.CsCode;
 using Token = ActiproSoftware.SyntaxEditor.Token;
 using NotSupportedException = System.NotSupportedException;
-using LengthException = PLUSManaged.LengthException;
 
 namespace QuickBuilder.QS
 {

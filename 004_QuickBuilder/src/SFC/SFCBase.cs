@@ -13,14 +13,10 @@ using Northwoods.Go;
 using QuickScope;
 using C1.C1Preview;
 
-using ActiproSoftware.Shared;
 using ActiproSoftware.SyntaxEditor;
 using QuickBuilder.QS;
-using QuickBuilder.QS.computer;
-using QuickBuilder.Cmd;
 using QuickBuilder.Project;
 using QuickBuilder.Util;
-using QuickScope.StructEditor;
 
 namespace QuickBuilder.SFC
 {
@@ -874,7 +870,7 @@ namespace QuickBuilder.SFC
 
         public virtual RenderObject generatePic(C1PrintDocument doc, List<String> options)
         {
-            QBView picView = QBMain.MainView;
+            QBView picView = QBMain.MainForm.projView;
 
             RenderGraphics rg = new RenderGraphics(doc);
 
@@ -942,7 +938,7 @@ namespace QuickBuilder.SFC
                 // the done/return/goto-parent text from DoneAsText.
                 if (this.myBottomPort() == null)
                 {
-                    if (QS2.optimization >= ProjectResources.ControllerResource.optimizeTypes.optimized_Quickstep_no_debug) // 3
+                    if ((int)QS2.optimization >= 3) // 3
                     {
                         IVObject dest = Destination;
                         if (dest == null)
@@ -972,7 +968,7 @@ namespace QuickBuilder.SFC
                 IVObject o1 = Destination;
                 if (o1 == null)
                 {
-                    if (QS2.optimization >= ProjectResources.ControllerResource.optimizeTypes.optimized_Quickstep_no_debug) // 3 
+                    if ((int)QS2.optimization >= 3) // 3 
                     {
                         return this.BottomDestinationCondition + "tgoto " + this.ID + ";\n";
                     } 
@@ -1110,7 +1106,7 @@ namespace QuickBuilder.SFC
             {
                 if (!complete)
                     return "";
-                if (QS2.optimization >= ProjectResources.ControllerResource.optimizeTypes.optimized_Quickstep_no_debug) // 3 
+                if ((int)QS2.optimization >= 3) // 3 
                     return this.Code.Text + "\n" + TransitionCodeAsText;
                 else
                     return this.Code.Text + "\n" + TransitionCodeAsText;
