@@ -106,13 +106,13 @@ namespace QuickBuilder.ProjectResources
 		public ControllerResource(int id) : base()
 		{
 			this.id=id;
-			type=GlobalData.getRowbyID(id,"id").type;
 			postInit();
 		}
 
 		void postInit()
 		{
 			DS_ResTbl.restblRow rr=GlobalData.getRowbyID(id,"id");
+			type=rr.type;
 			caption=rr.resource;
 			slots=rr.IsslotsNull()?0:rr.slots;
 			Override.NodeAppearance.Image=mapType(type);
