@@ -11,8 +11,6 @@ using Northwoods.Go;
 using QuickBuilder.QS;
 using QuickBuilder.Properties;
 using ProjectResources = QuickBuilder.ProjectResources;
-using CTCCommunicationLib = QuickBuilder.ProjectResources.CTCCommunicationLib;
-using CTCException = QuickBuilder.ProjectResources.CTCException;
 using System.IO.IsolatedStorage;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Security.Cryptography;
