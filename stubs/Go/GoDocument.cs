@@ -194,8 +194,11 @@ namespace Northwoods.Go
 			List<GoObject> copied = new List<GoObject>();
 			foreach (GoObject o in all)
 				if (!(o is IGoLink) && !GoToolDragging.Inside(o.Parent, all))
-					copied.Add(Copy(o, env, offset));
-			foreach (GoObject o in copied.ToArray())
+				{
+					Copy(o, env, offset);
+					copied.Add(o);
+				}
+			foreach (GoObject o in copied)
 				foreach (GoPort p in GoObject.PortsOf(o))
 					foreach (IGoLink l in p.links.ToArray())
 						if (!env.ContainsKey(l.GoObject) && l.FromPort != null && l.ToPort != null && env.ContainsKey(l.FromPort) && env.ContainsKey(l.ToPort))
@@ -212,12 +215,11 @@ namespace Northwoods.Go
 			return env;
 		}
 
-		GoObject Copy(GoObject o, GoCopyDictionary env, SizeF offset)
+		void Copy(GoObject o, GoCopyDictionary env, SizeF offset)
 		{
 			GoObject c = o.CopyObject(env);
 			c.Position = new PointF(c.Position.X + offset.Width, c.Position.Y + offset.Height);
 			Add(c);
-			return c;
 		}
 	}
 

@@ -195,9 +195,10 @@ namespace Northwoods.Go.Layout
 		{
 			this.nodes = nodes;
 			placed = new HashSet<GoObject>();
-			RectangleF all = Union(nodes);
-			float x = all.X, y = all.Y;
 			List<GoObject> roots = nodes.Where(n => !nodes.Any(m => Next(m, nodes).Contains(n))).ToList();
+			// the trees grow from where the first root is
+			PointF p = (roots.Count > 0 ? roots[0] : nodes[0]).Position;
+			float x = p.X, y = p.Y;
 			foreach (GoObject n in roots.Concat(nodes))
 				if (!placed.Contains(n))
 				{

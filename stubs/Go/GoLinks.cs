@@ -188,8 +188,14 @@ namespace Northwoods.Go
 			SetBounds(RectangleF.FromLTRB(minX - m, minY - m, maxX + m, maxY + m), false);
 		}
 
+		// a link between two ports stays between them; a loose one moves
 		internal override void OnBoundsChanged(RectangleF old)
 		{
+			if (from != null && to != null)
+			{
+				CalculateStroke();
+				return;
+			}
 			for (int i = 0; i < points.Count; i++)
 				points[i] = new PointF(points[i].X + Bounds.X - old.X, points[i].Y + Bounds.Y - old.Y);
 		}

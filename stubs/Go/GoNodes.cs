@@ -45,6 +45,12 @@ namespace Northwoods.Go
 		public Pen LinePen { get; set; } = Pens.Gray;
 		public SizeF Corner { get; set; }
 
+		// a change of an item lays out the whole node again
+		public override void LayoutChildren(GoObject childchanged)
+		{
+			Parent?.ChildChanged(this);
+		}
+
 		internal override RectangleF ComputeBounds()
 		{
 			RectangleF r = base.ComputeBounds();
@@ -82,6 +88,7 @@ namespace Northwoods.Go
 
 		public GoMultiTextNode()
 		{
+			list.Selectable = false;
 			Add(list);
 			TopPort = CreateEndPort(true);
 			BottomPort = CreateEndPort(false);
@@ -234,6 +241,7 @@ namespace Northwoods.Go
 				it.Bounds = new RectangleF(x, y, itemWidth, it.Height);
 				y += it.Height;
 			}
+			list.UpdateBounds();
 			lb = list.Bounds;
 			float cx = lb.X + lb.Width / 2;
 			for (int i = 0; i < list.Count; i++)

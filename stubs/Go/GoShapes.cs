@@ -123,6 +123,7 @@ namespace Northwoods.Go
 
 		public GoPort()
 		{
+			Selectable = false;
 			Size = new SizeF(8, 8);
 			Brush = Brushes.White;
 		}

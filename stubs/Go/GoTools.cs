@@ -106,7 +106,8 @@ namespace Northwoods.Go
 			}
 			GoObject sel = SelectableOf(CurrentObject);
 			GoSelection s = View.Selection;
-			if (!View.AllowSelect)
+			// on the end of a selected link the linking tool may start
+			if (!View.AllowSelect || GoToolLinking.LinkEnd(View, e.DocPoint) != null)
 				return;
 			if (sel == null)
 			{
@@ -331,16 +332,25 @@ namespace Northwoods.Go
 			StopTool();
 			if (from == null || to == null)
 				return;
-			GoPort a = relink != null ? (relinkFrom ? to : from) : from, b = a == from ? to : from;
-			if (!a.IsValidLink(b))
+			IGoPort oldFrom = relink?.FromPort, oldTo = relink?.ToPort;
+			// a relinked link's own ports do not count against it
+			if (relink != null)
+				relink.FromPort = relink.ToPort = null;
+			GoPort a = relink != null && relinkFrom ? to : from, b = a == from ? to : from;
+			bool ok = a.IsValidLink(b);
+			if (!ok && relink == null)
 			{
-				if (relink != null)
-					return;
 				a = to;
 				b = from;
-				if (!a.IsValidLink(b))
-					return;
+				ok = a.IsValidLink(b);
 			}
+			if (relink != null)
+			{
+				relink.FromPort = oldFrom;
+				relink.ToPort = oldTo;
+			}
+			if (!ok)
+				return;
 			View.StartTransaction();
 			IGoLink l = relink ?? (IGoLink)Activator.CreateInstance(View.NewLinkClass);
 			l.FromPort = a;
