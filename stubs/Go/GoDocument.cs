@@ -52,6 +52,7 @@ namespace Northwoods.Go
 
 		internal readonly GoLayer links, main;
 		readonly Dictionary<int, GoObject> parts = new Dictionary<int, GoObject>();
+		readonly List<GoObject> unnumbered = new List<GoObject>();
 		int lastPartID;
 		int level;
 		GoUndoManager undoManager;
@@ -140,6 +141,7 @@ namespace Northwoods.Go
 				return false;
 			if (--level > 0)
 				return true;
+			NumberParts();
 			undoManager?.Commit();
 			RaiseChanged(new GoChangedEventArgs(FinishedTransaction, 0, null, 0, name, GoObject.NullRect, 0, null, GoObject.NullRect));
 			return true;
@@ -158,6 +160,8 @@ namespace Northwoods.Go
 			OnChanged(e);
 		}
 
+		// A part keeps its PartID unless another part has it (then it is a copy); parts without one
+		// are numbered when the transaction ends, above every PartID read in it.
 		void IndexParts(GoObject o, bool add)
 		{
 			if (!MaintainsPartID)
@@ -166,20 +170,39 @@ namespace Northwoods.Go
 			{
 				GoObject other;
 				bool found = parts.TryGetValue(o.PartID, out other);
-				if (add && (o.PartID < 0 || found && other != o))
-					o.PartID = ++lastPartID;
-				if (add)
+				if (!add)
+				{
+					if (found && other == o)
+						parts.Remove(o.PartID);
+				}
+				else if (o.PartID < 0 || found && other != o)
+				{
+					o.PartID = -1;
+					unnumbered.Add(o);
+				}
+				else
 				{
 					parts[o.PartID] = o;
 					lastPartID = Math.Max(lastPartID, o.PartID);
 				}
-				else if (found && other == o)
-					parts.Remove(o.PartID);
 			}
 			GoGroup g = o as GoGroup;
 			if (g != null)
 				foreach (GoObject c in g.objs)
 					IndexParts(c, add);
+			if (level == 0)
+				NumberParts();
+		}
+
+		void NumberParts()
+		{
+			foreach (GoObject o in unnumbered)
+				if (o.PartID < 0 && o.Document == this)
+				{
+					o.PartID = ++lastPartID;
+					parts[o.PartID] = o;
+				}
+			unnumbered.Clear();
 		}
 
 		// Copies the top-most objects of coll into this document, moved by offset, and with them the
