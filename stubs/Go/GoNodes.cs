@@ -289,7 +289,7 @@ namespace Northwoods.Go
 			Initializing = true;
 			Handle = new GoSubGraphHandle();
 			Label = new GoText { Selectable = false };
-			Port = new GoPort { Style = GoPortStyle.None };
+			Port = new GoPort { Visible = false };
 			Add(Handle);
 			Add(Label);
 			Add(Port);
@@ -347,14 +347,14 @@ namespace Northwoods.Go
 				base.ChangeValue(e, undo);
 		}
 
-		// The handle and the label go above the members, the port in their middle.
+		// The handle and the label go above the members, shown or not.
 		public override void LayoutChildren(GoObject childchanged)
 		{
 			if (Initializing || Label == null)
 				return;
 			RectangleF m = RectangleF.Empty;
 			foreach (GoObject o in objs)
-				if (o != Label && o != Handle && o != Port && o.Visible)
+				if (o != Label && o != Handle && o != Port)
 					m = m.IsEmpty ? o.Bounds : RectangleF.Union(m, o.Bounds);
 			if (m.IsEmpty)
 				return;
@@ -362,7 +362,6 @@ namespace Northwoods.Go
 			float fx = SpotPoint(new RectangleF(0, 0, 1, 1), LabelSpot).X;
 			float left = m.X + Handle.Width + 2;
 			Label.Position = new PointF(left + fx * Math.Max(0, m.Right - left - Label.Width), Handle.Position.Y);
-			Port.Center = new PointF(m.X + m.Width / 2, m.Y + m.Height / 2);
 		}
 
 		internal override RectangleF ComputeBounds()

@@ -631,42 +631,40 @@ namespace Northwoods.Go
 
 	public class GoChangedEventArgs : EventArgs
 	{
+		readonly int oldI, newI;
+		readonly object oldVal, newVal;
+		readonly RectangleF oldRect, newRect;
+
 		internal GoChangedEventArgs(int hint, int subhint, GoObject obj, int oldI, object oldVal, RectangleF oldRect, int newI, object newVal, RectangleF newRect)
 		{
 			Hint = hint;
 			SubHint = subhint;
 			GoObject = obj;
-			OldInt = oldI;
-			OldValue = oldVal;
-			OldRect = oldRect;
-			NewInt = newI;
-			NewValue = newVal;
-			NewRect = newRect;
+			this.oldI = oldI;
+			this.oldVal = oldVal;
+			this.oldRect = oldRect;
+			this.newI = newI;
+			this.newVal = newVal;
+			this.newRect = newRect;
 		}
 
 		public int Hint { get; }
 		public int SubHint { get; }
 		public GoObject GoObject { get; }
-		public int OldInt { get; }
-		public object OldValue { get; }
-		public RectangleF OldRect { get; }
-		public int NewInt { get; }
-		public object NewValue { get; }
-		public RectangleF NewRect { get; }
 
 		public object GetValue(bool undo)
 		{
-			return undo ? OldValue : NewValue;
+			return undo ? oldVal : newVal;
 		}
 
 		internal int GetInt(bool undo)
 		{
-			return undo ? OldInt : NewInt;
+			return undo ? oldI : newI;
 		}
 
 		internal RectangleF GetRect(bool undo)
 		{
-			return undo ? OldRect : NewRect;
+			return undo ? oldRect : newRect;
 		}
 	}
 
