@@ -169,16 +169,12 @@ namespace Northwoods.Go
 
 		public virtual GoObject CreateEndPort(bool top)
 		{
-			GoPort p = new GoPort();
-			p.FromSpot = p.ToSpot = top ? MiddleTop : MiddleBottom;
-			return p;
+			return new GoPort(top ? MiddleTop : MiddleBottom);
 		}
 
 		public virtual GoObject CreatePort(bool left, int idx)
 		{
-			GoPort p = new GoPort();
-			p.FromSpot = p.ToSpot = left ? MiddleLeft : MiddleRight;
-			return p;
+			return new GoPort(left ? MiddleLeft : MiddleRight);
 		}
 
 		public void AddItem(GoObject item, GoObject leftport = null, GoObject rightport = null)
@@ -471,9 +467,7 @@ namespace Northwoods.Go
 
 		protected virtual GoPort CreatePort(int spot)
 		{
-			GoPort p = new GoPort { Size = new SizeF(6, 6) };
-			p.FromSpot = p.ToSpot = spot;
-			return p;
+			return new GoPort(spot) { Size = new SizeF(6, 6) };
 		}
 
 		public override void LayoutChildren(GoObject childchanged)

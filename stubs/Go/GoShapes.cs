@@ -128,6 +128,11 @@ namespace Northwoods.Go
 			Brush = Brushes.White;
 		}
 
+		internal GoPort(int spot) : this()
+		{
+			FromSpot = ToSpot = spot;
+		}
+
 		public GoObject GoObject => this;
 		public GoPortStyle Style { get; set; } = GoPortStyle.Ellipse;
 		public int FromSpot { get; set; } = Middle;
