@@ -20,7 +20,6 @@ using System.Reflection;
 using ApplicationLogging;
 using QuickScope;
 using DevExpress.XtraGrid;
-using DevExpress.XtraGrid.Views.BandedGrid;
 
 namespace QuickBuilder
 {

@@ -16,7 +16,6 @@ using Infragistics.Win;
 using Infragistics.Win.UltraWinToolbars;
 
 using DevExpress.XtraGrid;
-using DevExpress.XtraGrid.Repository;
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraEditors.Repository;
 

@@ -11,7 +11,6 @@ using LorsaLia.Controls;
 using ActiproSoftware.SyntaxEditor;
 using System.ComponentModel;
 using System.Collections.Generic;
-using DevExpress.Tutorials.DetailGrid.DataObjects;
 using DevExpress.XtraEditors;
 using System.Threading;
 using System.Security.Cryptography;

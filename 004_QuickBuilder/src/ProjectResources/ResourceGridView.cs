@@ -9,10 +9,7 @@ using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views;
 using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraGrid.Views.Grid.ViewInfo;
-using DevExpress.XtraGrid.Views.BandedGrid;
-using DevExpress.XtraGrid.Views.Layout;
 using DevExpress.XtraGrid.Views.Base;
-using DevExpress.XtraGrid.Menu;
 using QueryParser;
 using ProjectTreeNodes;
 
