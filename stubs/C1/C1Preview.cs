@@ -658,7 +658,7 @@ namespace C1.C1Preview
 					float cw = widths.Skip(c).Take(cell.SpanCols).Sum();
 					c += cell.SpanCols - 1;
 					x += cw - widths[c];
-					Color back = cell.Style.BackColor.IsEmpty ? rowStyle.BackColor : cell.Style.BackColor;
+					Color back = cell.Style.BackColor;
 					List<Piece> content;
 					if (cell.RenderObject != null)
 					{
@@ -710,7 +710,17 @@ namespace C1.C1Preview
 				{
 					row.Height = Height.Dots / rows;
 				}
-				row.Draw = (g, px, py) => cells.ForEach(a => a(g, px, py, row.Height));
+				row.Draw = (g, px, py) =>
+				{
+					if (!rowStyle.BackColor.IsEmpty)
+					{
+						using (Brush b = new SolidBrush(rowStyle.BackColor))
+						{
+							g.FillRectangle(b, px, py, width, row.Height);
+						}
+					}
+					cells.ForEach(a => a(g, px, py, row.Height));
+				};
 				list.Add(row);
 			}
 			return list;

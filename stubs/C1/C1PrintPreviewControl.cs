@@ -59,9 +59,9 @@ namespace C1.Win.C1Preview
 	{
 		public ToolStrip ToolStrip { get; } = new ToolStrip();
 
-		protected ToolStripButton Button(bool visible)
+		protected ToolStripButton Button(string text, bool visible)
 		{
-			ToolStripButton b = new ToolStripButton();
+			ToolStripButton b = new ToolStripButton(text);
 			b.Visible = visible;
 			ToolStrip.Items.Add(b);
 			return b;
@@ -78,11 +78,11 @@ namespace C1.Win.C1Preview
 
 		public FileToolBar()
 		{
-			Open = Button(false);
-			Save = Button(true);
-			PageSetup = Button(false);
-			Print = Button(true);
-			Reflow = Button(false);
+			Open = Button("Open", false);
+			Save = Button("Save", true);
+			PageSetup = Button("Page Setup", false);
+			Print = Button("Print", true);
+			Reflow = Button("Reflow", false);
 		}
 	}
 
@@ -98,12 +98,12 @@ namespace C1.Win.C1Preview
 
 		public NavigationToolBar()
 		{
-			GoFirst = Button(true);
-			GoPrev = Button(true);
-			GoNext = Button(true);
-			GoLast = Button(true);
-			HistoryPrev = Button(false);
-			HistoryNext = Button(false);
+			GoFirst = Button("First", true);
+			GoPrev = Button("Previous", true);
+			GoNext = Button("Next", true);
+			GoLast = Button("Last", true);
+			HistoryPrev = Button("Back", false);
+			HistoryNext = Button("Forward", false);
 		}
 	}
 
@@ -116,10 +116,10 @@ namespace C1.Win.C1Preview
 
 		public PageToolBar()
 		{
-			Single = Button(true);
-			Continuous = Button(true);
-			Facing = Button(true);
-			FacingContinuous = Button(true);
+			Single = Button("Single", true);
+			Continuous = Button("Continuous", true);
+			Facing = Button("Facing", true);
+			FacingContinuous = Button("Facing Continuous", true);
 		}
 	}
 
@@ -131,9 +131,9 @@ namespace C1.Win.C1Preview
 
 		public TextToolBar()
 		{
-			Hand = Button(false);
-			SelectText = Button(false);
-			Find = Button(false);
+			Hand = Button("Hand", false);
+			SelectText = Button("Select Text", false);
+			Find = Button("Find", false);
 		}
 	}
 
@@ -148,8 +148,8 @@ namespace C1.Win.C1Preview
 
 		public ZoomToolBar()
 		{
-			ZoomOut = Button(true);
-			ZoomIn = Button(true);
+			ZoomOut = Button("Zoom Out", true);
+			ZoomIn = Button("Zoom In", true);
 			ZoomTool.Visible = false;
 			ToolStrip.Items.Add(ZoomTool);
 		}
@@ -176,6 +176,7 @@ namespace C1.Win.C1Preview
 			Panel outline = new Panel();
 			outline.Dock = DockStyle.Left;
 			outline.Width = 165;
+			PreviewOutlineView.Dock = DockStyle.Fill;
 			outline.Controls.Add(PreviewOutlineView);
 			Splitter splitter = new Splitter();
 			splitter.Dock = DockStyle.Left;

@@ -189,7 +189,7 @@ namespace DevExpress.XtraGrid
 
 		protected override void OnListChanged(ListChangedEventArgs e)
 		{
-			if (!owner.InvokeRequired)
+			if (owner == null || !owner.InvokeRequired)
 			{
 				base.OnListChanged(e);
 				return;
@@ -706,7 +706,6 @@ namespace DevExpress.XtraGrid.Views.Grid
 			dgv.AutoGenerateColumns = false;
 			dgv.AllowUserToAddRows = false;
 			dgv.AllowUserToDeleteRows = false;
-			dgv.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
 			dgv.HandleCreated += (s, e) => Sync();
 			dgv.CellBeginEdit += BeginEdit;
 			dgv.EditingControlShowing += (s, e) => ShownEditor?.Invoke(this, EventArgs.Empty);
@@ -979,9 +978,12 @@ namespace DevExpress.XtraGrid.Views.Grid
 				d.Visible = c.Visible || preview;
 				d.ReadOnly |= !c.OptionsColumn.AllowEdit || c.OptionsColumn.ReadOnly;
 				d.MinimumWidth = Math.Max(2, c.MinWidth);
-				d.AutoSizeMode = c.OptionsColumn.FixedWidth ? DataGridViewAutoSizeColumnMode.None : DataGridViewAutoSizeColumnMode.NotSet;
-				d.Width = Math.Max(d.MinimumWidth, c.Width);
 				d.FillWeight = Math.Max(1, c.Width);
+				if (c.OptionsColumn.FixedWidth)
+				{
+					d.Width = Math.Max(d.MinimumWidth, c.Width);
+				}
+				d.AutoSizeMode = c.OptionsColumn.FixedWidth ? DataGridViewAutoSizeColumnMode.None : DataGridViewAutoSizeColumnMode.Fill;
 				d.DefaultCellStyle.Format = c.DisplayFormat.FormatString;
 				d.DefaultCellStyle.WrapMode = preview ? DataGridViewTriState.True : DataGridViewTriState.NotSet;
 				d.SortMode = OptionsCustomization.AllowSort ? DataGridViewColumnSortMode.Automatic : DataGridViewColumnSortMode.NotSortable;
