@@ -27,6 +27,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Xml;
 using System.Xml.Linq;
 
 namespace C1.C1Preview
@@ -443,7 +444,15 @@ namespace C1.C1Preview
 
 		internal override List<Piece> Lay(Ctx ctx, float width)
 		{
-			return Image == null ? new List<Piece>() : Slices(ctx, width, Image, Image.Width * 96 / Image.HorizontalResolution, Image.Height * 96 / Image.VerticalResolution, false);
+			return Image == null ? new List<Piece>() : Slices(ctx, width, Image, Dots(Image).Width, Dots(Image).Height, false);
+		}
+
+		/// <summary>
+		/// The image's size in 1/96 inch, from its resolution.
+		/// </summary>
+		internal static SizeF Dots(Image image)
+		{
+			return new SizeF(image.Width * 96 / image.HorizontalResolution, image.Height * 96 / image.VerticalResolution);
 		}
 
 		internal static List<Piece> Slices(Ctx ctx, float width, Image image, float w, float h, bool splitHorz)
@@ -666,8 +675,9 @@ namespace C1.C1Preview
 					}
 					else if (cell.Image != null)
 					{
-						content = RenderImage.Slices(ctx, cw - 2 * Pad, cell.Image, cell.Image.Width * 96 / cell.Image.HorizontalResolution, cell.Image.Height * 96 / cell.Image.VerticalResolution, false).Take(1).ToList();
-						content[0].X = (int)cell.Style.ImageAlign.AlignHorz * (cw - 2 * Pad - cell.Image.Width * 96 / cell.Image.HorizontalResolution) / 2;
+						SizeF size = RenderImage.Dots(cell.Image);
+						content = RenderImage.Slices(ctx, cw - 2 * Pad, cell.Image, size.Width, size.Height, false).Take(1).ToList();
+						content[0].X = (int)cell.Style.ImageAlign.AlignHorz * (cw - 2 * Pad - size.Width) / 2;
 					}
 					else
 					{
@@ -816,7 +826,12 @@ namespace C1.C1Preview
 				}
 			}
 			root.Add(Outlines.Select(SaveOutline));
-			new XDocument(root).Save(stream);
+			XmlWriterSettings settings = new XmlWriterSettings();
+			settings.Encoding = new UTF8Encoding(false);
+			using (XmlWriter w = XmlWriter.Create(stream, settings))
+			{
+				root.Save(w);
+			}
 		}
 
 		public void Load(Stream stream)
