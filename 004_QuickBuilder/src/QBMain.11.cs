@@ -17,7 +17,6 @@ using Infragistics.Win.UltraWinTabControl;
 using System.Reflection;
 using QuickScope;
 using DevExpress.XtraGrid;
-using DevExpress.XtraGrid.Views.BandedGrid;
 
 namespace QuickBuilder
 {
