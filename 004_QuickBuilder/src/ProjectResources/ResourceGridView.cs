@@ -10,12 +10,6 @@ using DevExpress.XtraGrid.Views;
 using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraGrid.Views.Grid.ViewInfo;
 using DevExpress.XtraGrid.Views.Base;
-<<<<<<< HEAD
-using DevExpress.XtraGrid.Menu;
-=======
-using QueryParser;
-using ProjectTreeNodes;
->>>>>>> qb-07
 
 namespace QuickBuilder.ProjectResources
 {
