@@ -737,8 +737,7 @@ namespace QuickBuilder {
 				currentDocumentLine = activeSyntaxEditor.SelectedView.CurrentDocumentLine;
 				offset = currentDocumentLine.StartOffset;
 				String task = activeSyntaxEditor.QS4Document.ActiveTask;
-				GoObject ret = QBProject.findEditorGoObject(task, step, ref activeEditor, ref node);
-				return ret;
+				return QBProject.findEditorGoObject(task, step, ref activeEditor, ref node);
 			}
 
 			currentDocumentLine = activeSyntaxEditor.SelectedView.CurrentDocumentLine;
@@ -804,8 +803,7 @@ namespace QuickBuilder {
 
 			if (activeSyntaxEditor.isMSB) {
 				task = activeSyntaxEditor.QS4Document.ActiveTask;
-				GoObject ret = QBProject.findEditorGoObject(task, step, ref activeEditor, ref node);
-				return ret;
+				return QBProject.findEditorGoObject(task, step, ref activeEditor, ref node);
 			}
 
 			currentDocumentLine = activeSyntaxEditor.SelectedView.CurrentDocumentLine;
@@ -854,8 +852,7 @@ namespace QuickBuilder {
 
 			if (activeSyntaxEditor.isMSB) {
 				task = activeSyntaxEditor.QS4Document.ActiveTask;
-				GoObject ret = QBProject.findEditorGoObject(task, step, ref activeEditor, ref node);
-				return ret;
+				return QBProject.findEditorGoObject(task, step, ref activeEditor, ref node);
 			}
 			currentLine = currentDocumentLine.Text;
 

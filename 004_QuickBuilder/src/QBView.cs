@@ -674,7 +674,7 @@ namespace QuickBuilder
 			Document.Add(obj);
 		}
 
-		public void addObject(IVObject obj, bool linked, PointF location, bool selected, int additionalspacing)
+		public void addObject(IVObject obj, bool linked, PointF location, bool selected, int additionalspacing = 0)
 		{
 			this.Focus();
 			GoObject SelectedObject = this.Selection.Primary;

@@ -54,6 +54,14 @@ namespace LorsaLia
 			else m();
 		}
 
+		/// <summary>
+		/// Begins with a range of 0 to 100.
+		/// </summary>
+		public void Begin()
+		{
+			Begin(0, 100);
+		}
+
 		public void Begin(int minimum, int maximum)
 		{
 			SetRange(minimum, maximum);
@@ -73,6 +81,14 @@ namespace LorsaLia
 		public void StepTo(int value)
 		{
 			run(delegate { bar.Value = Math.Max(bar.Minimum, Math.Min(bar.Maximum, value)); });
+		}
+
+		/// <summary>
+		/// Steps to value where it is past the progress shown; progress never goes back.
+		/// </summary>
+		public void StepGreater(int value)
+		{
+			run(delegate { if (value > bar.Value) bar.Value = Math.Min(bar.Maximum, value); });
 		}
 
 		public void End()

@@ -984,7 +984,7 @@ namespace QuickBuilder.Project
                         if (ddi.node.Assignment != null)
                         {
                             scalarResource = (ddi.node.Assignment.storage == ResourceObjectNode.oArray.scalar);
-                            rawResource = ddi.node.Assignment.type == ResourceObjectNode.oType.raw;
+                            rawResource = ddi.node.Assignment.type == ResourceObjectNode.oType.@int;
                         }
                     }
 

@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Xml;
 using QuickBuilder.Util;
+using ActiproSoftware.SyntaxEditor;
 
 namespace QuickBuilder.QS
 {
