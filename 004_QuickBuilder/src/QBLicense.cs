@@ -762,6 +762,9 @@ namespace QuickBuilder
                     }
 				}
 
+				// Off Windows (Mono) the framework's own registry views serve.
+				if (Environment.OSVersion.Platform == PlatformID.Unix)
+					return RegistryKey.OpenBaseKey(registryHive, registryType == RegistryHiveType.X64 ? RegistryView.Registry64 : RegistryView.Registry32);
 				// This line is reached after any caught exception as well as on pre-NT-5 systems.
 				// So a failed open shows a message box first and then throws
 				// PlatformNotSupportedException.
