@@ -2,10 +2,8 @@
 using System;
 using SKCL;
 using System.Threading;
-using PMath;
 using Ipmc = SIPMC.PC104_Dual_v4;
 
-using CTCUtil;
 
 namespace QSApplication
 {
@@ -59,7 +57,7 @@ namespace QSApplication
 			// here, before any jog is issued.
 			if(!is_iaxis_good(0))
 			{
-				error("ERROR: Main task cannot move axis(0) because it has been taken from me Main. I COnnot run.");
+				Error("ERROR: Main task cannot move axis(0) because it has been taken from me Main. I COnnot run.");
 			}
             Vars["Progress"].Value[0]= 20.0;
             Thread.Sleep(3000); //wait a few seconds to get motor moving
