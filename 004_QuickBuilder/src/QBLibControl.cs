@@ -70,7 +70,7 @@ namespace QuickBuilder
             set
             {
                 libraries.Items.Clear();
-                foreach (string f in value.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+                foreach (string f in (value ?? "").Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
                 {
                     try
                     {

@@ -12,6 +12,8 @@ namespace CTApplicationLogging
 		private CTApplicationLogger(string name)
 		{
 			string folder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
+			// Mono does not create the folder for SpecialFolderOption.Create
+			Directory.CreateDirectory(folder);
 			file = Path.Combine(folder, name + ".log");
 		}
 

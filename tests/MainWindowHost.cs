@@ -1,0 +1,102 @@
+using System;
+using System.Collections;
+using System.ComponentModel;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Windows.Forms;
+using Infragistics.Win.UltraWinToolbars;
+using QuickBuilder;
+
+namespace Tests
+{
+	/// <summary>
+	/// Builds the main window as QBMain's constructor does after its licence lines, without running
+	/// that constructor (whose licence check stops every start): an uninitialised QBMain, the base
+	/// form's constructor, the field initialisers, then the constructor's later steps.
+	/// </summary>
+	static class MainWindowHost
+	{
+		const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+		static object Get(object o, string name)
+		{
+			return typeof(QBMain).GetField(name, Any).GetValue(o);
+		}
+
+		static void Set(object o, string name, object value)
+		{
+			typeof(QBMain).GetField(name, Any).SetValue(o, value);
+		}
+
+		static object Call(object o, string name, params object[] args)
+		{
+			return typeof(QBMain).GetMethod(name, Any).Invoke(o, args);
+		}
+
+		/// <summary>
+		/// The texts of the message boxes the window showed; each is answered with its default button.
+		/// </summary>
+		public static System.Collections.Generic.List<string> Messages = new System.Collections.Generic.List<string>();
+
+		static void AnswerMessageBoxes(object sender, EventArgs e)
+		{
+			foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+			{
+				Messages.Add((string)f.GetType().GetField("msgbox_text", Any).GetValue(f));
+				f.Close();
+			}
+		}
+
+		public static QBMain Open()
+		{
+			Timer answer = new Timer { Interval = 50 };
+			answer.Tick += AnswerMessageBoxes;
+			answer.Start();
+			QBMain m = (QBMain)FormatterServices.GetUninitializedObject(typeof(QBMain));
+			typeof(Form).GetConstructor(Type.EmptyTypes).Invoke(m, null);
+			Set(m, "originalLayout", new MemoryStream());
+			Set(m, "output_ArrayList", new ArrayList());
+			Set(m, "msbmonitor_ArrayList", new ArrayList());
+			Set(m, "controllerSymbols", new ArrayList());
+			Set(m, "updaterForQuickBuilder", new BackgroundWorker());
+			foreach (string pane in new[] { "proj_rscPanelPinned", "proj_propPanelPinned", "editor_rscPanelPinned", "editor_propPanelPinned", "editor_taskPanelPinned", "editor_wizardPanelPinned" })
+				Set(m, pane, true);
+			QBMain.MainForm = m;
+			Set(m, "mruManager", new QuickBuilder.Util.MRUManager(QBMain.registryLocation));
+
+			Call(m, "InitializeComponent");
+			GlobalData.restbl = ((DS_ResTbl)Get(m, "ds_restbl")).restbl;
+			GlobalData.QMvartbl = ((DS_QMVar)Get(m, "ds_qmvar")).vtable;
+			GlobalData.QCvartbl = ((DS_QCVar)Get(m, "ds_qcvar")).vtable;
+			using (var db = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + Path.Combine(Path.GetDirectoryName(typeof(MainWindowHost).Assembly.Location), "qb.db")))
+			{
+				new Mono.Data.Sqlite.SqliteDataAdapter("SELECT * from restbl", db).Fill(GlobalData.restbl);
+				new Mono.Data.Sqlite.SqliteDataAdapter("SELECT * from vtableQM", db).Fill(GlobalData.QMvartbl);
+				new Mono.Data.Sqlite.SqliteDataAdapter("SELECT * from vtableQC", db).Fill(GlobalData.QCvartbl);
+			}
+			QBProject.Instance = QBProject.NewInstance();
+			m.changePage(QBProject.Instance.ScratchPage);
+			QuickBuilder.ProjectResources.ViewManager.initializeViews();
+			m.overview.Observed = m.projView;
+			Call(m, "updateTitleBar");
+			Set(m, "librariesToOpen", Call(m, "restoreSettings"));
+			m.updateEditTools();
+			m.changePage(QBProject.Instance.ScratchPage);
+			UltraToolbarsManager restm = (UltraToolbarsManager)Get(m, "restm");
+			restm.BeforeToolDropdown += (BeforeToolDropdownEventHandler)Delegate.CreateDelegate(typeof(BeforeToolDropdownEventHandler), m, "restm_BeforeToolDropdown");
+			restm.ToolClick += (ToolClickEventHandler)Delegate.CreateDelegate(typeof(ToolClickEventHandler), m, "restm_ToolClick");
+			m.utm.ToolClick += (ToolClickEventHandler)Delegate.CreateDelegate(typeof(ToolClickEventHandler), m, "utm_ToolClick");
+			((QuickBuilder.Util.MRUManager)Get(m, "mruManager")).Initialize(m, m.utm.Tools["Recent Projects"].ToolbarsManager.Tools["Project List"] as ListTool);
+			m.udm.PaneFromKey("wizardPanel").Close();
+			m.udm.PaneFromKey("taskPanel").Close();
+			m.udm.PaneFromKey("projTree").Activate();
+			m.udm.PaneFromKey("stepEditor").Close();
+			m.Show();
+			Application.DoEvents();
+			return m;
+		}
+	}
+}
