@@ -19,16 +19,29 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// The context menus shown, from Mono's list of tool strips.
+		/// Right-clicks a resource node and returns the items of its "New" menu (the context menus
+		/// shown are found in Mono's list of tool strips).
 		/// </summary>
-		static IEnumerable<ContextMenuStrip> ShownMenus()
+		static ToolStripItemCollection NewMenu(QBMain m, UltraTreeNode node)
 		{
 			var strips = (List<WeakReference>)typeof(ToolStripManager).GetField("toolstrips", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-			return strips.Select(w => w.Target).OfType<ContextMenuStrip>().Where(c => c.Visible);
+			foreach (ContextMenuStrip shown in strips.Select(w => w.Target).OfType<ContextMenuStrip>().Where(c => c.Visible).ToList())
+				shown.Close();
+			typeof(QBMain).GetMethod("resTree_MouseDown", BindingFlags.Instance | BindingFlags.NonPublic)
+				.Invoke(m, new object[] { m.resTree, new MouseEventArgs(MouseButtons.Right, 1, node.Bounds.X + 2, node.Bounds.Y + 2, 0) });
+			Application.DoEvents();
+			return strips.Select(w => w.Target).OfType<ContextMenuStrip>().Where(c => c.Visible)
+				.SelectMany(c => c.Items.OfType<ToolStripMenuItem>()).Single(i => i.Text == "New").DropDownItems;
+		}
+
+		static void Click(ToolStripItemCollection items, string text)
+		{
+			items.Cast<ToolStripItem>().Single(i => i.Text == text).PerformClick();
+			Application.DoEvents();
 		}
 
 		[Fact]
-		public void MainWindowOpensWithItsTreesCatalogueAndNewMenu()
+		public void MainWindowOpensAndAddsControllersAndModulesFromTheCatalogue()
 		{
 			QBMain m = MainWindowHost.Open();
 			try
@@ -41,14 +54,20 @@ namespace Tests
 				Assert.Equal("Resources[Controllers,Unassigned]", Tree(m.resTree.Nodes[0]));
 				Assert.Equal(new[] { 18, 48, 3 }, new[] { GlobalData.restbl.Count, GlobalData.QMvartbl.Rows.Count, GlobalData.QCvartbl.Rows.Count });
 
-				// a right click on Controllers opens "New" with the catalogue's top-level controllers
-				System.Drawing.Rectangle at = QBProject.Instance.Controllers.Bounds;
-				typeof(QBMain).GetMethod("resTree_MouseDown", BindingFlags.Instance | BindingFlags.NonPublic)
-					.Invoke(m, new object[] { m.resTree, new MouseEventArgs(MouseButtons.Right, 1, at.X + 2, at.Y + 2, 0) });
-				Application.DoEvents();
-				ToolStripMenuItem newMenu = ShownMenus().SelectMany(c => c.Items.OfType<ToolStripMenuItem>()).Single(i => i.Text == "New");
+				// "New" on Controllers lists the catalogue's top-level controllers and adds one
+				ToolStripItemCollection controllers = NewMenu(m, QBProject.Instance.Controllers);
 				Assert.Equal(new[] { "CTL-3 (programmable controller)", "CTL-7 (restricted module menu)", "PC-RT (PC realtime 7.0 target)" },
-					newMenu.DropDownItems.Cast<ToolStripItem>().Select(i => i.Text));
+					controllers.Cast<ToolStripItem>().Select(i => i.Text));
+				Click(controllers, "CTL-3 (programmable controller)");
+				UltraTreeNode ctl = QBProject.Instance.Controllers.Nodes[0];
+				Assert.Equal("CTL-3[Undefined,Variables,NVariables,CAMs,PLSs,Segmented Moves,PIDs,XVars,Unassigned]", Tree(ctl));
+				Assert.Equal("Project Pages[CTL-3[page 1]]", Tree(QBProject.Instance.Pages));
+
+				// its "New" files the catalogue's modules by kind; a module brings its points
+				ToolStripItemCollection modules = NewMenu(m, ctl);
+				ToolStripMenuItem din = modules.OfType<ToolStripMenuItem>().Single(i => i.Text == "Digital Input");
+				Click(din.DropDownItems, "M-16DI (16 DI)");
+				Assert.Equal("M-16DI[" + string.Join(",", Enumerable.Range(1, 16).Select(n => "? (DIN " + n + ")")) + "]", Tree(ctl.Nodes[0]));
 			}
 			finally
 			{
