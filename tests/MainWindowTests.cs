@@ -40,39 +40,72 @@ namespace Tests
 			Application.DoEvents();
 		}
 
-		[Fact]
-		public void MainWindowOpensAndAddsControllersAndModulesFromTheCatalogue()
+		static readonly Lazy<QBMain> Window = new Lazy<QBMain>(MainWindowHost.Open);
+
+		/// <summary>
+		/// The window with a new, empty project, as File > New Project leaves it.
+		/// </summary>
+		static QBMain Fresh()
 		{
-			QBMain m = MainWindowHost.Open();
-			try
-			{
-				Assert.True(m.Visible);
-				Assert.Equal("QuickBuilder - Untitled.qbp", m.Text);
-				foreach (string pane in new[] { "projTree", "resPanel", "props", "codePanel", "overPanel", "library" })
-					Assert.NotNull(m.udm.PaneFromKey(pane));
-				Assert.Equal("QuickBuilder[Project Pages,Unassigned Project Pages[Scratchpad,Networkpad],Documentation,Debug]", Tree(m.projTree.Nodes[0]));
-				Assert.Equal("Resources[Controllers,Unassigned]", Tree(m.resTree.Nodes[0]));
-				Assert.Equal(new[] { 18, 48, 3 }, new[] { GlobalData.restbl.Count, GlobalData.QMvartbl.Rows.Count, GlobalData.QCvartbl.Rows.Count });
+			QBMain m = Window.Value;
+			QBProject.Instance = QBProject.NewInstance();
+			typeof(QBMain).GetMethod("postOpen", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(m, new object[] { null });
+			return m;
+		}
 
-				// "New" on Controllers lists the catalogue's top-level controllers and adds one
-				ToolStripItemCollection controllers = NewMenu(m, QBProject.Instance.Controllers);
-				Assert.Equal(new[] { "CTL-3 (programmable controller)", "CTL-7 (restricted module menu)", "PC-RT (PC realtime 7.0 target)" },
-					controllers.Cast<ToolStripItem>().Select(i => i.Text));
-				Click(controllers, "CTL-3 (programmable controller)");
-				UltraTreeNode ctl = QBProject.Instance.Controllers.Nodes[0];
-				Assert.Equal("CTL-3[Undefined,Variables,NVariables,CAMs,PLSs,Segmented Moves,PIDs,XVars,Unassigned]", Tree(ctl));
-				Assert.Equal("Project Pages[CTL-3[page 1]]", Tree(QBProject.Instance.Pages));
+		/// <summary>
+		/// Adds a CTL-3 controller with a 16-input module through the resource tree's New menus.
+		/// </summary>
+		static UltraTreeNode AddController(QBMain m)
+		{
+			Click(NewMenu(m, QBProject.Instance.Controllers), "CTL-3 (programmable controller)");
+			UltraTreeNode ctl = QBProject.Instance.Controllers.Nodes[0];
+			ToolStripMenuItem din = NewMenu(m, ctl).OfType<ToolStripMenuItem>().Single(i => i.Text == "Digital Input");
+			Click(din.DropDownItems, "M-16DI (16 DI)");
+			return ctl;
+		}
 
-				// its "New" files the catalogue's modules by kind; a module brings its points
-				ToolStripItemCollection modules = NewMenu(m, ctl);
-				ToolStripMenuItem din = modules.OfType<ToolStripMenuItem>().Single(i => i.Text == "Digital Input");
-				Click(din.DropDownItems, "M-16DI (16 DI)");
-				Assert.Equal("M-16DI[" + string.Join(",", Enumerable.Range(1, 16).Select(n => "? (DIN " + n + ")")) + "]", Tree(ctl.Nodes[0]));
-			}
-			finally
-			{
-				m.Dispose();
-			}
+		[Fact]
+		public void MainWindowOpensWithItsPanesTreesAndCatalogue()
+		{
+			QBMain m = Fresh();
+			Assert.True(m.Visible);
+			Assert.Equal("QuickBuilder - Untitled.qbp", m.Text);
+			foreach (string pane in new[] { "projTree", "resPanel", "props", "codePanel", "overPanel", "library" })
+				Assert.NotNull(m.udm.PaneFromKey(pane));
+			Assert.Equal("QuickBuilder[Project Pages,Unassigned Project Pages[Scratchpad,Networkpad],Documentation,Debug]", Tree(m.projTree.Nodes[0]));
+			Assert.Equal("Resources[Controllers,Unassigned]", Tree(m.resTree.Nodes[0]));
+			Assert.Equal(new[] { 18, 48, 3 }, new[] { GlobalData.restbl.Count, GlobalData.QMvartbl.Rows.Count, GlobalData.QCvartbl.Rows.Count });
+		}
+
+		[Fact]
+		public void NewMenusAddControllersAndModulesFromTheCatalogue()
+		{
+			QBMain m = Fresh();
+			Assert.Equal(new[] { "CTL-3 (programmable controller)", "CTL-7 (restricted module menu)", "PC-RT (PC realtime 7.0 target)" },
+				NewMenu(m, QBProject.Instance.Controllers).Cast<ToolStripItem>().Select(i => i.Text));
+			UltraTreeNode ctl = AddController(m);
+			Assert.Equal("CTL-3[M-16DI[" + string.Join(",", Enumerable.Range(1, 16).Select(n => "? (DIN " + n + ")")) + "],Undefined,Variables,NVariables,CAMs,PLSs,Segmented Moves,PIDs,XVars,Unassigned]", Tree(ctl));
+			Assert.Equal("Project Pages[CTL-3[page 1]]", Tree(QBProject.Instance.Pages));
+			Assert.Equal(new[] { "Analog Input", "Analog Output", "Digital Input", "Digital Output", "Other" },
+				NewMenu(m, ctl).OfType<ToolStripMenuItem>().Where(i => i.DropDownItems.Count > 0).Select(i => i.Text));
+		}
+
+		[Fact]
+		public void SavedProjectOpensAgain()
+		{
+			QBMain m = Fresh();
+			AddController(m);
+			string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+			Directory.CreateDirectory(dir);
+			QBProject.Instance.ProjectName = Path.Combine(dir, "line1.qbp");
+			string saved = Tree(m.resTree.Nodes[0]) + Tree(m.projTree.Nodes[0]);
+			Assert.True((bool)typeof(QBMain).GetMethod("doSave", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(m, new object[] { false }));
+			Fresh();
+			Assert.True((bool)typeof(QBMain).GetMethod("doOpen", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(m, new object[] { Path.Combine(dir, "line1.qbp") }));
+			Assert.Equal(saved, Tree(m.resTree.Nodes[0]) + Tree(m.projTree.Nodes[0]));
+			Assert.Equal("QuickBuilder - " + Path.Combine(dir, "line1.qbp"), m.Text);
+			Directory.Delete(dir, true);
 		}
 
 		static string Run(string program, string arguments)

@@ -158,6 +158,11 @@ namespace Infragistics.Win.UltraWinTree
 
 		public UltraTreeNode Insert(int index, UltraTreeNode node)
 		{
+			// a node is never listed twice: one already here stays, one elsewhere is moved here
+			if (inner.Contains(node))
+				return node;
+			if (node.Parent != null || node.TreeView != null)
+				((TreeNode)node).Remove();
 			inner.Insert(index, node);
 			return Changed(node);
 		}
