@@ -41,12 +41,42 @@ namespace Tests
 		/// </summary>
 		public static System.Collections.Generic.List<string> Messages = new System.Collections.Generic.List<string>();
 
+		/// <summary>
+		/// Answers for the next dialogs, in order: a button's text for a message box ("Yes", "No"),
+		/// a file name for the window's open or save dialog (null cancels it).
+		/// </summary>
+		public static System.Collections.Generic.Queue<string> Answers = new System.Collections.Generic.Queue<string>();
+
 		static void AnswerMessageBoxes(object sender, EventArgs e)
 		{
 			foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
 			{
 				Messages.Add((string)f.GetType().GetField("msgbox_text", Any).GetValue(f));
-				f.Close();
+				Button b = Answers.Count == 0 ? null : f.Controls.OfType<Button>().FirstOrDefault(c => c.Text.Replace("&", "") == Answers.Peek());
+				if (b == null)
+					f.Close();
+				else
+				{
+					Answers.Dequeue();
+					b.PerformClick();
+				}
+			}
+			if (QBMain.MainForm == null || Answers.Count == 0)
+				return;
+			foreach (string name in new[] { "saveDialog", "openDialog" })
+			{
+				FileDialog d = (FileDialog)Get(QBMain.MainForm, name);
+				Form f = (Form)typeof(FileDialog).GetField("form", Any).GetValue(d);
+				if (f == null || !f.Visible)
+					continue;
+				string file = Answers.Dequeue();
+				if (file == null)
+					((Button)typeof(FileDialog).GetField("cancelButton", Any).GetValue(d)).PerformClick();
+				else
+				{
+					((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", Any).GetValue(d)).Text = file;
+					((Button)typeof(FileDialog).GetField("openSaveButton", Any).GetValue(d)).PerformClick();
+				}
 			}
 		}
 

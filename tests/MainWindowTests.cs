@@ -13,7 +13,7 @@ namespace Tests
 {
 	public class MainWindowTests
 	{
-		static string Tree(UltraTreeNode n)
+		internal static string Tree(UltraTreeNode n)
 		{
 			return n.Text + (n.Nodes.Count == 0 ? "" : "[" + string.Join(",", n.Nodes.Cast<UltraTreeNode>().Select(Tree)) + "]");
 		}
@@ -22,7 +22,7 @@ namespace Tests
 		/// Right-clicks a resource node and returns the items of its "New" menu (the context menus
 		/// shown are found in Mono's list of tool strips).
 		/// </summary>
-		static ToolStripItemCollection NewMenu(QBMain m, UltraTreeNode node)
+		internal static ToolStripItemCollection NewMenu(QBMain m, UltraTreeNode node)
 		{
 			var strips = (List<WeakReference>)typeof(ToolStripManager).GetField("toolstrips", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 			foreach (ContextMenuStrip shown in strips.Select(w => w.Target).OfType<ContextMenuStrip>().Where(c => c.Visible).ToList())
@@ -34,20 +34,21 @@ namespace Tests
 				.SelectMany(c => c.Items.OfType<ToolStripMenuItem>()).Single(i => i.Text == "New").DropDownItems;
 		}
 
-		static void Click(ToolStripItemCollection items, string text)
+		internal static void Click(ToolStripItemCollection items, string text)
 		{
 			items.Cast<ToolStripItem>().Single(i => i.Text == text).PerformClick();
 			Application.DoEvents();
 		}
 
-		static readonly Lazy<QBMain> Window = new Lazy<QBMain>(MainWindowHost.Open);
+		internal static readonly Lazy<QBMain> Window = new Lazy<QBMain>(MainWindowHost.Open);
 
 		/// <summary>
 		/// The window with a new, empty project, as File > New Project leaves it.
 		/// </summary>
-		static QBMain Fresh()
+		internal static QBMain Fresh()
 		{
 			QBMain m = Window.Value;
+			MainWindowHost.Answers.Clear();
 			QBProject.Instance = QBProject.NewInstance();
 			typeof(QBMain).GetMethod("postOpen", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(m, new object[] { null });
 			return m;
@@ -56,7 +57,7 @@ namespace Tests
 		/// <summary>
 		/// Adds a CTL-3 controller with a 16-input module through the resource tree's New menus.
 		/// </summary>
-		static UltraTreeNode AddController(QBMain m)
+		internal static UltraTreeNode AddController(QBMain m)
 		{
 			Click(NewMenu(m, QBProject.Instance.Controllers), "CTL-3 (programmable controller)");
 			UltraTreeNode ctl = QBProject.Instance.Controllers.Nodes[0];
@@ -89,23 +90,6 @@ namespace Tests
 			Assert.Equal("Project Pages[CTL-3[page 1]]", Tree(QBProject.Instance.Pages));
 			Assert.Equal(new[] { "Analog Input", "Analog Output", "Digital Input", "Digital Output", "Other" },
 				NewMenu(m, ctl).OfType<ToolStripMenuItem>().Where(i => i.DropDownItems.Count > 0).Select(i => i.Text));
-		}
-
-		[Fact]
-		public void SavedProjectOpensAgain()
-		{
-			QBMain m = Fresh();
-			AddController(m);
-			string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-			Directory.CreateDirectory(dir);
-			QBProject.Instance.ProjectName = Path.Combine(dir, "line1.qbp");
-			string saved = Tree(m.resTree.Nodes[0]) + Tree(m.projTree.Nodes[0]);
-			Assert.True((bool)typeof(QBMain).GetMethod("doSave", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(m, new object[] { false }));
-			Fresh();
-			Assert.True((bool)typeof(QBMain).GetMethod("doOpen", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(m, new object[] { Path.Combine(dir, "line1.qbp") }));
-			Assert.Equal(saved, Tree(m.resTree.Nodes[0]) + Tree(m.projTree.Nodes[0]));
-			Assert.Equal("QuickBuilder - " + Path.Combine(dir, "line1.qbp"), m.Text);
-			Directory.Delete(dir, true);
 		}
 
 		static string Run(string program, string arguments)

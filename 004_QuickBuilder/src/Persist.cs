@@ -16,7 +16,7 @@ namespace QuickBuilder {
             // trying to be forgiving, should we allow some fields to fail?
             try {
 
-                XmlTextWriter xml = new XmlTextWriter(stream, System.Text.Encoding.ASCII);
+                XmlTextWriter xml = new XmlTextWriter(stream, System.Text.Encoding.UTF8);
                 xml.Formatting = Formatting.Indented;
                 writeXMLHeader(xml);
 
@@ -85,8 +85,7 @@ namespace QuickBuilder {
                             break;
 
                         case OBJS.NONE:
-                            //no more global objects?
-                            break;
+                            throw new XmlException("Unknown element '" + xml.LocalName + "'");
                     }
                     xml.MoveToContent();
                 }
@@ -96,7 +95,7 @@ namespace QuickBuilder {
             } catch (XmlException e) {
                 //this might happen when we tried to open a empty file
                 QBMain.ShowException(e);
-                return QBProject.NewInstance();
+                return null;
             }
         }
 

@@ -143,9 +143,10 @@ namespace QuickBuilder {
           this.activeSyntaxEditor = syntaxEditor1;
 
           this.importing_Quickstep = false;
-          doOpen(openDialog.FileName);
+          bool opened = doOpen(openDialog.FileName);
           setCursor(false);
-          mruManager.Add(openDialog.FileName);
+          if (opened)
+            mruManager.Add(openDialog.FileName);
           updateTitleBar();
           updateEditTools();
           break;

@@ -50,11 +50,15 @@ namespace QuickBuilder
 				// The file was just confirmed to exist, so OpenOrCreate with read access opens it
 				// and does not create it.
 				FileStream fs = new FileStream(name, FileMode.OpenOrCreate, FileAccess.Read, FileShare.Read);
-				QBProject.Instance = Persist.LoadFromStream(fs);
+				QBProject loaded = Persist.LoadFromStream(fs);
 				fs.Close();
+				// A file that is not a project (already reported) leaves a fresh, unnamed project.
+				QBProject.Instance = loaded ?? QBProject.NewInstance();
 				// postOpen clears the source tabs and reparses before the CRC pass, so the editor
 				// state matches the loaded project.
-				postOpen(name); // deal with UI side effects
+				postOpen(loaded == null ? null : name); // deal with UI side effects
+				if (loaded == null)
+					return false;
 
 				// CRCs are worked out only for a named project, because the compiled files live in
 				// folders derived from the project file name.
@@ -101,8 +105,6 @@ namespace QuickBuilder
 										result = result ^ qsiresult;
 
 										c.Controller.CRC = result;
-
-										break;
 									}
 									else
 									{
@@ -132,12 +134,10 @@ namespace QuickBuilder
 												if ((int)(c.Controller.Optimization)>=(int)(QuickBuilder.ProjectResources.ControllerResource.optimizeTypes.optimized_no_debug))
 												{
 													c.Controller.CRC = cexresult;
-													break;
 												}
 												else
 												{
 													c.Controller.CRC = result;
-													break;
 												}
 											}
 										}
@@ -335,8 +335,18 @@ namespace QuickBuilder
 					edited(true);
 				}
 				// FileMode.Create truncates an existing file, so the old contents are gone once
-				// saving starts.
-				FileStream fs = new FileStream(name, FileMode.Create, FileAccess.Write, FileShare.None);
+				// saving starts. A file that can't be written is reported and left as it was.
+				FileStream fs;
+				try
+				{
+					fs = new FileStream(name, FileMode.Create, FileAccess.Write, FileShare.None);
+				}
+				catch (Exception ex)
+				{
+					setCursor(false);
+					Error("Couldn't save '" + name + "': " + ex.Message);
+					return false;
+				}
 				Persist.SaveToStream(fs,QBProject.Instance);
 				if (!forceDialog) 
 				{
@@ -428,10 +438,10 @@ namespace QuickBuilder
 				{
 					return false;
 				} 
-				else if (result == DialogResult.Yes) 
+				// save size/position info before we save the project (in case of cancel)
+				saveSettings();
+				if (result == DialogResult.Yes) 
 				{
-					// save size/position info before we save the project (in case of cancel)
-					saveSettings();
 					// Cancelling the save dialog also cancels the exit, because doSave returns
 					// false.
 					if (!doSave(false)) return false;

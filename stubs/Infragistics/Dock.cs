@@ -346,9 +346,14 @@ namespace Infragistics.Win.UltraWinDock
 			w.Flush();
 		}
 
+		/// <summary>
+		/// Restores the panes' states at once and the areas' sizes once the form shows, after it
+		/// has scaled its controls, since the sizes were saved scaled.
+		/// </summary>
 		public void LoadFromBinary(Stream stream)
 		{
 			BinaryReader r = new BinaryReader(stream);
+			Form form = HostControl as Form;
 			for (int n = r.ReadInt32(); n > 0; n--)
 			{
 				DockableControlPane p = PaneFromKey(r.ReadString());
@@ -357,7 +362,13 @@ namespace Infragistics.Win.UltraWinDock
 				if (p == null)
 					continue;
 				if (p.Window != null && p.Window.Parent is WindowDockingArea && size.Width > 0)
-					p.Window.Parent.Size = size;
+				{
+					Control area = p.Window.Parent;
+					if (form == null || form.Visible)
+						area.Size = size;
+					else
+						form.Shown += delegate { area.Size = size; };
+				}
 				p.Set(closed, pinned);
 			}
 		}

@@ -292,6 +292,9 @@ namespace Infragistics.Win.UltraWinTabControl
 		protected override void OnDrawItem(DrawItemEventArgs e)
 		{
 			UltraTab t = Tab(TabPages[e.Index]);
+			// a page whose tab was just removed is drawn once more while the pages are cleared
+			if (t == null)
+				return;
 			Color back = e.Index == SelectedIndex ? t.ActiveAppearance.BackColor : Color.Empty;
 			if (back.IsEmpty && e.Index == SelectedIndex && SelectedTabAppearance != null)
 				back = SelectedTabAppearance.BackColor;
