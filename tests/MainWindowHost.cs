@@ -47,8 +47,19 @@ namespace Tests
 		/// </summary>
 		public static System.Collections.Generic.Queue<string> Answers = new System.Collections.Generic.Queue<string>();
 
+		/// <summary>
+		/// What to do with the program's next modal windows (other than message boxes and file
+		/// dialogs), in order.
+		/// </summary>
+		public static System.Collections.Generic.Queue<Action<Form>> Dialogs = new System.Collections.Generic.Queue<Action<Form>>();
+
+		static Timer answer;
+
 		static void AnswerMessageBoxes(object sender, EventArgs e)
 		{
+			foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && f.GetType().Assembly != typeof(Form).Assembly).ToList())
+				if (Dialogs.Count > 0)
+					Dialogs.Dequeue()(f);
 			foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
 			{
 				Messages.Add((string)f.GetType().GetField("msgbox_text", Any).GetValue(f));
@@ -82,9 +93,12 @@ namespace Tests
 
 		public static QBMain Open()
 		{
-			Timer answer = new Timer { Interval = 50 };
-			answer.Tick += AnswerMessageBoxes;
-			answer.Start();
+			if (answer == null)
+			{
+				answer = new Timer { Interval = 50 };
+				answer.Tick += AnswerMessageBoxes;
+				answer.Start();
+			}
 			QBMain m = (QBMain)FormatterServices.GetUninitializedObject(typeof(QBMain));
 			typeof(Form).GetConstructor(Type.EmptyTypes).Invoke(m, null);
 			Set(m, "originalLayout", new MemoryStream());

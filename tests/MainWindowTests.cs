@@ -13,33 +13,6 @@ namespace Tests
 {
 	public class MainWindowTests
 	{
-		internal static string Tree(UltraTreeNode n)
-		{
-			return n.Text + (n.Nodes.Count == 0 ? "" : "[" + string.Join(",", n.Nodes.Cast<UltraTreeNode>().Select(Tree)) + "]");
-		}
-
-		/// <summary>
-		/// Right-clicks a resource node and returns the items of its "New" menu (the context menus
-		/// shown are found in Mono's list of tool strips).
-		/// </summary>
-		internal static ToolStripItemCollection NewMenu(QBMain m, UltraTreeNode node)
-		{
-			var strips = (List<WeakReference>)typeof(ToolStripManager).GetField("toolstrips", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-			foreach (ContextMenuStrip shown in strips.Select(w => w.Target).OfType<ContextMenuStrip>().Where(c => c.Visible).ToList())
-				shown.Close();
-			typeof(QBMain).GetMethod("resTree_MouseDown", BindingFlags.Instance | BindingFlags.NonPublic)
-				.Invoke(m, new object[] { m.resTree, new MouseEventArgs(MouseButtons.Right, 1, node.Bounds.X + 2, node.Bounds.Y + 2, 0) });
-			Application.DoEvents();
-			return strips.Select(w => w.Target).OfType<ContextMenuStrip>().Where(c => c.Visible)
-				.SelectMany(c => c.Items.OfType<ToolStripMenuItem>()).Single(i => i.Text == "New").DropDownItems;
-		}
-
-		internal static void Click(ToolStripItemCollection items, string text)
-		{
-			items.Cast<ToolStripItem>().Single(i => i.Text == text).PerformClick();
-			Application.DoEvents();
-		}
-
 		internal static readonly Lazy<QBMain> Window = new Lazy<QBMain>(MainWindowHost.Open);
 
 		/// <summary>
@@ -49,6 +22,7 @@ namespace Tests
 		{
 			QBMain m = Window.Value;
 			MainWindowHost.Answers.Clear();
+			MainWindowHost.Dialogs.Clear();
 			QBProject.Instance = QBProject.NewInstance();
 			typeof(QBMain).GetMethod("postOpen", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(m, new object[] { null });
 			return m;
@@ -59,10 +33,9 @@ namespace Tests
 		/// </summary>
 		internal static UltraTreeNode AddController(QBMain m)
 		{
-			Click(NewMenu(m, QBProject.Instance.Controllers), "CTL-3 (programmable controller)");
-			UltraTreeNode ctl = QBProject.Instance.Controllers.Nodes[0];
-			ToolStripMenuItem din = NewMenu(m, ctl).OfType<ToolStripMenuItem>().Single(i => i.Text == "Digital Input");
-			Click(din.DropDownItems, "M-16DI (16 DI)");
+			Ui.RightClick(m, QBProject.Instance.Controllers, "New", "CTL-3 (programmable controller)");
+			UltraTreeNode ctl = QBProject.Instance.Controllers.Nodes[QBProject.Instance.Controllers.Nodes.Count - 1];
+			Ui.RightClick(m, ctl, "New", "Digital Input", "M-16DI (16 DI)");
 			return ctl;
 		}
 
@@ -74,8 +47,8 @@ namespace Tests
 			Assert.Equal("QuickBuilder - Untitled.qbp", m.Text);
 			foreach (string pane in new[] { "projTree", "resPanel", "props", "codePanel", "overPanel", "library" })
 				Assert.NotNull(m.udm.PaneFromKey(pane));
-			Assert.Equal("QuickBuilder[Project Pages,Unassigned Project Pages[Scratchpad,Networkpad],Documentation,Debug]", Tree(m.projTree.Nodes[0]));
-			Assert.Equal("Resources[Controllers,Unassigned]", Tree(m.resTree.Nodes[0]));
+			Assert.Equal("QuickBuilder[Project Pages,Unassigned Project Pages[Scratchpad,Networkpad],Documentation,Debug]", Ui.Tree(m.projTree.Nodes[0]));
+			Assert.Equal("Resources[Controllers,Unassigned]", Ui.Tree(m.resTree.Nodes[0]));
 			Assert.Equal(new[] { 18, 48, 3 }, new[] { GlobalData.restbl.Count, GlobalData.QMvartbl.Rows.Count, GlobalData.QCvartbl.Rows.Count });
 		}
 
@@ -84,12 +57,12 @@ namespace Tests
 		{
 			QBMain m = Fresh();
 			Assert.Equal(new[] { "CTL-3 (programmable controller)", "CTL-7 (restricted module menu)", "PC-RT (PC realtime 7.0 target)" },
-				NewMenu(m, QBProject.Instance.Controllers).Cast<ToolStripItem>().Select(i => i.Text));
+				((ToolStripMenuItem)Ui.RightClick(m, QBProject.Instance.Controllers)[0]).DropDownItems.Cast<ToolStripItem>().Select(i => i.Text));
 			UltraTreeNode ctl = AddController(m);
-			Assert.Equal("CTL-3[M-16DI[" + string.Join(",", Enumerable.Range(1, 16).Select(n => "? (DIN " + n + ")")) + "],Undefined,Variables,NVariables,CAMs,PLSs,Segmented Moves,PIDs,XVars,Unassigned]", Tree(ctl));
-			Assert.Equal("Project Pages[CTL-3[page 1]]", Tree(QBProject.Instance.Pages));
+			Assert.Equal("CTL-3[M-16DI[" + string.Join(",", Enumerable.Range(1, 16).Select(n => "? (DIN " + n + ")")) + "],Undefined,Variables,NVariables,CAMs,PLSs,Segmented Moves,PIDs,XVars,Unassigned]", Ui.Tree(ctl));
+			Assert.Equal("Project Pages[CTL-3[page 1]]", Ui.Tree(QBProject.Instance.Pages));
 			Assert.Equal(new[] { "Analog Input", "Analog Output", "Digital Input", "Digital Output", "Other" },
-				NewMenu(m, ctl).OfType<ToolStripMenuItem>().Where(i => i.DropDownItems.Count > 0).Select(i => i.Text));
+				((ToolStripMenuItem)Ui.RightClick(m, ctl)[0]).DropDownItems.OfType<ToolStripMenuItem>().Where(i => i.DropDownItems.Count > 0).Select(i => i.Text));
 		}
 
 		static string Run(string program, string arguments)

@@ -19,76 +19,6 @@ namespace Tests
 	/// </summary>
 	public class ProjectFilesTests
 	{
-		const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
-		internal static IEnumerable<Control> All(Control c)
-		{
-			return c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
-		}
-
-		static IEnumerable<UltraTreeNode> Nodes(UltraTreeNode n)
-		{
-			return new[] { n }.Concat(n.Nodes.Cast<UltraTreeNode>().SelectMany(Nodes));
-		}
-
-		/// <summary>
-		/// Clicks a menu item along its path of captions, opening each menu on the way; the path
-		/// starts at an item of the window's main menu or of one of its toolbars.
-		/// </summary>
-		internal static void Menu(Control window, params string[] path)
-		{
-			ToolStripItemCollection items = All(window).OfType<ToolStrip>().Single(s => s.Items.Cast<ToolStripItem>().Any(i => i.Text == path[0])).Items;
-			for (int i = 0; ; i++)
-			{
-				ToolStripItem item = items.OfType<ToolStripDropDownItem>().Single(t => t.Text == path[i]);
-				if (i == path.Length - 1)
-				{
-					item.PerformClick();
-					Application.DoEvents();
-					return;
-				}
-				((ToolStripDropDownItem)item).ShowDropDown();
-				Application.DoEvents();
-				items = ((ToolStripDropDownItem)item).DropDownItems;
-			}
-		}
-
-		/// <summary>
-		/// Clicks the button with this caption on one of the main window's toolbars.
-		/// </summary>
-		internal static void Toolbar(QBMain m, string caption)
-		{
-			All(m).OfType<ToolStrip>().Where(t => !(t is MenuStrip)).SelectMany(t => t.Items.OfType<ToolStripButton>()).First(b => b.Text == caption).PerformClick();
-			Application.DoEvents();
-		}
-
-		/// <summary>
-		/// Selects a resource node and sets one of its properties as the property grid does.
-		/// </summary>
-		internal static void Prop(QBMain m, UltraTreeNode node, string name, object value)
-		{
-			node.Selected = true;
-			Application.DoEvents();
-			object shown = ((PropertyGrid)typeof(QBMain).GetField("props", Any).GetValue(m)).SelectedObject;
-			System.ComponentModel.TypeDescriptor.GetProperties(shown)[name].SetValue(shown, value);
-			Application.DoEvents();
-		}
-
-		/// <summary>
-		/// Right-clicks a project tree node and clicks an item of its menu.
-		/// </summary>
-		internal static void ProjectMenu(QBMain m, UltraTreeNode node, string item)
-		{
-			var strips = (List<WeakReference>)typeof(ToolStripManager).GetField("toolstrips", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-			foreach (ContextMenuStrip shown in strips.Select(w => w.Target).OfType<ContextMenuStrip>().Where(c => c.Visible).ToList())
-				shown.Close();
-			typeof(QBMain).GetMethod("projTree_MouseDown", Any)
-				.Invoke(m, new object[] { m.projTree, new MouseEventArgs(MouseButtons.Right, 1, node.Bounds.X + 2, node.Bounds.Y + 2, 0) });
-			Application.DoEvents();
-			strips.Select(w => w.Target).OfType<ContextMenuStrip>().Where(c => c.Visible).SelectMany(c => c.Items.OfType<ToolStripMenuItem>()).Single(i => i.Text == item).PerformClick();
-			Application.DoEvents();
-		}
-
 		/// <summary>
 		/// What a saved project must give back: both trees, the pages' objects with their code,
 		/// descriptions, controller settings, documents, watch lists, the step dictionary and notes.
@@ -96,16 +26,16 @@ namespace Tests
 		static string Dump(QBMain m)
 		{
 			QBProject p = QBProject.Instance;
-			string r = MainWindowTests.Tree(m.resTree.Nodes[0]) + "\n" + MainWindowTests.Tree(m.projTree.Nodes[0]) + "\n";
-			foreach (SFCPageNode page in Nodes(p.Pages).OfType<SFCPageNode>())
+			string r = Ui.Tree(m.resTree.Nodes[0]) + "\n" + Ui.Tree(m.projTree.Nodes[0]) + "\n";
+			foreach (SFCPageNode page in Ui.Nodes(p.Pages).OfType<SFCPageNode>())
 				foreach (Northwoods.Go.GoObject o in page.Document)
 					r += page.Text + ": " + o.GetType().Name + (o is IVObject ? " " + ((IVObject)o).ID + " " + ((IVObject)o).Code.Text : "") + "\n";
-			foreach (ResourceNode n in Nodes(p.Controllers).OfType<ResourceNode>().Where(n => n.Description != ""))
+			foreach (ResourceNode n in Ui.Nodes(p.Controllers).OfType<ResourceNode>().Where(n => n.Description != ""))
 				r += n.Text + ": " + n.Description + "\n";
-			foreach (ControllerResource c in Nodes(p.Controllers).OfType<ControllerResource>())
+			foreach (ControllerResource c in Ui.Nodes(p.Controllers).OfType<ControllerResource>())
 				r += c.Text + " at " + c.Address + "\n";
 			foreach (UltraTreeNode n in p.DocPages.Nodes.Cast<UltraTreeNode>().Concat(p.DebugPages.Nodes.Cast<UltraTreeNode>()))
-				r += n.Text + ": " + n.GetType().GetField("data", Any).GetValue(n) + "\n";
+				r += n.Text + ": " + n.GetType().GetField("data", Ui.Any).GetValue(n) + "\n";
 			r += string.Join(",", p.QS2StepDictionary.Select(kv => kv.Key + "=" + kv.Value)) + "\n";
 			foreach (System.Data.DataRow row in p.Notes.Rows)
 				r += "note " + row["User"] + " " + row["Notes"] + "\n";
@@ -129,34 +59,32 @@ namespace Tests
 		{
 			QBMain m = MainWindowTests.Fresh();
 			UltraTreeNode ctl = MainWindowTests.AddController(m);
-			Prop(m, ctl, "Address", "127.0.0.1");
+			Ui.Prop(m, ctl, "Address", "127.0.0.1");
 			UltraTreeNode din = ctl.Nodes[0].Nodes[0];
-			din.BeginEdit();
-			All(m.resTree).OfType<TextBox>().First().Text = "Band1";
-			din.EndEdit(false);
-			Prop(m, din, "description", "Förderband µ°");
-			Toolbar(m, "Step");
+			Ui.RightClick(m, din, "Rename");
+			Ui.Type(din, "Band1");
+			Ui.Prop(m, din, "description", "Förderband µ°");
+			Ui.Toolbar(m, "Step");
 			m.code.Focus();
 			m.code.SelectedText = "if Band1 then\n  goto 1 // Förderband µ°\nend if\n";
-			Toolbar(m, "Step");
-			Toolbar(m, "Notes");
+			Ui.Toolbar(m, "Step");
+			Ui.Toolbar(m, "Notes");
 			Form notes = Application.OpenForms.OfType<QBNotes>().Single();
-			All(notes).OfType<TextBox>().Single().Text = "Ölstand prüfen";
-			All(notes).OfType<Button>().Single(b => b.Text == "Add").PerformClick();
+			Ui.All(notes).OfType<TextBox>().Single().Text = "Ölstand prüfen";
+			Ui.All(notes).OfType<Button>().Single(b => b.Text == "Add").PerformClick();
 			notes.Close();
-			ProjectMenu(m, QBProject.Instance.DocPages, "New document");
+			Ui.RightClick(m, QBProject.Instance.DocPages, "New document");
 			Form doc = Application.OpenForms.OfType<QBTextEd>().Single();
-			All(doc).OfType<TXTextControl.TextControl>().Single().SelectedText = "Wartung: Öl wechseln";
+			Ui.All(doc).OfType<TXTextControl.TextControl>().Single().SelectedText = "Wartung: Öl wechseln";
 			MainWindowHost.Answers.Enqueue("Yes");
 			doc.Close();
-			Menu(m, "New", "Object", "PID", "in CTL-3");
-			UltraTreeNode pid = Nodes(ctl).OfType<PID>().Single();
-			All(m.resTree).OfType<TextBox>().First().Text = "Regler1";
-			pid.EndEdit(false);
-			ProjectMenu(m, QBProject.Instance.DebugPages, "New watch page");
+			Ui.Menu(m, "New", "Object", "PID", "in CTL-3");
+			UltraTreeNode pid = Ui.Nodes(ctl).OfType<PID>().Single();
+			Ui.Type(pid, "Regler1");
+			Ui.RightClick(m, QBProject.Instance.DebugPages, "New watch page");
 			Form watch = Application.OpenForms.OfType<DebugWatchWindow>().Single();
-			Control grid = All(watch).Single(c => c.Name == "grid");
-			typeof(Control).GetMethod("OnDragDrop", Any).Invoke(grid, new object[] { new DragEventArgs((IDataObject)pid, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy) });
+			Control grid = Ui.All(watch).Single(c => c.Name == "grid");
+			typeof(Control).GetMethod("OnDragDrop", Ui.Any).Invoke(grid, new object[] { new DragEventArgs((IDataObject)pid, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy) });
 			watch.Close();
 			QBProject.Instance.QS2StepDictionary[1] = "page 1.Step 1 (Step)";
 			string built = Dump(m);
@@ -165,19 +93,19 @@ namespace Tests
 
 			string file = Path.Combine(NewFolder(), "Förderlinie.qbp");
 			MainWindowHost.Answers.Enqueue(file);
-			Menu(m, "File", "Save Project As...");
+			Ui.Menu(m, "File", "Save Project As...");
 			Assert.Equal("QuickBuilder - " + file + "*", m.Text);
 			MainWindowHost.Answers.Enqueue("No");
-			Menu(m, "File", "New Project");
+			Ui.Menu(m, "File", "New Project");
 			Assert.Equal("QuickBuilder - Untitled.qbp", m.Text);
 			Assert.Equal(file, Recent(m)[0]);
-			Menu(m, "File", "Recent Projects", file);
+			Ui.Menu(m, "File", "Recent Projects", file);
 			Assert.Equal("QuickBuilder - " + file, m.Text);
 			Assert.Equal(built, Dump(m));
 
-			Prop(m, QBProject.Instance.Controllers.Nodes[0], "Address", "127.0.0.2");
+			Ui.Prop(m, QBProject.Instance.Controllers.Nodes[0], "Address", "127.0.0.2");
 			Assert.Equal("QuickBuilder - " + file + "*", m.Text);
-			Menu(m, "File", "Save Project");
+			Ui.Menu(m, "File", "Save Project");
 			Assert.Equal("QuickBuilder - " + file, m.Text);
 			Assert.Contains("<Address>127.0.0.2</Address>", File.ReadAllText(file));
 		}
@@ -189,15 +117,15 @@ namespace Tests
 			MainWindowTests.AddController(m);
 			string file = Path.Combine(NewFolder(), "line1.qbp");
 			MainWindowHost.Answers.Enqueue(file);
-			Menu(m, "File", "Save Project As...");
-			Menu(m, "File", "Save Project");
+			Ui.Menu(m, "File", "Save Project As...");
+			Ui.Menu(m, "File", "Save Project");
 			string saved = File.ReadAllText(file);
 
 			// a folder nobody may write to
 			MainWindowHost.Messages.Clear();
-			Prop(m, QBProject.Instance.Controllers.Nodes[0], "Address", "127.0.0.2");
+			Ui.Prop(m, QBProject.Instance.Controllers.Nodes[0], "Address", "127.0.0.2");
 			MainWindowHost.Answers.Enqueue("/sys/line2.qbp");
-			Menu(m, "File", "Save Project As...");
+			Ui.Menu(m, "File", "Save Project As...");
 			Assert.StartsWith("Couldn't save '/sys/line2.qbp'", MainWindowHost.Messages.Single());
 			Assert.Equal("QuickBuilder - " + file + "*", m.Text);
 			Assert.DoesNotContain("/sys/line2.qbp", Recent(m));
@@ -209,9 +137,10 @@ namespace Tests
 			{
 				File.WriteAllText(other, text);
 				MainWindowHost.Messages.Clear();
-				MainWindowHost.Answers.Enqueue("No");
+				if (QBProject.Instance.edited)
+					MainWindowHost.Answers.Enqueue("No");
 				MainWindowHost.Answers.Enqueue(other);
-				Menu(m, "File", "Open Project");
+				Ui.Menu(m, "File", "Open Project");
 				Assert.StartsWith("Error during Save/Load:", MainWindowHost.Messages.Single(s => s.StartsWith("Error")));
 				Assert.Equal("QuickBuilder - Untitled.qbp", m.Text);
 				Assert.DoesNotContain(other, Recent(m));
@@ -224,11 +153,11 @@ namespace Tests
 			QBMain m = MainWindowTests.Fresh();
 			MainWindowTests.AddController(m);
 			MainWindowTests.AddController(m);
-			Prop(m, QBProject.Instance.Controllers.Nodes[0], "name", "Press");
-			Prop(m, QBProject.Instance.Controllers.Nodes[1], "name", "Oven");
+			Ui.Prop(m, QBProject.Instance.Controllers.Nodes[0], "name", "Press");
+			Ui.Prop(m, QBProject.Instance.Controllers.Nodes[1], "name", "Oven");
 			string dir = NewFolder(), file = Path.Combine(dir, "line1.qbp");
 			MainWindowHost.Answers.Enqueue(file);
-			Menu(m, "File", "Save Project As...");
+			Ui.Menu(m, "File", "Save Project As...");
 			var crcs = new Dictionary<string, long>();
 			foreach (string name in new[] { "Press", "Oven" })
 			{
@@ -239,7 +168,7 @@ namespace Tests
 				crcs[name] = LorsaLia.CRC32.CRC(File.OpenRead(Path.Combine(dir, "line1", name, "qs4.cex")));
 			}
 			MainWindowHost.Answers.Enqueue("No");
-			Menu(m, "File", "Recent Projects", file);
+			Ui.Menu(m, "File", "Recent Projects", file);
 			foreach (ControllerResource c in QBProject.Instance.Controllers.Nodes)
 				Assert.Equal(crcs[c.FriendlyName], c.CRC);
 			// the files are closed again
@@ -252,16 +181,16 @@ namespace Tests
 			QBMain shared = QBMain.MainForm;
 			QBMain m = MainWindowHost.Open();
 			// the user drags the splitter of the right-hand panes
-			All(m).OfType<Infragistics.Win.UltraWinDock.WindowDockingArea>().Single(a => a.Dock == DockStyle.Right).Width = 350;
+			Ui.All(m).OfType<Infragistics.Win.UltraWinDock.WindowDockingArea>().Single(a => a.Dock == DockStyle.Right).Width = 350;
 			string file = Path.Combine(NewFolder(), "line1.qbp");
 			MainWindowHost.Answers.Enqueue(file);
-			Menu(m, "File", "Save Project As...");
+			Ui.Menu(m, "File", "Save Project As...");
 			MainWindowHost.Answers.Enqueue("No");
-			Menu(m, "File", "Exit");
+			Ui.Menu(m, "File", "Exit");
 			Assert.False(m.Visible);
 			Assert.Equal(file, Registry.CurrentUser.OpenSubKey(QBMain.registryLocation).GetValue("LastProject"));
 			m = MainWindowHost.Open();
-			Assert.Equal(350, All(m).OfType<Infragistics.Win.UltraWinDock.WindowDockingArea>().Single(a => a.Dock == DockStyle.Right).Width);
+			Assert.Equal(350, Ui.All(m).OfType<Infragistics.Win.UltraWinDock.WindowDockingArea>().Single(a => a.Dock == DockStyle.Right).Width);
 			m.Close();
 			QBMain.MainForm = shared;
 		}
