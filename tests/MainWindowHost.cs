@@ -57,7 +57,7 @@ namespace Tests
 
 		static void AnswerMessageBoxes(object sender, EventArgs e)
 		{
-			foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && f.GetType().Assembly != typeof(Form).Assembly).ToList())
+			foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && (f.GetType() == typeof(Form) || f.GetType().Assembly != typeof(Form).Assembly)).ToList())
 				if (Dialogs.Count > 0)
 					Dialogs.Dequeue()(f);
 			foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())

@@ -69,7 +69,7 @@ namespace Tests
 			Application.DoEvents();
 		}
 
-		static List<WeakReference> Strips
+		internal static List<WeakReference> Strips
 		{
 			get { return (List<WeakReference>)typeof(ToolStripManager).GetField("toolstrips", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null); }
 		}
@@ -103,6 +103,59 @@ namespace Tests
 		{
 			All(node.TreeView).OfType<TextBox>().First().Text = text;
 			node.EndEdit(false);
+			Application.DoEvents();
+		}
+
+		/// <summary>
+		/// Types text into a control as the keyboard does, a character message at a time; "\n"
+		/// is the Return key.
+		/// </summary>
+		internal static void Keys(Control c, string text)
+		{
+			Type xplat = typeof(Form).Assembly.GetType("System.Windows.Forms.XplatUI");
+			Type msg = typeof(Form).Assembly.GetType("System.Windows.Forms.Msg");
+			MethodInfo send = xplat.GetMethod("SendMessage", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public, null, new[] { typeof(IntPtr), msg, typeof(IntPtr), typeof(IntPtr) }, null);
+			foreach (char ch in text)
+			{
+				if (ch == '\n')
+					send.Invoke(null, new object[] { c.Handle, Enum.ToObject(msg, 0x0100), (IntPtr)13, IntPtr.Zero });
+				send.Invoke(null, new object[] { c.Handle, Enum.ToObject(msg, 0x0102), (IntPtr)(ch == '\n' ? 13 : ch), IntPtr.Zero });
+				Application.DoEvents();
+			}
+		}
+
+		/// <summary>
+		/// Presses and releases a mouse button at a point of a control.
+		/// </summary>
+		internal static void Mouse(Control c, MouseButtons button, System.Drawing.Point p)
+		{
+			MouseEventArgs e = new MouseEventArgs(button, 1, p.X, p.Y, 0);
+			typeof(Control).GetMethod("OnMouseDown", Any).Invoke(c, new object[] { e });
+			typeof(Control).GetMethod("OnMouseUp", Any).Invoke(c, new object[] { e });
+			Application.DoEvents();
+		}
+
+		/// <summary>
+		/// Drags with the real mouse (xdotool) from one point of the screen to another, the events
+		/// handled until done says so or five seconds pass.
+		/// </summary>
+		internal static void Drag(System.Drawing.Point from, System.Drawing.Point to, Func<bool> done)
+		{
+			System.Diagnostics.Process.Start("xdotool", string.Format("mousemove {0} {1} mousedown 1 sleep 0.3 mousemove {2} {3} sleep 0.3 mousemove {4} {5} sleep 0.3 mousemove {6} {5} sleep 0.3 mouseup 1",
+				from.X, from.Y, from.X + 20, from.Y, to.X - 5, to.Y, to.X));
+			for (DateTime end = DateTime.Now.AddSeconds(5); !done() && DateTime.Now < end; System.Threading.Thread.Sleep(20))
+				Application.DoEvents();
+		}
+
+		/// <summary>
+		/// Drops data on a control at a point of the screen, as a drag ending there does.
+		/// </summary>
+		internal static void Drop(Control c, IDataObject data, System.Drawing.Point p)
+		{
+			DragEventArgs e = new DragEventArgs(data, 0, p.X, p.Y, DragDropEffects.All, DragDropEffects.None);
+			typeof(Control).GetMethod("OnDragOver", Any).Invoke(c, new object[] { e });
+			if (e.Effect != DragDropEffects.None)
+				typeof(Control).GetMethod("OnDragDrop", Any).Invoke(c, new object[] { e });
 			Application.DoEvents();
 		}
 

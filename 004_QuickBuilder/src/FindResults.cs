@@ -160,7 +160,7 @@ namespace QuickBuilder {
         }
 
         public void replace(string s) {
-            qb.Code.ReplaceText(DocumentModificationType.Replace, offset, length, s);
+            doc.ReplaceText(DocumentModificationType.Replace, offset, length, s);
             qb.RawCodeAsText = doc.Text;
         }
 

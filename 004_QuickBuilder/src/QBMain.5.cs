@@ -293,13 +293,11 @@ namespace QuickBuilder
 							}
 						}
 					} else {
-						// Unlike the other branches, Unassigned resources are matched only by
-						// prefix. Names are refreshed inside the loop, and this branch returns
-						// before the shared refresh below.
+						// Names are refreshed inside the loop, and this branch returns before the
+						// shared refresh below.
 						if ((tag as ResourceNode).Text.Equals("Unassigned")) {
-							// Unassigned resources are deleted whether referenced or not.
 							foreach (ResourceObjectNode resObj in QBProject.Instance.UnassignedResources.ResObjCollection) {
-								if (prefix.Equals("*") || resObj.FriendlyName.StartsWith(prefix)) {
+								if (!resObj.HasReferences && (prefix.Equals("*") || resObj.FriendlyName.StartsWith(prefix))) {
 									lastController = resObj.RootController;
 									ResourceObjectNode.objDelete(resObj, true);
 								}

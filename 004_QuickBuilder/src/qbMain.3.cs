@@ -21,7 +21,7 @@ namespace QuickBuilder
     public partial class QBMain: Form
     {
         /// <summary>
-        /// Starts a drag while the left button is held. The test rectangle is DragSize in size and
+        /// Starts a drag once the pointer, with the left button held, leaves a rectangle of DragSize
         /// centred on the press point: with a 4x4 drag size and a press at (100,50) it spans
         /// (98,48) to (102,52).
         /// </summary>
@@ -34,7 +34,7 @@ namespace QuickBuilder
                 rect.X -= SystemInformation.DragSize.Width / 2;
                 rect.Y -= SystemInformation.DragSize.Height / 2;
 
-                if (rect.Contains(pt2))
+                if (!rect.Contains(pt2))
                 {
                     // The press must have landed on a node, but the node dragged is the tree's
                     // active node, and only resource object nodes are dragged; controllers,

@@ -72,7 +72,8 @@ namespace Infragistics.Win.UltraWinTree
 
 	/// <summary>
 	/// The children of a node or the roots of a tree. With Override.Sort Ascending a node goes in
-	/// by its Text. Each change tells the owner node, or the tree, that "Nodes" changed.
+	/// by its Text. Each change tells the owner node and the nodes above it, or the tree, that
+	/// "Nodes" changed.
 	/// </summary>
 	public class TreeNodesCollection : IEnumerable
 	{
@@ -98,7 +99,12 @@ namespace Infragistics.Win.UltraWinTree
 		public UltraTreeNode this[int index]
 		{
 			get { return (UltraTreeNode)inner[index]; }
-			set { inner[index] = value; Changed(value); }
+			set
+			{
+				// the node replaced leaves the tree, as Remove takes it out
+				((TreeNode)inner[index]).Remove();
+				Insert(index, value);
+			}
 		}
 
 		public UltraTreeNode this[string key]
@@ -211,8 +217,9 @@ namespace Infragistics.Win.UltraWinTree
 			if (added != null)
 				added.Sync();
 			PropChangeInfo info = new PropChangeInfo("Nodes");
-			if (owner != null)
-				owner.Changed(info);
+			// the change reaches the owner and, from it, every node above
+			for (UltraTreeNode n = owner; n != null; n = n.Parent)
+				n.Changed(info);
 			if (SubObjectPropChanged != null)
 				SubObjectPropChanged(info);
 			if (tree != null)
@@ -268,6 +275,14 @@ namespace Infragistics.Win.UltraWinTree
 		public new TreeNodesCollection Nodes
 		{
 			get { return nodes ?? (nodes = new TreeNodesCollection(base.Nodes, this, null)); }
+		}
+
+		/// <summary>
+		/// A node reads as its text.
+		/// </summary>
+		public override string ToString()
+		{
+			return Text;
 		}
 
 		public new UltraTreeNode Parent

@@ -1079,9 +1079,9 @@ namespace QuickBuilder.ProjectResources
                 Group = (string)e.Value;
                 return;
             }
-            // While an EtherCAT slave is set, the current type is written back into e.Value, so
-            // the change is undone.
-            if (e.Property.Name.Equals("string") || e.Property.Name.Equals("any"))
+            // While an EtherCAT slave is set, a change of the type to string or any is undone:
+            // the current type is written back into e.Value.
+            if (e.Property.Name.Equals("type") && ((oType)e.Value == oType.@string || (oType)e.Value == oType.any))
             {
                 if (this is Variable || this is NVVariable)
                 {

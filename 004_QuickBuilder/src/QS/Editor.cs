@@ -5,9 +5,9 @@ using QuickBuilder.SFC;
 namespace QuickBuilder.QS
 {
     /// <summary>
-    /// The code pane (and, as EditorQB, the task editors). Each typed key goes to IntelliHelp,
-    /// which opens the member lists; when it reports a finished statement the code is parsed again
-    /// and the step editor shows the statement at the caret, as it does after a click. In the code
+    /// The code pane (and, as EditorQB, the task editors). Each change the user makes is parsed;
+    /// each typed key goes to IntelliHelp, which opens the member lists; when it reports a finished
+    /// statement the step editor shows the statement at the caret, as it does after a click. In the code
     /// pane Ctrl+N inserts a statement below (Ctrl+Shift+N above) through the step editor, Ctrl+E
     /// goes to the step editor and Ctrl+Shift+E to the diagram.
     /// </summary>
@@ -55,13 +55,27 @@ namespace QuickBuilder.QS
             if (doc == null)
                 return;
             if (parse)
-            {
-                if (doc.visualObject is SFCBase)
-                    doc.ParseUsingVisualObject();
-                else
-                    doc.Parse();
-            }
+                Parse(doc);
             QBMain.MainForm.stepEditor.loadStepByPosition(doc, SelectedView.Selection.StartOffset);
+        }
+
+        private static void Parse(QS4Document doc)
+        {
+            if (doc.visualObject is SFCBase)
+                doc.ParseUsingVisualObject();
+            else
+                doc.Parse();
+        }
+
+        /// <summary>
+        /// What the user types is parsed at once: errors are underlined and the names used are
+        /// handed to the page's resources.
+        /// </summary>
+        protected override void OnTextChanged(System.EventArgs e)
+        {
+            base.OnTextChanged(e);
+            if (Focused && QS4Document != null)
+                Parse(QS4Document);
         }
 
         /// <summary>
