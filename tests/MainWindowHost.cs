@@ -43,7 +43,7 @@ namespace Tests
 
 		/// <summary>
 		/// Answers for the next dialogs, in order: a button's text for a message box ("Yes", "No"),
-		/// a file name for the window's open or save dialog (null cancels it).
+		/// a file name for an open or save dialog (null cancels it).
 		/// </summary>
 		public static System.Collections.Generic.Queue<string> Answers = new System.Collections.Generic.Queue<string>();
 
@@ -72,13 +72,12 @@ namespace Tests
 					b.PerformClick();
 				}
 			}
-			if (QBMain.MainForm == null || Answers.Count == 0)
+			if (Answers.Count == 0)
 				return;
-			foreach (string name in new[] { "saveDialog", "openDialog" })
+			foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.GetType().Name == "DialogForm").ToList())
 			{
-				FileDialog d = (FileDialog)Get(QBMain.MainForm, name);
-				Form f = (Form)typeof(FileDialog).GetField("form", Any).GetValue(d);
-				if (f == null || !f.Visible)
+				FileDialog d = f.GetType().GetField("owner", Any).GetValue(f) as FileDialog;
+				if (d == null)
 					continue;
 				string file = Answers.Dequeue();
 				if (file == null)

@@ -52,12 +52,13 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// Clicks a menu item; the path starts at an item of the window's main menu or of one of
-		/// its toolbars.
+		/// Clicks a menu item; the path starts at an item of the window's main menu or, failing
+		/// that, of one of its toolbars.
 		/// </summary>
 		internal static void Menu(Control window, params string[] path)
 		{
-			Click(All(window).OfType<ToolStrip>().Single(s => s.Items.Cast<ToolStripItem>().Any(i => i.Text == path[0])).Items, path);
+			Click(All(window).OfType<ToolStrip>().Where(s => s.Items.Cast<ToolStripItem>().Any(i => i.Text == path[0]))
+				.OrderBy(s => s.Items[0].Text == "File" ? 0 : 1).First().Items, path);
 		}
 
 		/// <summary>
@@ -127,11 +128,23 @@ namespace Tests
 		/// <summary>
 		/// Presses and releases a mouse button at a point of a control.
 		/// </summary>
-		internal static void Mouse(Control c, MouseButtons button, System.Drawing.Point p)
+		internal static void Mouse(Control c, MouseButtons button, System.Drawing.Point p, int clicks = 1)
 		{
-			MouseEventArgs e = new MouseEventArgs(button, 1, p.X, p.Y, 0);
+			MouseEventArgs e = new MouseEventArgs(button, clicks, p.X, p.Y, 0);
 			typeof(Control).GetMethod("OnMouseDown", Any).Invoke(c, new object[] { e });
 			typeof(Control).GetMethod("OnMouseUp", Any).Invoke(c, new object[] { e });
+			Application.DoEvents();
+		}
+
+		/// <summary>
+		/// Presses the left button at one point of a control, moves to another and releases it.
+		/// </summary>
+		internal static void Drag(Control c, System.Drawing.Point from, System.Drawing.Point to)
+		{
+			typeof(Control).GetMethod("OnMouseDown", Any).Invoke(c, new object[] { new MouseEventArgs(MouseButtons.Left, 1, from.X, from.Y, 0) });
+			for (int i = 1; i <= 4; i++)
+				typeof(Control).GetMethod("OnMouseMove", Any).Invoke(c, new object[] { new MouseEventArgs(MouseButtons.Left, 0, from.X + (to.X - from.X) * i / 4, from.Y + (to.Y - from.Y) * i / 4, 0) });
+			typeof(Control).GetMethod("OnMouseUp", Any).Invoke(c, new object[] { new MouseEventArgs(MouseButtons.Left, 1, to.X, to.Y, 0) });
 			Application.DoEvents();
 		}
 

@@ -272,6 +272,11 @@ namespace QuickBuilder {
             break;
           projView.addObject((IVObject)new QuickBuilder.SFC.SFCMSB(), false, System.Drawing.PointF.Empty, true, 8);
           break;
+        case "SFC CSB":
+          if (edit_tabControl.ActiveTab.Index == edit_tabControl.Tabs.IndexOf("Editor"))
+            break;
+          projView.addObject((IVObject)new QuickBuilder.SFC.SFCCSB(), false, System.Drawing.PointF.Empty, true, 8);
+          break;
         case "Window-Project":
           udm.PaneFromKey("projTree").Show();
           break;

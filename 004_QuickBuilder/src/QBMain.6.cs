@@ -339,6 +339,19 @@ namespace QuickBuilder
                         cm.Add(mi);
                         cm.Show(this.projTree, e.X, e.Y);
                     }
+                    else if (node is SFCPageNode && node.Parent is ControllerNode)
+                    {
+                        SmartCM cm = new SmartCM(this.projIL);
+                        SmartMI mi = new SmartMI("Rename", "edit the page name", 16, node);
+                        mi.ToolClick += new ToolClickEventHandler(this.projTree_Context_Click);
+                        // A controller keeps at least one page.
+                        SmartMI mi2 = new SmartMI("Delete page", "delete the page and its diagram", 17, node);
+                        mi2.SharedProps.Enabled = node.Parent.Nodes.Count > 1;
+                        mi2.ToolClick += new ToolClickEventHandler(this.projTree_Context_Click);
+                        cm.Add(mi);
+                        cm.Add(mi2);
+                        cm.Show(this.projTree, e.X, e.Y);
+                    }
                     else if (node is DocumentNode)
                     {
                         SmartCM cm = new SmartCM(this.projIL);
@@ -475,6 +488,21 @@ namespace QuickBuilder
                             if (yesNo == DialogResult.Yes)
                             {
                                 QBProject.Instance.DebugPages.Nodes.Remove(tag);
+                                tag.dispose();
+                            }
+                            return;
+                        }
+                    case "Delete page":
+                        {
+                            SFCPageNode tag = (SFCPageNode)e.Tool.SharedProps.Tag;
+                            DialogResult yesNo = getYesNo("Are you sure you want to delete '" + tag.Text + "' ?");
+                            if (yesNo == DialogResult.Yes)
+                            {
+                                UltraTreeNode controller = tag.Parent;
+                                removeTabs(tag);
+                                controller.Nodes.Remove(tag);
+                                if (QBProject.Instance.SelectedPage == tag)
+                                    changePage(controller.Nodes[0]);
                                 tag.dispose();
                             }
                             return;

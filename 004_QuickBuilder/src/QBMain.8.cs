@@ -700,7 +700,8 @@ namespace QuickBuilder
 			List<UltraTab> rmlist = new List<UltraTab>();
 			foreach (UltraTab ut in sourceTabs.Tabs)
 			{
-				if (((ut.Tag as IVObject).Page.Equals(p)))
+				// A tab of an object already taken off its page has no page.
+				if (p.Equals((ut.Tag as IVObject).Page))
 				{
 					rmlist.Add(ut);
 				}

@@ -155,7 +155,9 @@ namespace Northwoods.Go
 
 		internal void RaiseChanged(GoChangedEventArgs e)
 		{
-			if (e.Hint == InsertedObject || e.Hint == RemovedObject)
+			// a part moved into a group that is not in a document yet keeps its PartID here, so
+			// the links read with it can still find it
+			if (e.Hint == InsertedObject || e.Hint == RemovedObject && e.GetValue(false) == null)
 				IndexParts(e.GoObject, e.Hint == InsertedObject);
 			OnChanged(e);
 		}

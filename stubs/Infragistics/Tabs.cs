@@ -215,7 +215,7 @@ namespace Infragistics.Win.UltraWinTabControl
 		public new UltraTab SelectedTab
 		{
 			get { return Tab(base.SelectedTab); }
-			set { base.SelectedTab = value == null ? null : value.TabPage; }
+			set { KeepFocus(() => base.SelectedTab = value == null ? null : value.TabPage); }
 		}
 
 		public UltraTab ActiveTab
@@ -255,13 +255,29 @@ namespace Infragistics.Win.UltraWinTabControl
 		{
 			TabPage selected = base.SelectedTab;
 			quiet = true;
-			TabPages.Clear();
-			foreach (UltraTab t in Tabs)
-				if (t.Visible)
-					TabPages.Add(t.TabPage);
-			if (selected != null && TabPages.Contains(selected))
-				base.SelectedTab = selected;
+			KeepFocus(() =>
+			{
+				TabPages.Clear();
+				foreach (UltraTab t in Tabs)
+					if (t.Visible)
+						TabPages.Add(t.TabPage);
+				if (selected != null && TabPages.Contains(selected))
+					base.SelectedTab = selected;
+			});
 			quiet = false;
+		}
+
+		/// <summary>
+		/// The framework's tab control takes the focus when its pages or selection change; the
+		/// control the user works in keeps it.
+		/// </summary>
+		private void KeepFocus(Action change)
+		{
+			Form form = FindForm();
+			Control focused = form == null ? null : form.ActiveControl;
+			change();
+			if (Focused && focused != null && focused != this)
+				focused.Focus();
 		}
 
 		protected override Control.ControlCollection CreateControlsInstance()

@@ -13,15 +13,16 @@ namespace QuickBuilder.SFC
                 return base.Text;
             }
             // base.Text is set first so that parents see the new value. When an SFCLink rejects
-            // the change, the text becomes null rather than its previous value, and the parent
-            // notifications below still run.
+            // the change, the text goes back to its previous value, and the parent notifications
+            // below still run.
             set {
+                string old = base.Text;
                 base.Text = value;
                 // A label with no parent skips all notifications.
                 if( Parent == null )
                     return; // Just incase we're being deleted
                 if( Parent is SFCLink && !( Parent as SFCLink ).TransitionChanged( this ) )
-                    base.Text = null; // Don't allow the change
+                    base.Text = old; // Don't allow the change
                 if( Parent is SFCBase )
                     ( Parent as SFCBase ).ConditionOrStepNameChanged( this );
                 if( Parent.Parent is SFCBase )
