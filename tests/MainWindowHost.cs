@@ -137,6 +137,22 @@ namespace Tests
 			m.udm.PaneFromKey("taskPanel").Close();
 			m.udm.PaneFromKey("projTree").Activate();
 			m.udm.PaneFromKey("stepEditor").Close();
+			SplitContainer editors = (SplitContainer)Get(m, "editorContainer");
+			editors.SplitterDistance = editors.Width - 30;
+			Set(m, "activeSyntaxEditor", Get(m, "syntaxEditor1"));
+			foreach (string name in new[] { "syntaxEditor1", "syntaxEditor2", "code" })
+			{
+				QuickBuilder.QS.Editor editor = (QuickBuilder.QS.Editor)Get(m, name);
+				editor.EditingScript = false;
+				editor.CurrentLineHighlightingVisible = true;
+				editor.RendererResolved.CurrentLineHighlightBackColor = Color.WhiteSmoke;
+			}
+			((TXTextControl.TextControl)Get(m, "instruct_textControl")).EditMode = TXTextControl.EditMode.ReadOnly;
+			((Control)Get(m, "DebuggerMSB")).Width = ((Control)Get(m, "Debugger")).Width / 2;
+			((Control)Get(m, "brk_Panel")).Width = ((Control)Get(m, "Brkpts_Panel")).Width / 3 * 2;
+			((ListBox)Get(m, "debugger_ListBox")).Items.Add("Check the 'Monitor Enable' checkbox to begin scanning MSB instruction execution.");
+			Set(m, "editorConsole", m.udm.PaneFromKey("wizardPanel"));
+			m.udm.PaneFromKey("wizardPanel").Text = "Output";
 			m.Show();
 			Application.DoEvents();
 			return m;

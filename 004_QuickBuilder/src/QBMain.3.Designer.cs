@@ -329,6 +329,9 @@ namespace QuickBuilder
             }
             else  // return to proj editor
             {
+                // what was typed in the task editors goes back into the steps
+                QBProject.syncEditorToProject();
+
                 if (debuggerEnabled)
                 {
                     edit_tabControl.ActiveTab.ActiveAppearance.BackColor = Color.Green;

@@ -782,6 +782,8 @@ namespace QuickBuilder
 			{
 				docLine = activeSyntaxEditor.SelectedView.CurrentDocumentLine;
 				offsetOut = docLine.StartOffset;
+				// On the title line or the first line below it the offset is 0.
+				offsetLine = offsetOut;
 				line = docLine.Text;
 			}
 			// Every step or task in the editor text opens with a title line of the form "//

@@ -152,8 +152,13 @@ namespace QuickBuilder.QS
         protected override void OnKeyPress(KeyPressEventArgs e)
         {
             base.OnKeyPress(e);
-            if (QS4Document != null && intelliHelp.handleIntelliPrompt(QS4Document, activeEditorTask, isMSB))
-                loadStepByPosition(true);
+            // The typed character joins the text only after this event, so IntelliHelp looks at
+            // it once the key has been handled.
+            BeginInvoke((MethodInvoker)delegate
+            {
+                if (QS4Document != null && intelliHelp.handleIntelliPrompt(QS4Document, activeEditorTask, isMSB))
+                    loadStepByPosition(true);
+            });
         }
 
         protected override void OnMouseUp(MouseEventArgs e)
