@@ -175,6 +175,11 @@ namespace Tests
 			Directory.Delete(Path.Combine(dir, "line1"), true);
 		}
 
+		static ToolStripComboBox Search(QBMain m)
+		{
+			return Ui.All(m.code.Parent.Parent).OfType<ToolStrip>().SelectMany(t => t.Items.OfType<ToolStripComboBox>()).Single();
+		}
+
 		[Fact]
 		public void ExitAnsweredNoKeepsTheWindowSettings()
 		{
@@ -182,6 +187,10 @@ namespace Tests
 			QBMain m = MainWindowHost.Open();
 			// the user drags the splitter of the right-hand panes
 			Ui.All(m).OfType<Infragistics.Win.UltraWinDock.WindowDockingArea>().Single(a => a.Dock == DockStyle.Right).Width = 350;
+			// and searches the code
+			string searched = Guid.NewGuid().ToString();
+			Search(m).Text = searched;
+			typeof(ToolStripComboBox).GetMethod("OnKeyDown", Ui.Any).Invoke(Search(m), new object[] { new KeyEventArgs(Keys.Return) });
 			string file = Path.Combine(NewFolder(), "line1.qbp");
 			MainWindowHost.Answers.Enqueue(file);
 			Ui.Menu(m, "File", "Save Project As...");
@@ -191,6 +200,9 @@ namespace Tests
 			Assert.Equal(file, Registry.CurrentUser.OpenSubKey(QBMain.registryLocation).GetValue("LastProject"));
 			m = MainWindowHost.Open();
 			Assert.Equal(350, Ui.All(m).OfType<Infragistics.Win.UltraWinDock.WindowDockingArea>().Single(a => a.Dock == DockStyle.Right).Width);
+			Search(m).DroppedDown = true;
+			Assert.Equal(searched, Search(m).Items[0]);
+			Search(m).DroppedDown = false;
 			m.Close();
 			QBMain.MainForm = shared;
 		}

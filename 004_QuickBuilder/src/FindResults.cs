@@ -96,11 +96,11 @@ namespace QuickBuilder {
             QBMain.MainForm.projView.Selection.Clear();
             QBMain.MainForm.projView.Selection.Add(qb);
             QBMain.MainForm.projView.ScrollRectangleToVisible(qb.Bounds);
-            QBMain.MainForm.projView.Selection.Clear();
         }
 
         public void replace(string s) {
-            string old = doc.Text;
+            // The transition as it is now: earlier replacements in it have moved this hit (bump).
+            string old = qb.RawBottomDestinationCondition;
             string pre = old.Substring(0, offset);
             string post = old.Substring(offset + length, old.Length - (offset + length));
             old = pre + s + post;

@@ -306,7 +306,7 @@ namespace QuickBuilder
           {
             if (page.Equals(spage))
             {
-              searchGoDocument(text, doc, page, table, stype, resOnly);
+              searchGoDocument(text, doc, page, table, stype, matchCase, resOnly);
             }
           }
           else
@@ -315,12 +315,12 @@ namespace QuickBuilder
             {
               if (controller.Equals(scontroller))
               {
-                searchGoDocument(text, doc, page, table, stype, resOnly);
+                searchGoDocument(text, doc, page, table, stype, matchCase, resOnly);
               }
             }
             else
             {
-              searchGoDocument(text, doc, page, table, stype, resOnly);
+              searchGoDocument(text, doc, page, table, stype, matchCase, resOnly);
             }
           }
         }
@@ -343,7 +343,7 @@ namespace QuickBuilder
         {
           if (page.Equals(spage))
           {
-            searchGoDocument(text, doc, page, table, stype, resOnly);
+            searchGoDocument(text, doc, page, table, stype, matchCase, resOnly);
           }
         }
         else
@@ -354,12 +354,12 @@ namespace QuickBuilder
             // UnassignedPages instead of a ControllerNode.
             if (QBProject.Instance.UnassignedPages.Equals(scontroller))
             {
-              searchGoDocument(text, doc, page, table, stype, resOnly);
+              searchGoDocument(text, doc, page, table, stype, matchCase, resOnly);
             }
           }
           else
           {
-            searchGoDocument(text, doc, page, table, stype, resOnly);
+            searchGoDocument(text, doc, page, table, stype, matchCase, resOnly);
           }
         }
       }
@@ -513,7 +513,7 @@ namespace QuickBuilder
     /// <param name="stype">search type</param>
     /// <param name="resOnly">resOnly</param>
     public static void searchGoDocument(string text, IGoCollection col, SFCPageNode page,
-      DataTable table, FindReplaceSearchType stype, bool resOnly)
+      DataTable table, FindReplaceSearchType stype, bool matchCase, bool resOnly)
     {
       foreach (GoObject go in col)
       {
@@ -523,13 +523,13 @@ namespace QuickBuilder
 
           // Each step is searched in three places (code, transition condition and internal code),
           // so one step can give several rows.
-          searchCode(text, qb, page, table, stype, resOnly);
-          searchTransition(text, qb, page, table, stype, resOnly);
-          searchInternal(text, qb, page, table, stype, resOnly);
+          searchCode(text, qb, page, table, stype, matchCase, resOnly);
+          searchTransition(text, qb, page, table, stype, matchCase, resOnly);
+          searchInternal(text, qb, page, table, stype, matchCase, resOnly);
         }
         else if (go is IGoCollection)
         {
-          searchGoDocument(text, go as IGoCollection, page, table, stype, resOnly);
+          searchGoDocument(text, go as IGoCollection, page, table, stype, matchCase, resOnly);
         }
       }
     }
@@ -544,13 +544,14 @@ namespace QuickBuilder
     /// <param name="stype">search type</param>
     /// <param name="resOnly">resOnly</param>
     public static void searchCode(string text, SFCBase qb, SFCPageNode page, DataTable table,
-      FindReplaceSearchType stype, bool resOnly)
+      FindReplaceSearchType stype, bool matchCase, bool resOnly)
     {
       Document doc = qb.Code as Document;
 
       FindReplaceOptions replacementOptions = new FindReplaceOptions();
       replacementOptions.FindText = text;
       replacementOptions.SearchType = stype;
+      replacementOptions.MatchCase = matchCase;
 
       FindReplaceResultSet search = doc.FindReplace.FindAll(replacementOptions);
 
@@ -591,7 +592,7 @@ namespace QuickBuilder
     /// <param name="stype">search type</param>
     /// <param name="resOnly">resOnly</param>
     public static void searchTransition(string text, SFCBase qb, SFCPageNode page,
-      DataTable table, FindReplaceSearchType stype, bool resOnly)
+      DataTable table, FindReplaceSearchType stype, bool matchCase, bool resOnly)
     {
       string code = qb.RawBottomDestinationCondition;
       if (code == null)
@@ -608,8 +609,9 @@ namespace QuickBuilder
       FindReplaceOptions replacementOptions = new FindReplaceOptions();
       replacementOptions.FindText = text;
       replacementOptions.SearchType = stype;
-      // This overrides the line above, so transition conditions are always searched as plain text,
-      // whatever search type the user chose.
+      replacementOptions.MatchCase = matchCase;
+      // This overrides the search type set above, so transition conditions are always searched as
+      // plain text, whatever search type the user chose.
       replacementOptions.SearchType = FindReplaceSearchType.Normal;
 
       FindReplaceResultSet search = doc.FindReplace.FindAll(replacementOptions);
@@ -650,7 +652,7 @@ namespace QuickBuilder
     /// <param name="stype">search type</param>
     /// <param name="resOnly">resOnly</param>
     public static void searchInternal(string text, SFCBase qb, SFCPageNode page, 
-      DataTable table, FindReplaceSearchType stype, bool resOnly)
+      DataTable table, FindReplaceSearchType stype, bool matchCase, bool resOnly)
     {
       string code = qb.RawCodeAsText;
       if (code == null)
@@ -667,6 +669,7 @@ namespace QuickBuilder
       FindReplaceOptions replacementOptions = new FindReplaceOptions();
       replacementOptions.FindText = text;
       replacementOptions.SearchType = stype;
+      replacementOptions.MatchCase = matchCase;
 
       FindReplaceResultSet search = doc.FindReplace.FindAll(replacementOptions);
 

@@ -20,6 +20,7 @@ namespace QuickBuilder {
                     e.Handled = true;
                     Infragistics.Win.UltraWinToolbars.ComboBoxTool cbox = (Infragistics.Win.UltraWinToolbars.ComboBoxTool)e.Tool;
                     QBMain.MainForm.code.Find((string)cbox.Value, true, 0);
+                    manageFindSelections((string)cbox.Value);
                     break;
             }
         }

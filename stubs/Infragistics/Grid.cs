@@ -134,6 +134,19 @@ namespace Infragistics.Win.UltraWinGrid
 				AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
 		}
 
+		/// <summary>
+		/// A cell holding an object of the program's shows what the object says of itself.
+		/// </summary>
+		protected override void OnCellFormatting(DataGridViewCellFormattingEventArgs e)
+		{
+			base.OnCellFormatting(e);
+			if (!e.FormattingApplied && e.Value != null && !(e.Value is IConvertible) && e.DesiredType == typeof(string))
+			{
+				e.Value = e.Value.ToString();
+				e.FormattingApplied = true;
+			}
+		}
+
 		protected override void OnCellDoubleClick(DataGridViewCellEventArgs e)
 		{
 			base.OnCellDoubleClick(e);

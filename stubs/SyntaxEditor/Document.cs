@@ -674,6 +674,7 @@ namespace ActiproSoftware.SyntaxEditor
 	{
 		public string FindText;
 		public FindReplaceSearchType SearchType;
+		public bool MatchCase;
 	}
 
 	public class FindReplaceResult
@@ -706,7 +707,7 @@ namespace ActiproSoftware.SyntaxEditor
 			else if (options.SearchType == FindReplaceSearchType.Wildcards)
 				p = Regex.Escape(p).Replace(@"\*", ".*").Replace(@"\?", ".");
 			FindReplaceResultSet set = new FindReplaceResultSet();
-			foreach (Match m in Regex.Matches(document.Text, p, RegexOptions.IgnoreCase))
+			foreach (Match m in Regex.Matches(document.Text, p, options.MatchCase ? RegexOptions.None : RegexOptions.IgnoreCase))
 			{
 				if (m.Length == 0)
 					continue;
