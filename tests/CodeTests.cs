@@ -15,7 +15,7 @@ namespace Tests
 	/// </summary>
 	public class CodeTests
 	{
-		static string Errors()
+		internal static string Errors()
 		{
 			return string.Join(" | ", Enumerable.Range(0, QS4ErrorDS.Instance.Count).Select(i => QS4ErrorDS.Instance[i]).Select(e => e.Message + " @ " + e.Component));
 		}

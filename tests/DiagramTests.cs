@@ -29,7 +29,7 @@ namespace Tests
 				o is IVObject ? o.GetType().Name.Substring(3) + ":" + ((IVObject)o).ID : null).Where(s => s != null).OrderBy(s => s, StringComparer.Ordinal));
 		}
 
-		static Point At(QBView v, GoObject o)
+		internal static Point At(QBView v, GoObject o)
 		{
 			Rectangle r = v.ConvertDocToView(o.Bounds);
 			return new Point(r.X + r.Width / 2, r.Y + r.Height / 2);
@@ -38,7 +38,7 @@ namespace Tests
 		/// <summary>
 		/// Double-clicks a text in the diagram and types into its in-place editor.
 		/// </summary>
-		static void EditText(QBView v, GoObject text, string value)
+		internal static void EditText(QBView v, GoObject text, string value)
 		{
 			Ui.Mouse(v, MouseButtons.Left, At(v, text), 2);
 			TextBox editor = v.Controls.OfType<TextBox>().Single();

@@ -98,6 +98,8 @@ namespace Tests
 				answer.Tick += AnswerMessageBoxes;
 				answer.Start();
 			}
+			// QBMain.Run's first step: the component libraries' keys and settings
+			typeof(QBMain).GetMethod("loadLicensing", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
 			QBMain m = (QBMain)FormatterServices.GetUninitializedObject(typeof(QBMain));
 			typeof(Form).GetConstructor(Type.EmptyTypes).Invoke(m, null);
 			Set(m, "originalLayout", new MemoryStream());
@@ -108,6 +110,18 @@ namespace Tests
 			foreach (string pane in new[] { "proj_rscPanelPinned", "proj_propPanelPinned", "editor_rscPanelPinned", "editor_propPanelPinned", "editor_taskPanelPinned", "editor_wizardPanelPinned" })
 				Set(m, pane, true);
 			QBMain.MainForm = m;
+			Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(QBMain.registrySupportLocation);
+			if (key != null) {
+				m.QuickBuilderSupportDirectory = key.GetValue("InstallLocation") as string;
+				if (m.QuickBuilderSupportDirectory != null) {
+					m.QuickBuilderSupportDirectory = m.QuickBuilderSupportDirectory + @"5X00\";
+					if (!new System.IO.FileInfo(m.QuickBuilderSupportDirectory + "CoreFunc.o").Exists) {
+						m.QuickBuilderSupportDirectory = null;
+					} else {
+						m.QuickBuilderSupportDate = new System.IO.FileInfo(m.QuickBuilderSupportDirectory + "CoreFunc.o").CreationTimeUtc;
+					}
+				}
+			}
 			Set(m, "mruManager", new QuickBuilder.Util.MRUManager(QBMain.registryLocation));
 
 			Call(m, "InitializeComponent");

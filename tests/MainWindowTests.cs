@@ -13,7 +13,14 @@ namespace Tests
 {
 	public class MainWindowTests
 	{
-		internal static readonly Lazy<QBMain> Window = new Lazy<QBMain>(MainWindowHost.Open);
+		internal static readonly Lazy<QBMain> Window = new Lazy<QBMain>(() =>
+		{
+			// the Support package (and Visual Studio's C tools) as the build leaves them beside the tests
+			string here = Path.GetDirectoryName(typeof(MainWindowTests).Assembly.Location) + "/";
+			Microsoft.Win32.Registry.SetValue(@"HKEY_LOCAL_MACHINE\" + QBMain.registrySupportLocation, "InstallLocation", here + "Support/");
+			Microsoft.Win32.Registry.SetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\VisualStudio\14.0\Setup\VC", "ProductDir", here + "VC/");
+			return MainWindowHost.Open();
+		});
 
 		/// <summary>
 		/// The window with a new, empty project, as File > New Project leaves it.

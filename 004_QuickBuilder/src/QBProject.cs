@@ -771,8 +771,8 @@ namespace QuickBuilder
                 QBMain.MainForm.openQS4ErrorWindow();
                 QBMain.MainForm.utm.Tools["Publish and Run All"].SharedProps.Enabled = true;
                 QS4ErrorDS.Instance.addError(new QS4ErrorInfo(QS.QS4ErrorType.informational, "Translation Time (NO ERRORS): " + String.Format("{0:####0.00} sec(s)", tDelta.TotalSeconds), 0));
-                ControllerNode ctlr = (ControllerNode)pages.Nodes[0];
-                if (ctlr.Controller.AutoSaveProject)
+                ControllerNode ctlr = pages.Nodes.Count > 0 ? (ControllerNode)pages.Nodes[0] : null;
+                if (ctlr != null && ctlr.Controller.AutoSaveProject)
                 {
                     retValue = true;
                 }

@@ -38,7 +38,7 @@ namespace QuickBuilder.QS
             if (!checkedRegistry)
             {
                 checkedRegistry = true;
-                RegistryKey QBreg = Registry.CurrentUser.OpenSubKey("Software\\RenbeRio\\QuickBuilder");
+                RegistryKey QBreg = Registry.CurrentUser.OpenSubKey(QBMain.registryLocation);
 
                 if (QBreg != null)
                 {

@@ -44,7 +44,8 @@ namespace QuickBuilder.QS
                 cmd.StartInfo.FileName = CompilerDir + executable;
             }
 
-            cmd.StartInfo.WorkingDirectory = CompilerDir;
+            // The folder may be written with backslashes, which a Mono child can't change into.
+            cmd.StartInfo.WorkingDirectory = CompilerDir.Replace('\\', Path.DirectorySeparatorChar);
             
             cmd.StartInfo.Arguments = args;
             cmd.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
