@@ -14,6 +14,10 @@ namespace Tests
 	{
 		public const string Host = "127.0.0.1";
 		public readonly string SymbolFile = Path.GetTempFileName();
+		/// <summary>
+		/// The controller's disk (its FTP root).
+		/// </summary>
+		public readonly string Root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
 		Process process;
 
 		public ControllerStandIn()
@@ -26,7 +30,7 @@ namespace Tests
 				"2010,0," + (BinaryConnection.ISREGISTER | BinaryConnection.VARIANT_INTEGER) + ",start_button",
 			});
 			string exe = typeof(Controller.Controller).Assembly.Location;
-			process = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" --symbols \"" + SymbolFile + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
+			process = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" --symbols \"" + SymbolFile + "\" --root \"" + Root + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
 			process.StandardOutput.ReadLine();
 		}
 

@@ -21,7 +21,7 @@ namespace Tests
 			Ui.Type(node, name);
 		}
 
-		static T Add<T>(QBMain m, string tool, string code = null) where T : SFCBase
+		internal static T Add<T>(QBMain m, string tool, string code = null) where T : SFCBase
 		{
 			Ui.Toolbar(m, tool);
 			T added = (T)m.projView.Selection.Primary;
@@ -36,7 +36,7 @@ namespace Tests
 		/// <summary>
 		/// A controller of that kind and name with a variable and a start task.
 		/// </summary>
-		static UltraTreeNode Controller(QBMain m, string kind, string name, string variable)
+		internal static UltraTreeNode Controller(QBMain m, string kind, string name, string variable)
 		{
 			Ui.RightClick(m, QBProject.Instance.Controllers, "New", kind);
 			UltraTreeNode ctl = QBProject.Instance.Controllers.Nodes[QBProject.Instance.Controllers.Nodes.Count - 1];
@@ -53,7 +53,7 @@ namespace Tests
 		/// <summary>
 		/// Saves the project as line1.qbp in a new folder, translates it and returns the folder.
 		/// </summary>
-		static string Translate(QBMain m)
+		internal static string Translate(QBMain m)
 		{
 			string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
 			Directory.CreateDirectory(dir);
@@ -61,6 +61,17 @@ namespace Tests
 			Ui.Menu(m, "File", "Save Project As...");
 			Ui.Toolbar(m, "Translate");
 			return Path.Combine(dir, "line1");
+		}
+
+		/// <summary>
+		/// A translated project: controller Press at the stand-in's address, a start task and a step.
+		/// </summary>
+		internal static string Translated(QBMain m, out UltraTreeNode press)
+		{
+			press = Controller(m, "CTL-3 (programmable controller)", "Press", "count");
+			Ui.Prop(m, press, "Address", ControllerStandIn.Host);
+			Add<SFCStep>(m, "Step", "count = count + 1;\n");
+			return Translate(m);
 		}
 
 		static string[] Archive(string file)
@@ -142,6 +153,32 @@ namespace Tests
 			Assert.Equal(0, QS4ErrorDS.Instance.ErrorCount);
 			Assert.Contains("[0004]\tname_step0", File.ReadAllText(dir + "/Press/qs2.txt"));
 			Assert.Equal(new[] { "MANIFEST", "V0.000", "_version.ver", "qs2.dso", "qs4.cex" }, Archive(dir + "/Press/project.gz"));
+		}
+
+		[Fact]
+		public void PublishReportsAStoppedControllerAndAsksNothingOfOneWithoutEtherCat()
+		{
+			QBMain m = MainWindowTests.Fresh();
+			UltraTreeNode press;
+			Translated(m, out press);
+			Ui.Toolbar(m, "Publish and Run All");
+			Assert.Equal("Controller 'Press' : Couldn't determine Firmware version via telnet (offline?) @ Project", CodeTests.Errors());
+
+			System.Diagnostics.Process device = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono",
+				"\"" + typeof(Controller.Controller).Assembly.Location + "\" --ethercat \"\" --root \"" + Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()) + "\"")
+				{ UseShellExecute = false, RedirectStandardOutput = true });
+			try
+			{
+				device.StandardOutput.ReadLine();
+				MainWindowHost.Messages.Clear();
+				Ui.Toolbar(m, "Publish and Run All");
+				Assert.Empty(MainWindowHost.Messages);
+				Assert.EndsWith("SUCCESS ['Press']:  Project downloaded and started @ Project", CodeTests.Errors());
+			}
+			finally
+			{
+				device.Kill();
+			}
 		}
 	}
 }

@@ -2147,7 +2147,7 @@ namespace QuickBuilder
                         tel.WaitForText(ctlr.Controller.telnetPrompt());
                         tel.SendText("12306=1");
                         tel.WaitForText(ctlr.Controller.telnetPrompt());
-                        type = tel.FindStringBetween("EtherCAT Slave enabled", "\r\n", "X");
+                        type = tel.FindStringBetween("EtherCAT Slave enabled", "\r\n", null);
                         if (type != null)
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(QS.QS4ErrorType.informational, String.Format("Controller EtherCAT Slave enabled {0}", type), 0));

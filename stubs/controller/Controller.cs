@@ -2,9 +2,11 @@
 // the register link over UDP and TCP (framing in 002_LorriRio/src/BinaryNetwork.cs, port 21900 or
 // --port N) and discovery on UDP 21896. Registers, objects and axis properties live in memory;
 // the symbol table is read from --symbols FILE (lines "register,property,type,name"), read again
-// when the file changes, and each read gives the table a new GUID. A capture samples, once a
+// when the file changes, and each read gives the table a new GUID, until a program runs. A capture samples, once a
 // tick (register 9989, ms), the eight channels named by the capture settings and the digital
 // inputs 2001..2064 and outputs 1001..1064; a triggered one waits until input 2001 is set.
+// The command line (TCP 23, --telnet-port) and FTP (TCP 21, --ftp-port; 0 turns either off) are
+// in CommandLine.cs.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,7 +18,7 @@ using LorriRio;
 
 namespace Controller
 {
-	public class Controller
+	public partial class Controller
 	{
 		const int OBJ = BinaryConnection.SPECIAL_QS4_OBJECT_REGISTER;
 		const int AXIS = BinaryConnection.IPO_ACCESS_VARIABLE;
@@ -34,13 +36,27 @@ namespace Controller
 
 		public static void Main(string[] args)
 		{
-			int port = BinaryNetwork.defaultPort;
+			int port = BinaryNetwork.defaultPort, telnetPort = 23, ftpPort = 21;
 			Controller c = new Controller();
+			c.root = Path.Combine(Path.GetTempPath(), "controller-" + System.Diagnostics.Process.GetCurrentProcess().Id);
 			for (int i = 0; i + 1 < args.Length; i += 2)
 			{
 				if (args[i] == "--port") port = int.Parse(args[i + 1]);
 				if (args[i] == "--symbols") c.symbolFile = args[i + 1];
+				if (args[i] == "--telnet-port") telnetPort = int.Parse(args[i + 1]);
+				if (args[i] == "--ftp-port") ftpPort = int.Parse(args[i + 1]);
+				if (args[i] == "--root") c.root = args[i + 1];
+				if (args[i] == "--password") c.password = args[i + 1];
+				if (args[i] == "--target") c.target = args[i + 1];
+				if (args[i] == "--firmware") c.firmware = args[i + 1];
+				if (args[i] == "--monitor") c.monitor = args[i + 1];
+				if (args[i] == "--intime") c.intime = args[i + 1];
+				if (args[i] == "--ethercat") c.ethercat = args[i + 1];
 			}
+			Directory.CreateDirectory(c.root + "/_system");
+			Directory.CreateDirectory(c.root + "/ramdisk");
+			if (telnetPort > 0) c.serveCommandLine(telnetPort);
+			if (ftpPort > 0) c.serveFtp(ftpPort);
 			for (int i = 0; i < 8; i++) c.captureSettings[i * 3 + 2] = -1;
 			c.cells[Tuple.Create(9989, 0, 0)] = 10;	// tick, ms
 			c.serve(port);
@@ -52,6 +68,7 @@ namespace Controller
 			UdpClient udp = new UdpClient(new IPEndPoint(local, port));
 			UdpClient discovery = new UdpClient(new IPEndPoint(local, 21896));
 			TcpListener tcp = new TcpListener(local, port);
+			tcp.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
 			tcp.Start();
 			new Thread(() => { while (true) acceptOne(tcp.AcceptTcpClient()); }) { IsBackground = true }.Start();
 			new Thread(() =>

@@ -4,10 +4,11 @@
 // copied as. It checks no C semantics and makes no machine code:
 // - gcc/cl check that the brackets of each C file balance (errors as "file:line: error: ...") and
 //   write an object file: one line "T|D|C name size" for each function, initialised and
-//   uninitialised variable defined at file level, size in bytes of its text;
+//   uninitialised variable defined at file level, size in bytes of its text; an initialised one
+//   ends with " = " and its initialiser on one line, the names #defined in the file replaced;
 // - ld reads the objects (*.o in its folder), the first ORIGIN of the linker script (-T), refuses a
 //   name defined twice, lays text and data out from ORIGIN as .reset and the rest as .common, and
-//   writes the map (-Map) and the image (-o): one line "0xaddress name size" a symbol;
+//   writes the map (-Map) and the image (-o): one line "0xaddress name size[ = initialiser]" a symbol;
 // - objcopy writes the image as Motorola S-records (-O srec, S3 lines from the image's first
 //   address) or as a little-endian ELF file (an ELF header and the image);
 // - specmem reads the S-records, checks their sums and writes the .cex file: "CEX1", the load
@@ -84,7 +85,8 @@ namespace Toolchain
 		/// </summary>
 		static string scan(string text, List<string> symbols)
 		{
-			StringBuilder clean = new StringBuilder(text);
+			StringBuilder clean = new StringBuilder(text), bare = new StringBuilder(text);
+			Dictionary<string, string> defines = new Dictionary<string, string>();
 			for (int i = 0; i < clean.Length; i++)
 			{
 				char c = clean[i];
@@ -99,6 +101,8 @@ namespace Toolchain
 					end = i;
 					while (end < text.Length && text[end] != '\n') end += text[end] == '\\' ? 2 : 1;
 					end--;
+					Match d = Regex.Match(text.Substring(i, end - i + 1), @"^#\s*define\s+(\w+)[ \t]+(.*?)\s*$");
+					if (d.Success) defines[d.Groups[1].Value] = d.Groups[2].Value;
 				}
 				else if (c == '"' || c == '\'')
 				{
@@ -108,10 +112,11 @@ namespace Toolchain
 				}
 				if (end < i) continue;
 				for (int j = i; j <= end; j++)
-					if (clean[j] != '\n') clean[j] = ' ';
+					if (clean[j] != '\n') clean[j] = c == '"' || c == '\'' ? ' ' : bare[j] = ' ';
 				i = end;
 			}
 			string code = clean.ToString();
+			text = bare.ToString();
 			Stack<int> open = new Stack<int>();
 			int statement = 0, body = -1;
 			string name = null;
@@ -142,7 +147,7 @@ namespace Toolchain
 				}
 				else if (c == ';' && open.Count == 0)
 				{
-					define(code.Substring(statement, i - statement), symbols);
+					define(code.Substring(statement, i - statement), text.Substring(statement, i - statement), defines, symbols);
 					statement = i + 1;
 				}
 			}
@@ -151,7 +156,7 @@ namespace Toolchain
 		}
 
 		// a variable defined at file level: "int a[] = { 1, 2 }" is data, "TASK t" common
-		static void define(string statement, List<string> symbols)
+		static void define(string statement, string source, Dictionary<string, string> defines, List<string> symbols)
 		{
 			string s = Regex.Replace(statement, @"\s+", " ").Trim();
 			if (s.Length == 0 || s.StartsWith("typedef") || s.StartsWith("extern") || Regex.IsMatch(s, @"^(struct|union|enum) \w+ ?\{.*\}$")) return;
@@ -160,7 +165,11 @@ namespace Toolchain
 			if (declarator.Contains("(") && !declarator.Contains("(*")) return;
 			Match m = Regex.Match(declarator, @"(\w+)\s*(\[[^\]]*\]\s*)*\)?\s*$");
 			if (!m.Success) return;
-			symbols.Add((equals < 0 ? "C " : "D ") + m.Groups[1].Value + " " + (equals < 0 ? 4 : s.Length - equals));
+			if (equals < 0)
+				symbols.Add("C " + m.Groups[1].Value + " 4");
+			else
+				symbols.Add("D " + m.Groups[1].Value + " " + (s.Length - equals) + " = " + Regex.Replace(Regex.Replace(source.Substring(statement.IndexOf('=') + 1), @"\s+", " ").Trim(),
+					@"\b\w+\b", w => defines.ContainsKey(w.Value) ? defines[w.Value] : w.Value));
 		}
 
 		static bool firstOnLine(string text, int index)
@@ -201,7 +210,7 @@ namespace Toolchain
 				string[] lines = File.ReadAllLines(o).Where(l => !l.StartsWith(";")).ToArray();
 				foreach (string l in lines)
 				{
-					string[] f = l.Split(' ');
+					string[] f = l.Split(new[] { ' ' }, 4);
 					if (defined.ContainsKey(f[1]) && f[0] != "C")
 					{
 						Console.Error.WriteLine(Path.GetFileNameWithoutExtension(o) + ".c: multiple definition of `" + f[1] + "' (first defined in " + defined[f[1]] + ")");
@@ -214,7 +223,7 @@ namespace Toolchain
 						continue;
 					}
 					map.Add(string.Format("                0x{0:x8}                {1}", address, f[1]));
-					image.Add(string.Format("0x{0:x8} {1} {2}", address, f[1], f[2]));
+					image.Add(string.Format("0x{0:x8} {1} {2}", address, f[1], f.Length > 3 ? f[2] + " " + f[3] : f[2]));
 					address += (long.Parse(f[2]) + 3) / 4 * 4;
 				}
 			}
