@@ -32,7 +32,7 @@ namespace Tests
 		/// <summary>
 		/// What the controller's command line answers to a command.
 		/// </summary>
-		static string Ask(string command)
+		internal static string Ask(string command)
 		{
 			ScriptingTelnet tel = new ScriptingTelnet(ControllerStandIn.Host, 23, 5000);
 			Assert.True(tel.Connect());

@@ -180,5 +180,34 @@ namespace Tests
 				device.Kill();
 			}
 		}
+
+		static T Field<T>(object o, string name)
+		{
+			return (T)o.GetType().GetField(name, Ui.Any).GetValue(o);
+		}
+
+		[Fact]
+		public void ExplorersReportAControllerThatDoesNotAnswer()
+		{
+			QBMain m = MainWindowTests.Fresh();
+			UltraTreeNode press;
+			Translated(m, out press);
+			ControllerResource c = (ControllerResource)press;
+			Ui.RightClick(m, press, "Controller Explorer");
+			for (int i = 0; i < 40 && Field<CTCThreadLib.Threading.WorkQueue>(c.ceWindow, "work").Count > 0; i++)
+			{
+				System.Windows.Forms.Application.DoEvents();
+				System.Threading.Thread.Sleep(50);
+			}
+			Assert.Equal("Unable to connect to controller: Refresh connection to reconnect", Field<System.Windows.Forms.ToolStripItem>(c.ceWindow, "statusText").Text);
+			Assert.True(Field<System.Windows.Forms.ToolStripItem>(c.ceWindow, "refreshButton").Enabled);
+			Ui.RightClick(m, press, "BACnet Explorer");
+			Ui.RightClick(m, press, "EtherCAT Explorer");
+			c.openEtherCATLicense(1, 1);
+			c.openUserOptions(1, 1);
+			Assert.Equal(new[] { "ERROR:  No connection.", "ERROR:  No connection.", "ERROR:  No connection.", "ERROR:  No connection." }, new[] {
+				Field<System.Windows.Forms.ToolStripItem>(c.beWindow, "statusWindow").Text, Field<System.Windows.Forms.ToolStripItem>(c.ecWindow, "statusWindow").Text,
+				Field<System.Windows.Forms.Control>(c.lcWindow, "Status_textBox").Text, Field<System.Windows.Forms.Control>(c.userWindow, "Status_textBox").Text });
+		}
 	}
 }

@@ -328,7 +328,7 @@ namespace Infragistics.Win.UltraWinTree
 			{
 				selected = value;
 				if (TreeView != null && value)
-					TreeView.SelectedNode = this;
+					((UltraTree)TreeView).SelectNode(this);
 				else if (TreeView != null && TreeView.SelectedNode == this)
 					TreeView.SelectedNode = null;
 			}
@@ -403,6 +403,9 @@ namespace Infragistics.Win.UltraWinTree
 		/// </summary>
 		internal void Sync()
 		{
+			// a node is shown once it is in a tree (the derived node's Text may not be ready before)
+			if (TreeView == null)
+				return;
 			string text = Text;
 			if (base.Text != text)
 				base.Text = text;
@@ -450,7 +453,7 @@ namespace Infragistics.Win.UltraWinTree
 		public UltraTreeNode ActiveNode
 		{
 			get { return SelectedNode as UltraTreeNode; }
-			set { SelectedNode = value; }
+			set { SelectNode(value); }
 		}
 
 		public new UIElementBorderStyle BorderStyle
@@ -486,9 +489,30 @@ namespace Infragistics.Win.UltraWinTree
 				PropertyChanged(this, new PropertyChangedEventArgs(info));
 		}
 
+		// Infragistics raises AfterSelect when a node is selected, also before the tree is shown;
+		// the TreeView raises it only once its handle exists, so it is raised here then and not again
+		private TreeNode early;
+
+		internal void SelectNode(UltraTreeNode node)
+		{
+			SelectedNode = node;
+			if (!IsHandleCreated && node != null)
+			{
+				early = node;
+				OnAfterSelect(new TreeViewEventArgs(node));
+			}
+		}
+
 		protected override void OnAfterSelect(TreeViewEventArgs e)
 		{
 			base.OnAfterSelect(e);
+			if (IsHandleCreated && early != null)
+			{
+				bool repeated = e.Node == early;
+				early = null;
+				if (repeated)
+					return;
+			}
 			if (AfterSelect != null)
 				AfterSelect(this, new SelectEventArgs(SelectedNodes));
 			if (AfterActivate != null)

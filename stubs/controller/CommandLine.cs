@@ -5,7 +5,8 @@
 // its reply lines and the prompt; "quit" ends the session. The versions it reports are settings
 // (--firmware, --monitor, --intime, --ethercat "" for no EtherCAT slave); "run project" reads the
 // program archive stored on the disk and from then on serves the program's symbol table (from its
-// image, qs4.cex or qs4RSL.rsl) over the register link.
+// image, qs4.cex or qs4RSL.rsl) over the register link; "reset" starts the startup project again.
+// The BACnet and EtherCAT commands are in Devices.cs.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -119,6 +120,11 @@ namespace Controller
 				case "get startup project": return startup == null ? "ERROR: No startup project" : "SUCCESS:  Startup project - " + startup;
 				case "clear startup project": startup = null; return "SUCCESS:  Startup project cleared";
 				case "get status": return "Program Status = " + (running == null ? "Stopped" : "Running " + running);
+				case "set restart": return running == null ? "ERROR: No program" : run(running).Replace("Running", "Controller program restarted,");
+				case "reset":
+					running = null;
+					if (startup != null) run(startup);
+					return "Rebooting controller via Monitor";
 			}
 			if (cmd.StartsWith("md5 ") || cmd.StartsWith("set startup project ") || cmd.StartsWith("run project "))
 			{
@@ -133,7 +139,7 @@ namespace Controller
 				}
 				return run(path);
 			}
-			return "ERROR: Unknown command '" + cmd + "'";
+			return devices(cmd) ?? "ERROR: Unknown command '" + cmd + "'";
 		}
 
 		/// <summary>

@@ -37,6 +37,7 @@ namespace Controller
 		public static void Main(string[] args)
 		{
 			int port = BinaryNetwork.defaultPort, telnetPort = 23, ftpPort = 21;
+			string device = Path.Combine(Path.GetDirectoryName(typeof(Controller).Assembly.Location), "device.txt");
 			Controller c = new Controller();
 			c.root = Path.Combine(Path.GetTempPath(), "controller-" + System.Diagnostics.Process.GetCurrentProcess().Id);
 			for (int i = 0; i + 1 < args.Length; i += 2)
@@ -52,9 +53,14 @@ namespace Controller
 				if (args[i] == "--monitor") c.monitor = args[i + 1];
 				if (args[i] == "--intime") c.intime = args[i + 1];
 				if (args[i] == "--ethercat") c.ethercat = args[i + 1];
+				if (args[i] == "--device") device = args[i + 1];
 			}
+			c.readDevices(device);
 			Directory.CreateDirectory(c.root + "/_system");
 			Directory.CreateDirectory(c.root + "/ramdisk");
+			// the folder for files to and from EtherCAT slaves, also linked into the ram disk
+			Directory.CreateDirectory(c.root + "/_system/files/foe");
+			System.Diagnostics.Process.Start("ln", "-sfn ../_system/files/foe \"" + c.root + "/ramdisk/_FOE\"").WaitForExit();
 			if (telnetPort > 0) c.serveCommandLine(telnetPort);
 			if (ftpPort > 0) c.serveFtp(ftpPort);
 			for (int i = 0; i < 8; i++) c.captureSettings[i * 3 + 2] = -1;

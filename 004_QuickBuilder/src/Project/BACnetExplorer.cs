@@ -574,6 +574,7 @@ namespace QuickBuilder.Project
 
             work = new WorkQueue();
             BACnetDiscovery = "";
+            update_Response = "";
             work.Add(new BeUpdateTelnetInfo(this));
 
 			work.WaitAll();
@@ -584,7 +585,7 @@ namespace QuickBuilder.Project
             root.CollapseAll();
 			updateValueButton.Enabled = false;
 			refreshValueButton.Enabled = false;
-			setStatusText("");
+			setStatusText(update_Response);
 		}
 		private void refreshDiscovery()
 		{
@@ -594,6 +595,7 @@ namespace QuickBuilder.Project
 
             work = new WorkQueue();
             BACnetDiscovery = "";
+            update_Response = "";
             work.Add(new BeUpdateTelnetInfo(this));
             
             work.WaitAll();
@@ -602,7 +604,7 @@ namespace QuickBuilder.Project
 			refreshAndSelectNode (root);
             refreshAll();
             root.CollapseAll();
-			setStatusText("");
+			setStatusText(update_Response);
 		}
 
 		public void updateTitle (ControllerResource cnode)

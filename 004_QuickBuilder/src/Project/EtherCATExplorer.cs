@@ -678,6 +678,7 @@ namespace QuickBuilder.Project
                     }
 
                     ce.update_Response = "ERROR:  No connection.";
+                    ce.EtherCATDiscovery = ce.update_Response;
                     return;
                 }
                 catch (Exception ex)

@@ -1,0 +1,156 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Infragistics.Win.UltraWinTree;
+using QuickBuilder;
+using QuickBuilder.ProjectResources;
+using Xunit;
+
+namespace Tests
+{
+	[Collection("publish")]
+	public class ExplorerTests
+	{
+		readonly ControllerStandIn controller;
+
+		public ExplorerTests(ControllerStandIn controller)
+		{
+			this.controller = controller;
+		}
+
+		static T Field<T>(object o, string name)
+		{
+			return (T)o.GetType().GetField(name, Ui.Any).GetValue(o);
+		}
+
+		/// <summary>
+		/// Lets the window's queued work (connect, list, commands) finish.
+		/// </summary>
+		static void Settle(Form f)
+		{
+			CTCThreadLib.Threading.WorkQueue work = Field<CTCThreadLib.Threading.WorkQueue>(f, "work");
+			for (int i = 0; i < 400 && (work.Count > 0 || i < 4); i++)
+			{
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(25);
+			}
+		}
+
+		static void Click(Form f, string button)
+		{
+			Field<Control>(f, button).Focus();
+			((IButtonControl)Field<Control>(f, button)).PerformClick();
+			Settle(f);
+		}
+
+		[Fact]
+		public void ControllerExplorerListsUploadsAndDeletes()
+		{
+			QBMain m = MainWindowTests.Fresh();
+			UltraTreeNode press;
+			TranslateTests.Translated(m, out press);
+			Ui.RightClick(m, press, "Publish");
+			Ui.RightClick(m, press, "Controller Explorer");
+			Form ce = ((ControllerResource)press).ceWindow;
+			Settle(ce);
+			UltraTree tree = Field<UltraTree>(ce, "tree");
+			Assert.Equal("Controller[_system[files[foe],project (cached)[_version.ver,V0.000],project.sym],ramdisk]", Ui.Tree(tree.Nodes[0]));
+			UltraTreeNode project = tree.Nodes[0].Nodes[0].Nodes[1];
+			Assert.Equal(Infragistics.Win.DefaultableBoolean.True, project.Override.NodeAppearance.FontData.Bold);
+
+			// a file dragged onto the ram disk is sent there; Delete takes it away again
+			string file = Path.Combine(Path.GetTempPath(), "recipe.txt");
+			File.WriteAllText(file, "speed 12");
+			UltraTreeNode ramdisk = tree.Nodes[0].Nodes[1];
+			ramdisk.EnsureVisible();
+			Application.DoEvents();
+			System.Drawing.Rectangle r = ramdisk.Bounds;
+			Ui.Drop(tree, new DataObject(DataFormats.FileDrop, new[] { file }), tree.PointToScreen(new System.Drawing.Point(r.X + 5, r.Y + r.Height / 2)));
+			Settle(ce);
+			Assert.Equal("speed 12", File.ReadAllText(controller.Root + "/ramdisk/recipe.txt"));
+			tree.Nodes[0].Nodes[1].Nodes[0].Selected = true;
+			MainWindowHost.Answers.Enqueue("Yes");
+			Click(ce, "deleteButton");
+			Assert.False(File.Exists(controller.Root + "/ramdisk/recipe.txt"));
+			Assert.Matches(@"^ramdisk\r\d+kb of [1-9]\d*kb total$", ((QuickBuilder.Project.CENode)tree.Nodes[0].Nodes[1]).ToolTipText);
+		}
+
+		[Fact]
+		public void BacnetExplorerUpdatesAPresentValueAndReadsItBack()
+		{
+			QBMain m = MainWindowTests.Fresh();
+			UltraTreeNode press;
+			TranslateTests.Translated(m, out press);
+			Ui.RightClick(m, press, "BACnet Explorer");
+			Form be = ((ControllerResource)press).beWindow;
+			UltraTree tree = Field<UltraTree>(be, "tree");
+			Assert.Equal("Press[(device, 1234) Boiler Plant[(analog-value, 1) Supply Temp,(binary-value, 1) Pump Enable],(device, 5678) Air Handler[(analog-value, 3) Room Temp]]", Ui.Tree(tree.Nodes[0]));
+			tree.Nodes[0].Nodes[0].Nodes[0].Selected = true;
+			MainWindowHost.Dialogs.Enqueue(f =>
+			{
+				Ui.All(f).OfType<TextBox>().Single().Text = "80";
+				Ui.All(f).OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+			});
+			Click(be, "updateValueButton");
+			Assert.Equal("Present value updated.", Field<ToolStripItem>(be, "statusWindow").Text);
+			Assert.Equal("SUCCESS: 80", PublishTests.Ask("get bacnet data Boiler Plant, 1234, Supply Temp, 1, 2, 85"));
+			// the device changes it; Refresh Present Value shows the new value
+			PublishTests.Ask("set bacnet data Boiler Plant, 1234, Supply Temp, 1, 2, 85, \"81\"");
+			Click(be, "refreshValueButton");
+			QuickBuilder.Project.CustomClass shown = (QuickBuilder.Project.CustomClass)((PropertyGrid)Field<Control>(be, "props")).SelectedObject;
+			Assert.Equal("81", shown.Cast<QuickBuilder.Project.CustomProperty>().Single(p => p.Name == "present-value").Value);
+		}
+
+		static Form EtherCatExplorer(out UltraTreeNode press)
+		{
+			QBMain m = MainWindowTests.Fresh();
+			TranslateTests.Translated(m, out press);
+			Ui.RightClick(m, press, "EtherCAT Explorer");
+			return ((ControllerResource)press).ecWindow;
+		}
+
+		[Fact]
+		public void EtherCatExplorerBuildsItsTreeAndRestartsTheNetwork()
+		{
+			UltraTreeNode press;
+			Form ec = EtherCatExplorer(out press);
+			Assert.Equal("Press[Module #1, Slot 1, CTC EtherCAT Master, 2 slaves[Slave 1 [Axis 1], CTC, Servo Drive, AX5000,"
+				+ "Slave 2 [Alias 2], Beckhoff, Digital IO, EL2008[DIN    8,DOUT 8,REGR   3[INTEGERS[100,101],FLOATS[200]],REGW   2[DOUBLES[300,301]]],"
+				+ "Virtual [Axis 2], CTC, Servo Drive, VIRTUAL]]", Ui.Tree(Field<UltraTree>(ec, "tree").Nodes[0]));
+			MainWindowHost.Answers.Enqueue("Yes");
+			Click(ec, "restartNetworkButton");
+			Assert.Equal("SUCCESS:  EtherCAT network restarted in slot 1", Field<ToolStripItem>(ec, "statusWindow").Text);
+			Click(ec, "refreshMessages_button");
+			Assert.Equal("Slot 1: network restarted", Field<Control>(ec, "messages").Text.Trim());
+		}
+
+		[Fact]
+		public void EtherCatUserOptionsAreUpdatedAndTheLicenceIsRead()
+		{
+			UltraTreeNode press;
+			Form ec = EtherCatExplorer(out press);
+			Click(ec, "user_option_button");
+			Form options = ((ControllerResource)press).userWindow;
+			Field<Control>(options, "PDOTimeout_textBox").Text = "500";
+			MainWindowHost.Answers.Enqueue("Yes");
+			Click(options, "Update_button");
+			Assert.Equal("User Options update succeeded, reboot required.", Field<Control>(options, "Status_textBox").Text);
+			Field<Control>(options, "PDOTimeout_textBox").Text = "";
+			Click(options, "Refresh_button");
+			Assert.Equal("500", Field<Control>(options, "PDOTimeout_textBox").Text);
+			Assert.StartsWith("SUCCESS:  User Options = 0, 500, ", PublishTests.Ask("get ethercat user options slot 1"));
+
+			Click(ec, "license_button");
+			Form licence = ((ControllerResource)press).lcWindow;
+			Assert.Equal(new[] { "00.11.22.33.44.55", "2", "16", "16", "4", "2", "1", "IO License information refreshed." },
+				new[] { "MAC_textBox", "Drives_textbox", "DIN_textbox", "DOUT_textbox", "AIN_textbox", "AOUT_textbox", "Option_textBox", "Status_textBox" }.Select(b => Field<Control>(licence, b).Text));
+			// a key that is not the module's is refused
+			Field<Control>(licence, "License_textBox").Text = new string('A', 96);
+			MainWindowHost.Answers.Enqueue("Yes");
+			Click(licence, "Update_button");
+			Assert.Equal("ERROR:  Invalid license key", Field<Control>(licence, "Status_textBox").Text.Trim());
+		}
+	}
+}
