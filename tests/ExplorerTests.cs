@@ -45,15 +45,23 @@ namespace Tests
 			Settle(f);
 		}
 
-		[Fact]
-		public void ControllerExplorerListsUploadsAndDeletes()
+		/// <summary>
+		/// A translated project's controller after the items of its right-click menu.
+		/// </summary>
+		internal static ControllerResource Opened(params string[] items)
 		{
 			QBMain m = MainWindowTests.Fresh();
 			UltraTreeNode press;
 			TranslateTests.Translated(m, out press);
-			Ui.RightClick(m, press, "Publish");
-			Ui.RightClick(m, press, "Controller Explorer");
-			Form ce = ((ControllerResource)press).ceWindow;
+			foreach (string item in items)
+				Ui.RightClick(m, press, item);
+			return (ControllerResource)press;
+		}
+
+		[Fact]
+		public void ControllerExplorerListsUploadsAndDeletes()
+		{
+			Form ce = Opened("Publish", "Controller Explorer").ceWindow;
 			Settle(ce);
 			UltraTree tree = Field<UltraTree>(ce, "tree");
 			Assert.Equal("Controller[_system[files[foe],project (cached)[_version.ver,V0.000],project.sym],ramdisk]", Ui.Tree(tree.Nodes[0]));
@@ -80,11 +88,7 @@ namespace Tests
 		[Fact]
 		public void BacnetExplorerUpdatesAPresentValueAndReadsItBack()
 		{
-			QBMain m = MainWindowTests.Fresh();
-			UltraTreeNode press;
-			TranslateTests.Translated(m, out press);
-			Ui.RightClick(m, press, "BACnet Explorer");
-			Form be = ((ControllerResource)press).beWindow;
+			Form be = Opened("BACnet Explorer").beWindow;
 			UltraTree tree = Field<UltraTree>(be, "tree");
 			Assert.Equal("Press[(device, 1234) Boiler Plant[(analog-value, 1) Supply Temp,(binary-value, 1) Pump Enable],(device, 5678) Air Handler[(analog-value, 3) Room Temp]]", Ui.Tree(tree.Nodes[0]));
 			tree.Nodes[0].Nodes[0].Nodes[0].Selected = true;
@@ -103,19 +107,10 @@ namespace Tests
 			Assert.Equal("81", shown.Cast<QuickBuilder.Project.CustomProperty>().Single(p => p.Name == "present-value").Value);
 		}
 
-		static Form EtherCatExplorer(out UltraTreeNode press)
-		{
-			QBMain m = MainWindowTests.Fresh();
-			TranslateTests.Translated(m, out press);
-			Ui.RightClick(m, press, "EtherCAT Explorer");
-			return ((ControllerResource)press).ecWindow;
-		}
-
 		[Fact]
 		public void EtherCatExplorerBuildsItsTreeAndRestartsTheNetwork()
 		{
-			UltraTreeNode press;
-			Form ec = EtherCatExplorer(out press);
+			Form ec = Opened("EtherCAT Explorer").ecWindow;
 			Assert.Equal("Press[Module #1, Slot 1, CTC EtherCAT Master, 2 slaves[Slave 1 [Axis 1], CTC, Servo Drive, AX5000,"
 				+ "Slave 2 [Alias 2], Beckhoff, Digital IO, EL2008[DIN    8,DOUT 8,REGR   3[INTEGERS[100,101],FLOATS[200]],REGW   2[DOUBLES[300,301]]],"
 				+ "Virtual [Axis 2], CTC, Servo Drive, VIRTUAL]]", Ui.Tree(Field<UltraTree>(ec, "tree").Nodes[0]));
@@ -129,10 +124,10 @@ namespace Tests
 		[Fact]
 		public void EtherCatUserOptionsAreUpdatedAndTheLicenceIsRead()
 		{
-			UltraTreeNode press;
-			Form ec = EtherCatExplorer(out press);
+			ControllerResource press = Opened("EtherCAT Explorer");
+			Form ec = press.ecWindow;
 			Click(ec, "user_option_button");
-			Form options = ((ControllerResource)press).userWindow;
+			Form options = press.userWindow;
 			Field<Control>(options, "PDOTimeout_textBox").Text = "500";
 			MainWindowHost.Answers.Enqueue("Yes");
 			Click(options, "Update_button");
@@ -143,7 +138,7 @@ namespace Tests
 			Assert.StartsWith("SUCCESS:  User Options = 0, 500, ", PublishTests.Ask("get ethercat user options slot 1"));
 
 			Click(ec, "license_button");
-			Form licence = ((ControllerResource)press).lcWindow;
+			Form licence = press.lcWindow;
 			Assert.Equal(new[] { "00.11.22.33.44.55", "2", "16", "16", "4", "2", "1", "IO License information refreshed." },
 				new[] { "MAC_textBox", "Drives_textbox", "DIN_textbox", "DOUT_textbox", "AIN_textbox", "AOUT_textbox", "Option_textBox", "Status_textBox" }.Select(b => Field<Control>(licence, b).Text));
 			// a key that is not the module's is refused

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Infragistics.Win.UltraWinTree;
 using QuickBuilder;
+using QuickBuilder.ProjectResources;
 using QuickBuilder.QS;
 using QuickBuilder.SFC;
 using QuickBuilder.Util;
@@ -63,10 +64,8 @@ namespace Tests
 		[Fact]
 		public void VerifySaysWhetherTheControllerRunsTheProject()
 		{
-			QBMain m = MainWindowTests.Fresh();
-			UltraTreeNode press;
-			TranslateTests.Translated(m, out press);
-			Ui.RightClick(m, press, "Publish");
+			QBMain m = QBMain.MainForm;
+			ControllerResource press = ExplorerTests.Opened("Publish");
 			MainWindowHost.Messages.Clear();
 			Ui.RightClick(m, press, "Verify Project");
 			Ui.Menu(m, "New", "Variable", "in Press");
