@@ -67,22 +67,35 @@ namespace Tests
 			Assert.Equal("Controller[_system[files[foe],project (cached)[_version.ver,V0.000],project.sym],ramdisk]", Ui.Tree(tree.Nodes[0]));
 			UltraTreeNode project = tree.Nodes[0].Nodes[0].Nodes[1];
 			Assert.Equal(Infragistics.Win.DefaultableBoolean.True, project.Override.NodeAppearance.FontData.Bold);
+			// Copy to... puts the project's archive into the folder the folder browser gives
+			string copies = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+			Directory.CreateDirectory(copies);
+			project.Selected = true;
+			MainWindowHost.Answers.Enqueue(copies);
+			Click(ce, "copyToButton");
+			Assert.Equal(File.ReadAllBytes(controller.Root + "/_system/project.gz"), File.ReadAllBytes(copies + "/project.gz"));
 
-			// a file dragged onto the ram disk is sent there; Delete takes it away again
+			// a file and a hidden folder dragged onto the ram disk are sent there; Delete takes the file away again
 			string file = Path.Combine(Path.GetTempPath(), "recipe.txt");
 			File.WriteAllText(file, "speed 12");
+			string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), ".recipes");
+			Directory.CreateDirectory(folder);
+			File.WriteAllText(folder + "/a.txt", "speed 13");
 			UltraTreeNode ramdisk = tree.Nodes[0].Nodes[1];
 			ramdisk.EnsureVisible();
 			Application.DoEvents();
 			System.Drawing.Rectangle r = ramdisk.Bounds;
-			Ui.Drop(tree, new DataObject(DataFormats.FileDrop, new[] { file }), tree.PointToScreen(new System.Drawing.Point(r.X + 5, r.Y + r.Height / 2)));
+			Ui.Drop(tree, new DataObject(DataFormats.FileDrop, new[] { file, folder }), tree.PointToScreen(new System.Drawing.Point(r.X + 5, r.Y + r.Height / 2)));
 			Settle(ce);
 			Assert.Equal("speed 12", File.ReadAllText(controller.Root + "/ramdisk/recipe.txt"));
-			tree.Nodes[0].Nodes[1].Nodes[0].Selected = true;
+			Assert.Equal("speed 13", File.ReadAllText(controller.Root + "/ramdisk/.recipes/a.txt"));
+			tree.Nodes[0].Nodes[1].Nodes.Cast<UltraTreeNode>().Single(n => n.Text == "recipe.txt").Selected = true;
 			MainWindowHost.Answers.Enqueue("Yes");
 			Click(ce, "deleteButton");
 			Assert.False(File.Exists(controller.Root + "/ramdisk/recipe.txt"));
 			Assert.Matches(@"^ramdisk\r\d+kb of [1-9]\d*kb total$", ((QuickBuilder.Project.CENode)tree.Nodes[0].Nodes[1]).ToolTipText);
+			Ui.Menu(ce, "File", "Exit");
+			Assert.False(ce.Visible);
 		}
 
 		[Fact]
@@ -119,6 +132,30 @@ namespace Tests
 			Assert.Equal("SUCCESS:  EtherCAT network restarted in slot 1", Field<ToolStripItem>(ec, "statusWindow").Text);
 			Click(ec, "refreshMessages_button");
 			Assert.Equal("Slot 1: network restarted", Field<Control>(ec, "messages").Text.Trim());
+		}
+
+		[Fact]
+		public void FoeSendsAFileToASlaveAndFetchesItBack()
+		{
+			ControllerResource press = Opened("EtherCAT Explorer");
+			File.WriteAllText(controller.Root + "/_system/files/foe/drive.xml", "<drive/>");
+			Field<UltraTree>(press.ecWindow, "tree").Nodes[0].Nodes[0].Nodes[0].Selected = true;
+			Click(press.ecWindow, "FOE_Transfer_button");
+			Form foe = press.ceWindow;
+			Settle(foe);
+			UltraTreeNode folder = Field<UltraTree>(foe, "tree").Nodes[0].Nodes[0].Nodes[0].Nodes[0];
+			Assert.Equal("foe[drive.xml]", Ui.Tree(folder));
+			folder.Nodes[0].Selected = true;
+			MainWindowHost.Answers.Enqueue("Yes");
+			Click(foe, "FOE_Transfer_button");
+			Assert.Equal("FOE transfer successful. File size = 8 bytes.", Field<ToolStripItem>(foe, "statusText").Text);
+			// the folder's upload asks for the names; the slave's file comes back beside the other
+			folder.Selected = true;
+			MainWindowHost.Dialogs.Enqueue(f => Ui.All(f).OfType<Button>().First(b => b.Text.Contains("OK")).PerformClick());
+			MainWindowHost.Answers.Enqueue("Yes");
+			Click(foe, "FOE_Transfer_button");
+			Assert.Equal("foe[drive.xml,driveconfig.xml]", Ui.Tree(folder));
+			Assert.Equal("<drive/>", File.ReadAllText(controller.Root + "/_system/files/foe/driveconfig.xml"));
 		}
 
 		[Fact]

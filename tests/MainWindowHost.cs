@@ -43,7 +43,7 @@ namespace Tests
 
 		/// <summary>
 		/// Answers for the next dialogs, in order: a button's text for a message box ("Yes", "No"),
-		/// a file name for an open or save dialog (null cancels it).
+		/// a file name for an open or save dialog or a folder for a folder browser (null cancels it).
 		/// </summary>
 		public static System.Collections.Generic.Queue<string> Answers = new System.Collections.Generic.Queue<string>();
 
@@ -76,7 +76,13 @@ namespace Tests
 				return;
 			foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.GetType().Name == "DialogForm").ToList())
 			{
-				FileDialog d = f.GetType().GetField("owner", Any).GetValue(f) as FileDialog;
+				object owner = f.GetType().GetField("owner", Any).GetValue(f);
+				FileDialog d = owner as FileDialog;
+				if (owner is FolderBrowserDialog)
+				{
+					typeof(FolderBrowserDialog).GetField("selectedPath", Any).SetValue(owner, Answers.Peek());
+					f.DialogResult = Answers.Dequeue() == null ? DialogResult.Cancel : DialogResult.OK;
+				}
 				if (d == null)
 					continue;
 				string file = Answers.Dequeue();

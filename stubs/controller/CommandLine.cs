@@ -2,7 +2,7 @@
 // pyftpdlib run by ftp.py) over the controller's disk, a folder (--root, with _system and ramdisk).
 // Session: "Login:  ", "Password:  " (user admin, --password), then the prompt "CTC 5300> " (or
 // "CTC PCRT> " with --target PCRT); each command line ends with CR and is echoed with CR LF, then
-// its reply lines and the prompt; "quit" ends the session. The versions it reports are settings
+// its reply lines (an empty one when it has none) and the prompt; "quit" ends the session. The versions it reports are settings
 // (--firmware, --monitor, --intime, --ethercat "" for no EtherCAT slave); "run project" reads the
 // program archive stored on the disk and from then on serves the program's symbol table (from its
 // image, qs4.cex or qs4RSL.rsl) over the register link; "reset" starts the startup project again.
@@ -76,7 +76,7 @@ namespace Controller
 				{
 					string reply;
 					lock (this) reply = command(cmd);
-					write(cmd + "\r\n" + (reply.Length > 0 ? reply + "\r\n" : "") + prompt);
+					write(cmd + "\r\n" + reply + "\r\n" + prompt);
 				}
 			}
 			catch (IOException) { }

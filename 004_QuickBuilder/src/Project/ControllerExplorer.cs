@@ -727,7 +727,7 @@ namespace QuickBuilder.Project
 			{
 				System.IO.FileInfo fi = new System.IO.FileInfo( s );
 
-				this.work.Add( new CeCopyToController( this, node, s, ( fi.Attributes == System.IO.FileAttributes.Directory ) ) );
+				this.work.Add( new CeCopyToController( this, node, s, ( ( fi.Attributes & System.IO.FileAttributes.Directory ) == System.IO.FileAttributes.Directory ) ) );
 			}
 			this.work.Add( new CeRefreshFiles( this, node ) );
 		}
@@ -758,6 +758,11 @@ namespace QuickBuilder.Project
 		private void newFolderButton_Click(object sender, System.EventArgs e)
 		{
 
+		}
+
+		private void exitToolStripMenuItem_Click(object sender, System.EventArgs e)
+		{
+			Close();
 		}
 
         /// <summary>
@@ -1201,6 +1206,7 @@ namespace QuickBuilder.Project
 			this.exitToolStripMenuItem.Name = "exitToolStripMenuItem";
 			this.exitToolStripMenuItem.Size = new System.Drawing.Size(92, 22);
 			this.exitToolStripMenuItem.Text = "Exit";
+			this.exitToolStripMenuItem.Click += new System.EventHandler(this.exitToolStripMenuItem_Click);
 			// 
 			// mainPanel
 			// 

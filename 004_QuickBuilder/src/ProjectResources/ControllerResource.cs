@@ -662,8 +662,9 @@ namespace QuickBuilder.ProjectResources
 			if(ceWindow==null)
 			{
 				ceWindow=new ControllerExplorer(isFOE,slave,slot);
-				ceWindow.set(this);
+				// shown first: set queues work that updates the window from another thread
 				ceWindow.Show(QBMain.MainForm);
+				ceWindow.set(this);
 			}
 			ceWindow.Activate();
 		}
