@@ -173,6 +173,7 @@ namespace Tests
 			((ListBox)Get(m, "debugger_ListBox")).Items.Add("Check the 'Monitor Enable' checkbox to begin scanning MSB instruction execution.");
 			Set(m, "editorConsole", m.udm.PaneFromKey("wizardPanel"));
 			m.udm.PaneFromKey("wizardPanel").Text = "Output";
+			((Control)Get(m, "clearAllBreakpoints")).Enabled = true;
 			m.Show();
 			Application.DoEvents();
 			return m;

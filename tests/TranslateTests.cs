@@ -15,7 +15,7 @@ namespace Tests
 {
 	public class TranslateTests
 	{
-		static void Rename(QBMain m, UltraTreeNode node, string name)
+		internal static void Rename(QBMain m, UltraTreeNode node, string name)
 		{
 			Ui.RightClick(m, node, "Rename");
 			Ui.Type(node, name);

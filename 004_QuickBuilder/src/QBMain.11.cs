@@ -483,6 +483,7 @@ namespace QuickBuilder
                             result = ", Register - " + ro_node.Assignment;
                             rtype = ro_node.Assignment.BinaryConnectionVariantType;
                             num = ro_node.Assignment.QS2RegNum;
+                            if (s_row.Length == 0) varRow = 0; // a register without an index is read at its first cell
                         }
                         else
                         {
@@ -633,6 +634,7 @@ namespace QuickBuilder
                             result = ", Register - " + ro_node.Assignment;
                             rtype = ro_node.Assignment.BinaryConnectionVariantType;
                             num = ro_node.Assignment.QS2RegNum;
+                            if (s_row.Length == 0) varRow = 0; // a register without an index is read at its first cell
                         }
                     }
                     else
@@ -661,6 +663,7 @@ namespace QuickBuilder
                                 result = tnode.ControllerName.Substring(colonPos + 1) + "." + tnode.ModuleName + "." + tnode.LogicalName + "], Register - " + tnode.Assignment;
                                 rtype = tnode.Assignment.BinaryConnectionVariantType;
                                 num = tnode.Assignment.QS2RegNum;
+                                if (s_row.Length == 0) varRow = 0; // a register without an index is read at its first cell
                             }
                         }
                         else

@@ -6,7 +6,7 @@
 // (--firmware, --monitor, --intime, --ethercat "" for no EtherCAT slave); "run project" reads the
 // program archive stored on the disk and from then on serves the program's symbol table (from its
 // image, qs4.cex or qs4RSL.rsl) over the register link; "reset" starts the startup project again.
-// The BACnet and EtherCAT commands are in Devices.cs.
+// The BACnet and EtherCAT commands are in Devices.cs, the program's tasks in Tasks.cs.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -29,6 +29,7 @@ namespace Controller
 		string root, password = "", target = "5300";
 		string firmware = "V05.00.90R69.50", monitor = "V05.00.90R20", intime = "7.0.22350.1", ethercat = "CTC QB Mode";
 		string startup, running;
+		Process ftp;
 
 		void serveCommandLine(int port)
 		{
@@ -51,7 +52,8 @@ namespace Controller
 		void serveFtp(int port)
 		{
 			string script = Path.Combine(Path.GetDirectoryName(typeof(Controller).Assembly.Location), "ftp.py");
-			Process ftp = Process.Start(new ProcessStartInfo("/usr/bin/python3", "\"" + script + "\" \"" + root + "\" " + port + " \"" + password + "\"")
+			// kept: the child ends when its input closes, which the collector would otherwise do
+			ftp = Process.Start(new ProcessStartInfo("/usr/bin/python3", "\"" + script + "\" \"" + root + "\" " + port + " \"" + password + "\"")
 				{ UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
 			ftp.StandardOutput.ReadLine();
 		}
@@ -123,6 +125,7 @@ namespace Controller
 				case "set restart": return running == null ? "ERROR: No program" : run(running).Replace("Running", "Controller program restarted,");
 				case "reset":
 					running = null;
+					tasks.Clear();
 					if (startup != null) run(startup);
 					return "Rebooting controller via Monitor";
 			}
@@ -139,7 +142,7 @@ namespace Controller
 				}
 				return run(path);
 			}
-			return devices(cmd) ?? "ERROR: Unknown command '" + cmd + "'";
+			return taskCommand(cmd) ?? devices(cmd) ?? "ERROR: Unknown command '" + cmd + "'";
 		}
 
 		/// <summary>
@@ -169,6 +172,7 @@ namespace Controller
 			foreach (Match e in Regex.Matches(table, @"\{\s*(-?\d+)\s*,\s*\(?(-?\d+)\)?\s*,\s*(\d+)\s*,\s*""([^""]*)""\s*\}"))
 				symbols.Add(new Symbol { RegisterOrObjectNumber = int.Parse(e.Groups[1].Value), PropertyNumber = int.Parse(e.Groups[2].Value), SymbolType = int.Parse(e.Groups[3].Value), Name = e.Groups[4].Value });
 			guid = Regex.Match(image.Split('\n').FirstOrDefault(l => l.Contains(" QS4SYMBOLGUID ")) ?? "", @"""([^""]*)""").Groups[1].Value;
+			loadTasks(image);
 			running = path;
 			return "SUCCESS: Running " + path;
 		}

@@ -216,7 +216,9 @@ namespace Controller
 
 		/// <summary>
 		/// The 236-byte MSB block of an axis, from its properties: 74 fault status, 75 fault code,
-		/// 269 function, 270 opcode, 271 MSB, 273 line.
+		/// 269 function, 270 opcode, 271 MSB, 273 line; every MSB stopped (state 2). Bytes written
+		/// to the block's register (x the axis, y the offset) stand over these: the MSB states at
+		/// 60, their current lines at 124 (two bytes each).
 		/// </summary>
 		byte[] msbInfo(int axis)
 		{
@@ -229,6 +231,10 @@ namespace Controller
 			w.Write((byte)(prop(74) > 0 ? 1 : 0));
 			w.Seek(52, SeekOrigin.Begin);
 			w.Write((ushort)prop(269)); w.Write((ushort)prop(270)); w.Write((ushort)prop(271)); w.Write((ushort)prop(273));
+			for (int k = 0; k < BinaryConnection.QS4_MAX_MSBs; k++) block[60 + k] = 2;
+			foreach (KeyValuePair<Tuple<int, int, int>, object> c in cells)
+				if (c.Key.Item1 == BinaryConnection.QS4_MOTION_AXISMSB_INFO_REGISTER && c.Key.Item2 == axis && c.Key.Item3 >= 0 && c.Key.Item3 < block.Length)
+					block[c.Key.Item3] = Convert.ToByte(c.Value);
 			return block;
 		}
 
