@@ -944,8 +944,21 @@ namespace DevExpress.XtraGrid.Views.Grid
 			{
 				PopulateColumns();
 			}
-			dgv.DataSource = rows;
+			dgv.DataSource = rows.DataMember.Length > 0 ? rows.List : rows;
 			Sync();
+		}
+
+		/// <summary>
+		/// A detail view shows the focused master row's related rows: Mono's grid reads no cells
+		/// through a relation's binding source, so it is given the related rows themselves.
+		/// </summary>
+		internal override void RowsChanged()
+		{
+			if (Rows.DataMember.Length > 0 && dgv.DataSource != Rows.List)
+			{
+				dgv.DataSource = Rows.List;
+				Sync();
+			}
 		}
 
 		internal override void Sync()

@@ -1,0 +1,105 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using Infragistics.Win.UltraWinTree;
+using LorriRio;
+using QuickBuilder;
+using QuickBuilder.Project;
+using QuickBuilder.SFC;
+using Xunit;
+
+namespace Tests
+{
+	[Collection("publish")]
+	public class WatchTests
+	{
+		static T Field<T>(object o, string name)
+		{
+			return (T)o.GetType().GetField(name, Ui.Any).GetValue(o);
+		}
+
+		static void Wait(double seconds)
+		{
+			for (int i = 0; i < seconds * 20; i++)
+			{
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(50);
+			}
+		}
+
+		static string Rows(DataGridView grid)
+		{
+			return string.Join(" | ", grid.Rows.Cast<DataGridViewRow>().Select(r => string.Join(";", r.Cells.Cast<DataGridViewCell>().Select(c => "" + c.Value))));
+		}
+
+		/// <summary>
+		/// The detail rows as name=value (the GUID and ReadOnly columns come first, hidden).
+		/// </summary>
+		static string Values(DataGridView detail)
+		{
+			return string.Join(",", detail.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[2].Value + "=" + r.Cells[3].Value));
+		}
+
+		/// <summary>
+		/// Types a value into a cell as a user does: the cell's editor, then Enter.
+		/// </summary>
+		static void Edit(DataGridView grid, int row, string column, string value)
+		{
+			grid.CurrentCell = grid.Rows[row].Cells[grid.Columns.Cast<DataGridViewColumn>().Single(c => c.HeaderText == column).Index];
+			grid.BeginEdit(true);
+			grid.EditingControl.Text = value;
+			grid.EndEdit();
+			Application.DoEvents();
+		}
+
+		static void Drop(Control grid, UltraTreeNode node)
+		{
+			typeof(Control).GetMethod("OnDragDrop", Ui.Any).Invoke(grid, new object[] { new DragEventArgs((IDataObject)node, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy) });
+		}
+
+		[Fact]
+		public void AWatchPageShowsAndWritesVariablesAndAxisProperties()
+		{
+			QBMain m = MainWindowTests.Fresh();
+			UltraTreeNode press = TranslateTests.Controller(m, "CTL-3 (programmable controller)", "Press", "count");
+			Ui.Prop(m, press, "Address", ControllerStandIn.Host);
+			Ui.RightClick(m, press, "New", "Other", "M-40A (2 axis servo)");
+			TranslateTests.Rename(m, press.Nodes[0].Nodes[0], "axis1");
+			TranslateTests.Add<SFCStep>(m, "Step", "count = count + 1;\n");
+			TranslateTests.Translate(m);
+			Ui.RightClick(m, press, "Publish");
+			BinaryConnection c = BinaryConnection.getConnection(ControllerStandIn.Host);
+			c.put1v(9, BinaryConnection.VARIANT_INTEGER, 0, 0, 42);
+			Ui.RightClick(m, QBProject.Instance.DebugPages, "New watch page");
+			Form watch = Application.OpenForms.OfType<DebugWatchWindow>().Single();
+			Control grid = Ui.All(watch).Single(x => x.Name == "grid");
+			Drop(grid, Ui.Nodes(press).First(n => n.Text == "count"));
+			// an axis asks which property groups to show
+			MainWindowHost.Dialogs.Enqueue(f =>
+			{
+				Field<ListBox>(f, "hidelist").SelectedItem = "position";
+				Field<Button>(f, "showButton").PerformClick();
+				Field<Button>(f, "okButton").PerformClick();
+			});
+			Drop(grid, Ui.Nodes(press).First(n => n.Text.StartsWith("axis1")));
+			Wait(2);
+			DataGridView[] views = Ui.All(watch).OfType<DataGridView>().ToArray();
+			Assert.StartsWith("count;Press;", Rows(views[0]));
+			Assert.Contains(";42;;int scalar", Rows(views[0]));
+			Edit(views[0], 0, "NewValue", "7");
+			Assert.Equal(7, c.get1vWithError(9, BinaryConnection.VARIANT_INTEGER, 0, 0));
+			Wait(1.5);
+			Assert.Contains(";7;", Rows(views[0]));
+			Assert.Matches(@"^Updated: \d\d:\d\d:\d\d$", Ui.All(watch).OfType<ToolStrip>().SelectMany(t => t.Items.Cast<ToolStripItem>()).Last().Text);
+			// the axis's rows show under it; a writable one is written
+			views[0].CurrentCell = views[0].Rows[1].Cells[0];
+			Wait(1);
+			Assert.Equal("inposw=0,tpos=0,fpos=0,sfpos=0,perr=0", Values(views[1]));
+			Edit(views[1], 0, "NewValue", "3");
+			Assert.Equal(3.0, c.get1vWithError(BinaryConnection.IPO_ACCESS_VARIABLE, BinaryConnection.VARIANT_DOUBLE, 0, 27));
+			Wait(1.5);
+			Assert.StartsWith("inposw=3,", Values(views[1]));
+			watch.Close();
+		}
+	}
+}
