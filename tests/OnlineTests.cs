@@ -14,12 +14,12 @@ namespace Tests
 	[Collection("publish")]
 	public class OnlineTests
 	{
-		static T Field<T>(object o, string name)
+		internal static T Field<T>(object o, string name)
 		{
 			return (T)o.GetType().GetField(name, Ui.Any).GetValue(o);
 		}
 
-		static void Wait(double seconds)
+		internal static void Wait(double seconds)
 		{
 			for (int i = 0; i < seconds * 20; i++)
 			{

@@ -15,16 +15,12 @@ namespace Tests
 	{
 		static T Field<T>(object o, string name)
 		{
-			return (T)o.GetType().GetField(name, Ui.Any).GetValue(o);
+			return OnlineTests.Field<T>(o, name);
 		}
 
 		static void Wait(double seconds)
 		{
-			for (int i = 0; i < seconds * 20; i++)
-			{
-				Application.DoEvents();
-				System.Threading.Thread.Sleep(50);
-			}
+			OnlineTests.Wait(seconds);
 		}
 
 		static string Rows(DataGridView grid)
@@ -99,6 +95,72 @@ namespace Tests
 			Assert.Equal(3.0, c.get1vWithError(BinaryConnection.IPO_ACCESS_VARIABLE, BinaryConnection.VARIANT_DOUBLE, 0, 27));
 			Wait(1.5);
 			Assert.StartsWith("inposw=3,", Values(views[1]));
+			watch.Close();
+		}
+
+		[Fact]
+		public void TuningWritesTheGainsOfTheBandwidthToTheAxisAndCommitsThem()
+		{
+			QBMain m = MainWindowTests.Fresh();
+			UltraTreeNode press = TranslateTests.Controller(m, "CTL-3 (programmable controller)", "Press", "count");
+			Ui.Prop(m, press, "Address", ControllerStandIn.Host);
+			Ui.RightClick(m, press, "New", "Other", "M-40A (2 axis servo)");
+			QuickBuilder.ProjectResources.Axis axis = (QuickBuilder.ProjectResources.Axis)press.Nodes[0].Nodes[0];
+			BinaryConnection c = BinaryConnection.getConnection(ControllerStandIn.Host);
+			Func<string, object> onAxis = name => c.get1vWithError(BinaryConnection.IPO_ACCESS_VARIABLE, BinaryConnection.VARIANT_DOUBLE, 0, Convert.ToInt32(GlobalData.getRowForVname(name)["vnum"]));
+			Ui.RightClick(m, axis, "Tune");
+			Form tune = Application.OpenForms.OfType<ServoTune>().Single();
+			TrackBar bandwidth = Field<TrackBar>(tune, "trackBW");
+			bandwidth.Value = (bandwidth.Minimum + 2 * bandwidth.Maximum) / 3;
+			Wait(1);
+			// kv and ki follow the bandwidth, and the updater puts them on the axis
+			string[] shown = Field<TextBox>(tune, "info").Lines;
+			Assert.Equal(shown[0], "kv = " + ((double)onAxis("kv")).ToString("####0.00000"));
+			Assert.Equal(shown[1], "ki = " + ((double)onAxis("ki")).ToString("####0.00000"));
+			Assert.Equal("Updated at:", Field<TextBox>(tune, "status").Lines[0]);
+			Field<Button>(tune, "btnCommit").PerformClick();
+			Assert.Equal(1.0, onAxis("nonvolatile"));
+			tune.Close();
+		}
+
+		/// <summary>
+		/// Right-clicks the row's header and clicks the item of the menu it shows.
+		/// </summary>
+		static void RowMenu(DataGridView grid, int row, string item)
+		{
+			System.Drawing.Rectangle r = grid.GetCellDisplayRectangle(-1, row, false);
+			typeof(Control).GetMethod("OnMouseUp", Ui.Any).Invoke(grid, new object[] { new MouseEventArgs(MouseButtons.Right, 1, r.X + 3, r.Y + 3, 0) });
+			Application.DoEvents();
+			Ui.Click(Ui.Strips.Select(w => w.Target).OfType<ContextMenuStrip>().Single(c => c.Visible).Items, item);
+		}
+
+		[Fact]
+		public void AVectorIsSavedToCsvAndLoadedBack()
+		{
+			QBMain m = MainWindowTests.Fresh();
+			UltraTreeNode press = TranslateTests.Controller(m, "CTL-3 (programmable controller)", "Press", "recipe");
+			Ui.Prop(m, press, "Address", ControllerStandIn.Host);
+			UltraTreeNode recipe = Ui.Nodes(press).First(n => n.Text == "recipe");
+			Ui.Prop(m, recipe, "storage", QuickBuilder.ProjectResources.ResourceObjectNode.oArray.vector);
+			TranslateTests.Add<SFCStep>(m, "Step", "recipe[1] = 5;\n");
+			TranslateTests.Translate(m);
+			Ui.RightClick(m, press, "Publish");
+			int register = ((QuickBuilder.ProjectResources.ResourceObjectNode)recipe).Assignment.QS2RegNum;
+			BinaryConnection c = BinaryConnection.getConnection(ControllerStandIn.Host);
+			for (int i = 0; i < 3; i++)
+				c.putvector(register, BinaryConnection.VARIANT_INTEGER, i, 0, new object[] { 10 * (i + 1) });
+			Ui.RightClick(m, QBProject.Instance.DebugPages, "New watch page");
+			Form watch = Application.OpenForms.OfType<DebugWatchWindow>().Single();
+			Drop(Ui.All(watch).Single(x => x.Name == "grid"), recipe);
+			DataGridView rows = Ui.All(watch).OfType<DataGridView>().First();
+			string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".csv");
+			MainWindowHost.Answers.Enqueue(file);
+			RowMenu(rows, 0, "Save to CSV");
+			Assert.Equal(new[] { "10", "20", "30" }, System.IO.File.ReadAllLines(file));
+			System.IO.File.WriteAllLines(file, new[] { "7", "8", "9" });
+			MainWindowHost.Answers.Enqueue(file);
+			RowMenu(rows, 0, "Load from CSV");
+			Assert.Equal(new object[] { 7, 8, 9 }, Enumerable.Range(0, 3).Select(i => c.get1vWithError(register, BinaryConnection.VARIANT_INTEGER, i, 0)));
 			watch.Close();
 		}
 	}

@@ -90,7 +90,7 @@ namespace Infragistics.Win.UltraWinToolbars
 	public class SharedProps
 	{
 		private readonly List<ToolStripItem> items = new List<ToolStripItem>();
-		private string caption, toolTipText;
+		private string caption = "", toolTipText;
 		private bool enabled = true;
 		public object Tag;
 		public int Width;

@@ -1146,6 +1146,40 @@ namespace QuickBuilder.Project
 
                     QBMain.MainForm.edited(true);
                     break;
+                case "Save to CSV":
+                case "Load from CSV":
+                    // The vector or table as the vector view reads it: a line for each row, its
+                    // values separated by commas; a loaded file is written back row by row.
+                    try
+                    {
+                        DebugDataInfo dcsv;
+                        if (!debugData.TryGetValue(e.Tool.SharedProps.Tag as string, out dcsv) || dcsv.node.Assignment == null)
+                            return;
+                        FileDialog fd = e.Tool.SharedProps.Caption.StartsWith("Save") ? (FileDialog)new SaveFileDialog() : new OpenFileDialog();
+                        fd.Filter = "CSV files (*.csv)|*.csv|All files (*.*)|*.*";
+                        if (fd.ShowDialog(this) != DialogResult.OK)
+                            return;
+                        if (fd is SaveFileDialog)
+                        {
+                            object[,] a = (object[,])dcsv.node.getValueWithProgress(null);
+                            StringBuilder csv = new StringBuilder();
+                            for (int i = 0; i < a.GetLength(0); i++)
+                                for (int j = 0; j < a.GetLength(1); j++)
+                                    csv.Append(a[i, j]).Append(j + 1 < a.GetLength(1) ? "," : "\n");
+                            File.WriteAllText(fd.FileName, csv.ToString());
+                        }
+                        else
+                        {
+                            string[] lines = File.ReadAllLines(fd.FileName);
+                            for (int i = 0; i < lines.Length; i++)
+                                dcsv.node.RootController.Connection.putvector(dcsv.node.Assignment.QS2RegNum, dcsv.node.Assignment.BinaryConnectionVariantType, i, 0, lines[i].Split(','));
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        QBMain.Error("'" + e.Tool.SharedProps.Caption + "' failed: " + ex.Message);
+                    }
+                    break;
                 case "Read/Write Binary":
                     try
                     {
