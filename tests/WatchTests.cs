@@ -48,6 +48,26 @@ namespace Tests
 			Application.DoEvents();
 		}
 
+		/// <summary>
+		/// Controller Press at the stand-in's address with a variable.
+		/// </summary>
+		static UltraTreeNode Press(QBMain m, string variable)
+		{
+			UltraTreeNode press = TranslateTests.Controller(m, "CTL-3 (programmable controller)", "Press", variable);
+			Ui.Prop(m, press, "Address", ControllerStandIn.Host);
+			return press;
+		}
+
+		/// <summary>
+		/// A step with that code, translated and published to Press.
+		/// </summary>
+		static void Publish(QBMain m, UltraTreeNode press, string code)
+		{
+			TranslateTests.Add<SFCStep>(m, "Step", code);
+			TranslateTests.Translate(m);
+			Ui.RightClick(m, press, "Publish");
+		}
+
 		static void Drop(Control grid, UltraTreeNode node)
 		{
 			typeof(Control).GetMethod("OnDragDrop", Ui.Any).Invoke(grid, new object[] { new DragEventArgs((IDataObject)node, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy) });
@@ -57,13 +77,10 @@ namespace Tests
 		public void AWatchPageShowsAndWritesVariablesAndAxisProperties()
 		{
 			QBMain m = MainWindowTests.Fresh();
-			UltraTreeNode press = TranslateTests.Controller(m, "CTL-3 (programmable controller)", "Press", "count");
-			Ui.Prop(m, press, "Address", ControllerStandIn.Host);
+			UltraTreeNode press = Press(m, "count");
 			Ui.RightClick(m, press, "New", "Other", "M-40A (2 axis servo)");
 			TranslateTests.Rename(m, press.Nodes[0].Nodes[0], "axis1");
-			TranslateTests.Add<SFCStep>(m, "Step", "count = count + 1;\n");
-			TranslateTests.Translate(m);
-			Ui.RightClick(m, press, "Publish");
+			Publish(m, press, "count = count + 1;\n");
 			BinaryConnection c = BinaryConnection.getConnection(ControllerStandIn.Host);
 			c.put1v(9, BinaryConnection.VARIANT_INTEGER, 0, 0, 42);
 			Ui.RightClick(m, QBProject.Instance.DebugPages, "New watch page");
@@ -102,8 +119,7 @@ namespace Tests
 		public void TuningWritesTheGainsOfTheBandwidthToTheAxisAndCommitsThem()
 		{
 			QBMain m = MainWindowTests.Fresh();
-			UltraTreeNode press = TranslateTests.Controller(m, "CTL-3 (programmable controller)", "Press", "count");
-			Ui.Prop(m, press, "Address", ControllerStandIn.Host);
+			UltraTreeNode press = Press(m, "count");
 			Ui.RightClick(m, press, "New", "Other", "M-40A (2 axis servo)");
 			QuickBuilder.ProjectResources.Axis axis = (QuickBuilder.ProjectResources.Axis)press.Nodes[0].Nodes[0];
 			BinaryConnection c = BinaryConnection.getConnection(ControllerStandIn.Host);
@@ -138,13 +154,10 @@ namespace Tests
 		public void AVectorIsSavedToCsvAndLoadedBack()
 		{
 			QBMain m = MainWindowTests.Fresh();
-			UltraTreeNode press = TranslateTests.Controller(m, "CTL-3 (programmable controller)", "Press", "recipe");
-			Ui.Prop(m, press, "Address", ControllerStandIn.Host);
+			UltraTreeNode press = Press(m, "recipe");
 			UltraTreeNode recipe = Ui.Nodes(press).First(n => n.Text == "recipe");
 			Ui.Prop(m, recipe, "storage", QuickBuilder.ProjectResources.ResourceObjectNode.oArray.vector);
-			TranslateTests.Add<SFCStep>(m, "Step", "recipe[1] = 5;\n");
-			TranslateTests.Translate(m);
-			Ui.RightClick(m, press, "Publish");
+			Publish(m, press, "recipe[1] = 5;\n");
 			int register = ((QuickBuilder.ProjectResources.ResourceObjectNode)recipe).Assignment.QS2RegNum;
 			BinaryConnection c = BinaryConnection.getConnection(ControllerStandIn.Host);
 			for (int i = 0; i < 3; i++)
