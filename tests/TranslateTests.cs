@@ -187,6 +187,21 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AWatchPageShowsAControllerThatDoesNotAnswer()
+		{
+			QBMain m = MainWindowTests.Fresh();
+			UltraTreeNode press;
+			Translated(m, out press);
+			Ui.RightClick(m, QBProject.Instance.DebugPages, "New watch page");
+			System.Windows.Forms.Form watch = System.Windows.Forms.Application.OpenForms.OfType<QuickBuilder.Project.DebugWatchWindow>().Single();
+			typeof(System.Windows.Forms.Control).GetMethod("OnDragDrop", Ui.Any).Invoke(Ui.All(watch).Single(x => x.Name == "grid"),
+				new object[] { new System.Windows.Forms.DragEventArgs((System.Windows.Forms.IDataObject)Ui.Nodes(press).First(n => n.Text == "count"), 0, 0, 0, System.Windows.Forms.DragDropEffects.Copy, System.Windows.Forms.DragDropEffects.Copy) });
+			OnlineTests.Wait(4);
+			Assert.Equal("<unknown/offline>", Ui.All(watch).OfType<System.Windows.Forms.DataGridView>().First().Rows[0].Cells[3].Value);
+			watch.Close();
+		}
+
+		[Fact]
 		public void ExplorersReportAControllerThatDoesNotAnswer()
 		{
 			QBMain m = MainWindowTests.Fresh();

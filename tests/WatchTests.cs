@@ -176,5 +176,37 @@ namespace Tests
 			Assert.Equal(new object[] { 7, 8, 9 }, Enumerable.Range(0, 3).Select(i => c.get1vWithError(register, BinaryConnection.VARIANT_INTEGER, i, 0)));
 			watch.Close();
 		}
+
+		[Fact]
+		public void TheBitEditorSetsAndClearsBitsOfAVariable()
+		{
+			QBMain m = MainWindowTests.Fresh();
+			UltraTreeNode press = Press(m, "flags");
+			Publish(m, press, "flags = 1;\n");
+			UltraTreeNode flags = Ui.Nodes(press).First(n => n.Text == "flags");
+			int register = ((QuickBuilder.ProjectResources.ResourceObjectNode)flags).Assignment.QS2RegNum;
+			BinaryConnection c = BinaryConnection.getConnection(ControllerStandIn.Host);
+			c.put1v(register, BinaryConnection.VARIANT_INTEGER, 0, 0, 5);
+			Ui.RightClick(m, QBProject.Instance.DebugPages, "New watch page");
+			Form watch = Application.OpenForms.OfType<DebugWatchWindow>().Single();
+			Drop(Ui.All(watch).Single(x => x.Name == "grid"), flags);
+			Wait(1.5);
+			string[] shown = null;
+			MainWindowHost.Dialogs.Enqueue(f =>
+			{
+				Field<RadioButton>(f, "rb_set1").PerformClick();
+				Field<RadioButton>(f, "rb_clear0").PerformClick();
+				shown = new[] { "text_Decimal", "text_Hex", "text_Binary" }.Select(b => Field<TextBox>(f, b).Text)
+					.Concat(new[] { "" + c.get1vWithError(register, BinaryConnection.VARIANT_INTEGER, 0, 0) }).ToArray();
+				// a change on the controller reaches the open editor
+				c.put1v(register, BinaryConnection.VARIANT_INTEGER, 0, 0, 12);
+				Wait(2);
+				shown = shown.Concat(new[] { Field<TextBox>(f, "text_Decimal").Text }).ToArray();
+				f.Close();
+			});
+			RowMenu(Ui.All(watch).OfType<DataGridView>().First(), 0, "Read/Write Binary");
+			Assert.Equal(new[] { "6", "00000006", "00000000000000000000000000000110", "6", "12" }, shown);
+			watch.Close();
+		}
 	}
 }

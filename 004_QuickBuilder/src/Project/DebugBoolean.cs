@@ -918,9 +918,9 @@ namespace QuickBuilder.Project
             // each Tag must hold its bit index, 0 to 31.
             RadioButton rbox = sender as RadioButton;
 
-            // AutoCheck is off for these buttons, so Checked changes only in code. An already
-            // checked "set" button means the bit is already 1, and a second click does nothing.
-            if (rbox.Checked == false)
+            // A bit that is already 1 is left alone, so a second click does nothing. The shown
+            // value is tested, not Checked: Mono checks the button before Click even with AutoCheck off.
+            if (((Convert.ToInt32(text_Decimal.Text) >> Convert.ToInt32(rbox.Tag.ToString())) & 1) == 0)
             {
                 // Bit 31 gives 0x1 << 31, which is int.MinValue, so the new value and its decimal
                 // text become negative. For example, 5 with bit 31 set shows as -2147483643 and
@@ -1131,9 +1131,9 @@ namespace QuickBuilder.Project
             // window through clearBinaryMask.
             RadioButton rbox = sender as RadioButton;
 
-            // Because of AutoCheck being off, clicking a "clear" button that is already checked
-            // (bit already 0) has no effect.
-            if (rbox.Checked == false)
+            // Clicking "clear" for a bit that is already 0 has no effect (the shown value is
+            // tested, as in the "set" handler).
+            if (((Convert.ToInt32(text_Decimal.Text) >> Convert.ToInt32(rbox.Tag.ToString())) & 1) == 1)
             {
                 int mask = 0x1 << Convert.ToInt32(rbox.Tag.ToString());
                 // ~mask keeps every bit but the chosen one. For example, 0x0000000B with bit 1
