@@ -92,13 +92,22 @@ namespace Tests
 			string drawn = Diagram(v.Document);
 			Assert.StartsWith("group(Decision:step2,", drawn);
 
+			Reloaded(m);
+			Assert.Equal(drawn, Diagram(m.projView.Document));
+		}
+
+		/// <summary>
+		/// Saves the project as a new file, starts a new one and opens the file again from the
+		/// recent projects.
+		/// </summary>
+		internal static void Reloaded(QBMain m)
+		{
 			string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".qbp");
 			MainWindowHost.Answers.Enqueue(file);
 			Ui.Menu(m, "File", "Save Project As...");
 			MainWindowHost.Answers.Enqueue("No");
 			Ui.Menu(m, "File", "New Project");
 			Ui.Menu(m, "File", "Recent Projects", file);
-			Assert.Equal(drawn, Diagram(m.projView.Document));
 		}
 
 		[Fact]

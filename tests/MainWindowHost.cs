@@ -43,7 +43,8 @@ namespace Tests
 
 		/// <summary>
 		/// Answers for the next dialogs, in order: a button's text for a message box ("Yes", "No"),
-		/// a file name for an open or save dialog or a folder for a folder browser (null cancels it).
+		/// a file name for an open or save dialog, a folder for a folder browser, any text for a print
+		/// dialog's Print (null cancels it).
 		/// </summary>
 		public static System.Collections.Generic.Queue<string> Answers = new System.Collections.Generic.Queue<string>();
 
@@ -78,6 +79,11 @@ namespace Tests
 			{
 				object owner = f.GetType().GetField("owner", Any).GetValue(f);
 				FileDialog d = owner as FileDialog;
+				if (owner is PrintDialog)
+				{
+					((Button)typeof(PrintDialog).GetField(Answers.Dequeue() == null ? "cancel_button" : "accept_button", Any).GetValue(owner)).PerformClick();
+					continue;
+				}
 				if (owner is FolderBrowserDialog)
 				{
 					typeof(FolderBrowserDialog).GetField("selectedPath", Any).SetValue(owner, Answers.Peek());

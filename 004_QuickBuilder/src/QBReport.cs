@@ -737,10 +737,9 @@ namespace QuickBuilder
 		
 		private void renderOtherReport(C1PrintDocument pdoc, string reportname) {
 			
-			// For the full report (no single report name), every section is rendered whatever the
-			// configuration flags say. A section is skipped for its flag only when one report was
-			// requested.
-			bool force = this.singleReport == null;
+			// A single report (such as the notes' Print) is rendered whatever the configuration
+			// flags say; the full report skips each section whose flag is off.
+			bool force = this.singleReport != null;
 			
 			switch (reportname) {
 				case "$SFC":

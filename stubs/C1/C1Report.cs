@@ -13,7 +13,8 @@
 //         Visible="true|false" ImageList="field name" Subreport="report name" Link="column"/>...
 //     </Section>...
 //   </Report>
-// An expression joins column names and quoted texts ("..." or '...') with +. Header is drawn once
+// An expression joins column names and quoted texts ("..." or '...') with +; a calculated field
+// whose text is a group's name shows that group's value. Header is drawn once
 // first, Footer once last, a group's header when its value changes, Detail once a record, or once
 // with no record when there is no recordset. A calculated field shows its expression's value; with
 // ImageList it shows the image of that number from the Tag (a list of images) of the field of
@@ -309,7 +310,7 @@ namespace C1.C1Report
 			List<Action<Graphics, float, float>> draws = new List<Action<Graphics, float, float>>();
 			foreach (Field f in s.Fields.Where(f => f.Visible && f.Subreport == null))
 			{
-				string text = f.Calculated ? Eval(f.Text, row) : f.Text;
+				string text = f.Calculated ? Eval(Groups[f.Text]?.GroupBy ?? f.Text, row) : f.Text;
 				Image image = f.Picture;
 				if (!string.IsNullOrEmpty(f.ImageList))
 				{

@@ -1,0 +1,86 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using C1.Win.C1Preview;
+using QuickBuilder;
+using QuickBuilder.Project;
+using QuickBuilder.SFC;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>
+	/// Print Preview, its Print (the default printer is cups-pdf's "PDF", which writes to
+	/// ~/PDF), the report saved as a project document, and the notes' Print.
+	/// </summary>
+	public class ReportTests
+	{
+		static C1PrintPreviewControl Preview(Form report)
+		{
+			return OnlineTests.Field<C1PrintPreviewControl>(report, "preview");
+		}
+
+		static string Outline(Form report)
+		{
+			return string.Join(",", Preview(report).PreviewOutlineView.Nodes.Cast<TreeNode>().Select(n => n.Text + "[" + string.Join(",", n.Nodes.Cast<TreeNode>().Select(c => c.Text)) + "]"));
+		}
+
+		/// <summary>
+		/// The report window once its pages are made.
+		/// </summary>
+		static Form Shown()
+		{
+			OnlineTests.Wait(0.5);
+			Form report = Application.OpenForms.OfType<QBReport>().Single();
+			for (int i = 0; i < 100 && OnlineTests.Field<System.ComponentModel.BackgroundWorker>(report, "bw").IsBusy; i++)
+				OnlineTests.Wait(0.1);
+			return report;
+		}
+
+		[Fact]
+		public void ThePreviewHoldsTheProjectPrintsAndIsSavedAsADocument()
+		{
+			QBMain m = MainWindowTests.Fresh();
+			TranslateTests.Controller(m, "CTL-3 (programmable controller)", "Press", "count");
+			TranslateTests.Add<SFCStep>(m, "Step", "count = count + 1;\n");
+			Ui.Menu(m, "File", "Print / Print Preview");
+			Form report = Shown();
+			// notes are left out, as the configuration says
+			Assert.Equal("Code[Press],SFC[Press],Reports[Resource XREF]", Outline(report));
+			string pdfs = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "PDF");
+			int printed = Directory.Exists(pdfs) ? Directory.GetFiles(pdfs).Length : 0;
+			MainWindowHost.Answers.Enqueue("Print");
+			Preview(report).ToolBars.File.Print.PerformClick();
+			Func<string> pdf = () => Directory.Exists(pdfs) && Directory.GetFiles(pdfs).Length > printed ? File.ReadAllText(Directory.GetFiles(pdfs).OrderBy(File.GetLastWriteTimeUtc).Last()) : "";
+			for (int i = 0; i < 200 && !pdf().TrimEnd().EndsWith("%%EOF"); i++)
+				OnlineTests.Wait(0.1);
+			Assert.StartsWith("%PDF", pdf());
+			OnlineTests.Field<ToolStripItem>(report, "saveAsPD").PerformClick();
+			report.Close();
+
+			// saved with the project and opened from the documentation tree after a reload
+			DiagramTests.Reloaded(m);
+			Assert.Equal("Report 1", QBProject.Instance.DocPages.Nodes[0].Text);
+			((DocumentNode)QBProject.Instance.DocPages.Nodes[0]).Open();
+			report = Shown();
+			Assert.Equal("Code[Press],SFC[Press],Reports[Resource XREF]", Outline(report));
+			report.Close();
+		}
+
+		[Fact]
+		public void TheNotesPrintShowsTheNotes()
+		{
+			QBMain m = MainWindowTests.Fresh();
+			Ui.Toolbar(m, "Notes");
+			Form notes = Application.OpenForms.OfType<QBNotes>().Single();
+			OnlineTests.Field<TextBox>(notes, "notesTB").Text = "Belt tension checked";
+			OnlineTests.Field<Button>(notes, "addButton").PerformClick();
+			OnlineTests.Field<Button>(notes, "printButton").PerformClick();
+			Form report = Shown();
+			Assert.StartsWith("Notes[]", Outline(report));
+			report.Close();
+			notes.Close();
+		}
+	}
+}
