@@ -82,5 +82,29 @@ namespace Tests
 			report.Close();
 			notes.Close();
 		}
+
+		[Fact]
+		public void ThePrintConfigurationDecidesTheSections()
+		{
+			QBMain m = MainWindowTests.Fresh();
+			TranslateTests.Controller(m, "CTL-3 (programmable controller)", "Press", "count");
+			MainWindowHost.Dialogs.Enqueue(f =>
+			{
+				ListView list = OnlineTests.Field<ListView>(f, "lview");
+				PropertyGrid grid = OnlineTests.Field<PropertyGrid>(f, "pgrid");
+				list.Items.Cast<ListViewItem>().Single(i => i.Tag is QuickBuilder.Configuration.ReportConfiguration).Selected = true;
+				foreach (string flag in new[] { "Code", "PrintNotes" })
+				{
+					System.ComponentModel.PropertyDescriptor p = System.ComponentModel.TypeDescriptor.GetProperties(grid.SelectedObject)[flag];
+					p.SetValue(grid.SelectedObject, !(bool)p.GetValue(grid.SelectedObject));
+				}
+				f.Close();
+			});
+			Ui.Menu(m, "File", "Print Configuration");
+			Ui.Menu(m, "File", "Print / Print Preview");
+			Form report = Shown();
+			Assert.Equal("SFC[Press],Notes[],Reports[Resource XREF]", Outline(report));
+			report.Close();
+		}
 	}
 }
