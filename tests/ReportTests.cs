@@ -47,7 +47,7 @@ namespace Tests
 			Ui.Menu(m, "File", "Print / Print Preview");
 			Form report = Shown();
 			// notes are left out, as the configuration says
-			Assert.Equal("Code[Press],SFC[Press],Reports[Resource XREF]", Outline(report));
+			Assert.Equal("Code[CTL-3 [Press]],SFC[CTL-3 [Press]],Reports[Resource XREF]", Outline(report));
 			string pdfs = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "PDF");
 			int printed = Directory.Exists(pdfs) ? Directory.GetFiles(pdfs).Length : 0;
 			MainWindowHost.Answers.Enqueue("Print");
@@ -64,7 +64,7 @@ namespace Tests
 			Assert.Equal("Report 1", QBProject.Instance.DocPages.Nodes[0].Text);
 			((DocumentNode)QBProject.Instance.DocPages.Nodes[0]).Open();
 			report = Shown();
-			Assert.Equal("Code[Press],SFC[Press],Reports[Resource XREF]", Outline(report));
+			Assert.Equal("Code[CTL-3 [Press]],SFC[CTL-3 [Press]],Reports[Resource XREF]", Outline(report));
 			report.Close();
 		}
 
@@ -103,7 +103,7 @@ namespace Tests
 			Ui.Menu(m, "File", "Print Configuration");
 			Ui.Menu(m, "File", "Print / Print Preview");
 			Form report = Shown();
-			Assert.Equal("SFC[Press],Notes[],Reports[Resource XREF]", Outline(report));
+			Assert.Equal("SFC[CTL-3 [Press]],Notes[],Reports[Resource XREF]", Outline(report));
 			report.Close();
 		}
 	}

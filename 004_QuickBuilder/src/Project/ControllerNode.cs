@@ -30,13 +30,13 @@ namespace QuickBuilder.Project
             {
                 controller = value;
                 controller.pages = this;
-                base.Text = controller.Text;
+                base.Text = controller.ToString();
             }
         }
 
         public override string Text
         {
-            get { return controller == null ? base.Text : controller.Text; }
+            get { return controller == null ? base.Text : controller.ToString(); }
             set { base.Text = value; }
         }
 

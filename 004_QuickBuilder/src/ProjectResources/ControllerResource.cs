@@ -127,6 +127,17 @@ namespace QuickBuilder.ProjectResources
 		void updateText()
 		{
 			Text=friendlyName.Length>0?friendlyName:caption;
+			if(pages!=null)
+				pages.Text=ToString();
+		}
+
+		/// <summary>
+		/// The name of the controller's pages: "CTL-3", and "CTL-3 [Line]" once named (the import
+		/// asks for a named controller by the bracket).
+		/// </summary>
+		public override string ToString()
+		{
+			return friendlyName.Length>0?caption+" ["+friendlyName+"]":caption;
 		}
 
 		#region settings

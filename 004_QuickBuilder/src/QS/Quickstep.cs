@@ -243,11 +243,11 @@ namespace QuickBuilder.QS
                     QBMain.MainForm.projView.addObject(lastModule, false, System.Drawing.PointF.Empty, true);
                     modules.Add(lastModule.ID, lastModule);
 
+                    lastModule.Code.Text = "";
                     if (data_table.Length > 0)
                     {
                         lastModule.Code.Text = data_table + " 0;  // This should only happen once to init table, but if NV is problem???";
                     }
-                    lastModule.Code.Text = "";
 
                     continue;
                 }
@@ -1313,9 +1313,8 @@ namespace QuickBuilder.QS
                                 if (colon > 0)
                                 {
                                     string temp = tokens[i + 1].Substring(colon + 1);
-                                    // Substring(0, colon - 1) also drops the character before the
-                                    // colon. For example, "abc:x" gives "ab".
-                                    amtor = tokens[i + 1].Substring(0, colon - 1);
+                                    // The name before the colon: "abc:x" gives "abc".
+                                    amtor = tokens[i + 1].Substring(0, colon);
                                 }
                                 else
                                 {
@@ -1335,7 +1334,7 @@ namespace QuickBuilder.QS
                                 if (colon > 0)
                                 {
                                     string temp = tokens[i + 1].Substring(colon + 1);
-                                    amtor = tokens[i + 1].Substring(0, colon - 1);
+                                    amtor = tokens[i + 1].Substring(0, colon);
                                 }
                                 else
                                 {
@@ -1355,7 +1354,7 @@ namespace QuickBuilder.QS
                                 if (colon > 0)
                                 {
                                     string temp = tokens[i + 1].Substring(colon + 1);
-                                    amtor = tokens[i + 1].Substring(0, colon - 1);
+                                    amtor = tokens[i + 1].Substring(0, colon);
                                 }
                                 else
                                 {
