@@ -161,7 +161,12 @@ namespace Controller
 					byte[] b = content.ToArray();
 					if (member.Name == "qs4RSL.rsl") image = Encoding.ASCII.GetString(b);
 					// qs4.cex: "CEX1", address and length (big-endian), the words byte-swapped
-					if (member.Name == "qs4.cex") image = Encoding.ASCII.GetString(Enumerable.Range(0, (b.Length - 12) / 4).SelectMany(w => b.Skip(12 + w * 4).Take(4).Reverse()).ToArray()).TrimEnd('\0');
+					if (member.Name == "qs4.cex")
+					{
+						byte[] words = new byte[(b.Length - 12) / 4 * 4];
+						for (int k = 0; k < words.Length; k++) words[k] = b[12 + k - k % 4 + 3 - k % 4];
+						image = Encoding.ASCII.GetString(words).TrimEnd('\0');
+					}
 				}
 			}
 			catch (InvalidDataException) { }
