@@ -25,6 +25,7 @@ namespace Tests
 			Ui.Prop(m, line, "name", "Line");
 			Ui.RightClick(m, line, "New", "Digital Input", "M-16DI (16 DI)");
 			Ui.RightClick(m, line, "New", "Digital Output", "M-16DO (16 DO)");
+			Ui.RightClick(m, line, "New", "Other", "M-40A (2 axis servo)");
 			UltraTreeNode page = QBProject.Instance.Pages.Nodes[0].Nodes[0];
 			page.EnsureVisible();
 			Ui.Mouse(m.projTree, MouseButtons.Left, new System.Drawing.Point(page.Bounds.X + 2, page.Bounds.Y + 2), 1);
@@ -54,17 +55,20 @@ namespace Tests
 			QBMain m = Line();
 			Import(m);
 			Assert.StartsWith("Quickstep Program importing completed.", MainWindowHost.Messages.Last());
-			Assert.Equal(new[] { "Task_MAIN", "Task_PACK", "MAIN", "RUNNING", "WAITING", "PACK", "BOXED" }, m.projView.Document.OfType<SFCBase>().Select(o => o.ID));
+			Assert.Equal(new[] { "Task_MAIN", "Task_PACK", "QS2_Monitor", "MAIN", "RUNNING", "WAITING", "PACK", "BOXED" }, m.projView.Document.OfType<SFCBase>().Select(o => o.ID));
 			string tree = Ui.Tree(QBProject.Instance.Controllers);
 			foreach (string bound in new[] { "start_pb (DIN 1)", "lamp (DOUT 1)", "Variables[__qb_local01,count,parts,ready,total]", "NVariables[_data_table]", "speed_k]" })
 				Assert.Contains(bound, tree);
 			Assert.Equal("store 5 to count;\ndo (Task_PACK);\ngoto RUNNING;", Code(m, "MAIN"));
-			Assert.Equal("lamp = 1;\nstore count + 1 to total;\ntimeout ( (2*1000) ) ms goto WAITING;", Code(m, "RUNNING"));
+			Assert.Equal("lamp = 1;\nstore count + 1 to total;\nturn X__1 to 500;\ntimeout ( (2*1000) ) ms goto WAITING;", Code(m, "RUNNING"));
 			Assert.Equal("lamp = 0;\nif start_pb==1 goto RUNNING;", Code(m, "WAITING"));
 			// a line it can't convert is marked; the data table's init stays in the start task (S10)
 			// and a counter's name keeps its last letter (S11)
 			Assert.Equal("scount parts up pk:1;\n// start parts up pk:1\nscount start parts up pk;\n// MUST HANDLE MANUALLY:   frobnicate the widget;\ngoto BOXED;", Code(m, "PACK"));
 			Assert.StartsWith("store 0 to _data_table 0;", Code(m, "Task_MAIN"));
+			// a servo: its axis, the motion library's monitor MSB started from the first task, a move
+			Assert.Contains("M-40A[X__1 (axis 001)", tree);
+			Assert.Contains("start X__1 QS2_Monitor FG;", Code(m, "Task_MAIN"));
 		}
 
 		[Fact]
