@@ -55,6 +55,7 @@ namespace Tests
 			QBMain m = Line();
 			Import(m);
 			Assert.StartsWith("Quickstep Program importing completed.", MainWindowHost.Messages.Last());
+			Assert.Equal(QuickBuilder.ProjectResources.ControllerResource.optimizeTypes.optimized_Quickstep_debug, ((QuickBuilder.ProjectResources.ControllerResource)QBProject.Instance.Controllers.Nodes[0]).Optimization);
 			Assert.Equal(new[] { "Task_MAIN", "Task_PACK", "QS2_Monitor", "MAIN", "RUNNING", "WAITING", "PACK", "BOXED" }, m.projView.Document.OfType<SFCBase>().Select(o => o.ID));
 			string tree = Ui.Tree(QBProject.Instance.Controllers);
 			foreach (string bound in new[] { "start_pb (DIN 1)", "lamp (DOUT 1)", "Variables[__qb_local01,count,parts,ready,total]", "NVariables[_data_table]", "speed_k]" })
