@@ -149,5 +149,29 @@ namespace Tests
 			Assert.Equal("{42} - (var, int) [ReadWrite] , Register - 9 ()", tip.Text);
 			Offline(m, status);
 		}
+
+		[Fact]
+		public void QuickScopeAndQuickViewOpenOnTheController()
+		{
+			ControllerResource press = ExplorerTests.Opened("Publish", "QuickScope");
+			BinaryConnection.getConnection(ControllerStandIn.Host).put1v(9, BinaryConnection.VARIANT_INTEGER, 0, 0, 42);
+			QuickScope.QBQuickScope scope = Application.OpenForms.OfType<QuickScope.QBQuickScope>().Single();
+			Assert.Equal("QuickScope : " + ControllerStandIn.Host, scope.Text);
+			Field<ToolStripTextBox>(scope, "textbox_PointsOverride").Text = "30";
+			ComboBox channel = Field<ComboBox>(scope, "leftcb1");
+			channel.SelectedItem = channel.Items.Cast<object>().Single(i => i.ToString() == "count");
+			QuickScopeTests.Call(scope, "captureButton_Click", null, EventArgs.Empty);
+			QuickScopeTests.PumpUntil(() => !Field<ToolStripItem>(scope, "stopButton").Enabled);
+			Assert.All(scope.capres.data[0], v => Assert.Equal(42.0, v));
+			scope.Close();
+
+			Ui.RightClick(QBMain.MainForm, press, "QuickView");
+			QuickScope.QBQuickView view = Application.OpenForms.OfType<QuickScope.QBQuickView>().Single();
+			ListBox symbols = Field<ListBox>(view, "resList");
+			symbols.SelectedItems.Add(symbols.Items.Cast<Symbol>().Single(s => s.Name == "count"));
+			ListView values = Field<ListView>(view, "listView");
+			QuickScopeTests.PumpUntil(() => values.Items.Count == 1 && values.Items[0].SubItems[1].Text == "42");
+			view.Close();
+		}
 	}
 }
