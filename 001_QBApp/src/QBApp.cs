@@ -84,14 +84,12 @@ namespace QBApp
 				AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(CurrentDomain_UnhandledException);
 			}
 
-			// set up the check for updates worker...
+			// set up the check for updates worker; the main window starts it once it is shown
 			BackgroundWorker updateCheckWorker = new BackgroundWorker();
-			// The worker is never started with RunWorkerAsync, so this handler does not run from
-			// here.
 			updateCheckWorker.DoWork += new DoWorkEventHandler(checkForUpdates_DoWork);
 
 			// launch the QuickBuilder application
-			QuickBuilder.QBMain.Run(isVisualStudio, null);
+			QuickBuilder.QBMain.Run(isVisualStudio, updateCheckWorker);
 		}
 		private static void checkForUpdates_DoWork(object sender, DoWorkEventArgs e)
 		{
