@@ -183,6 +183,11 @@ namespace QuickBuilder
 					if (controller == null) {
 						return;
 					}
+					// the utilities keep their files in the project's folder
+					if (QBProject.Instance.ProjectName == null) {
+						Error("The EtherCAT slave utilities need a saved project.\nPlease save the project and try again.");
+						return;
+					}
 					ECATSlaveMapView mapView = new ECATSlaveMapView(controller);
 					mapView.Show();
 					break;
@@ -190,6 +195,11 @@ namespace QuickBuilder
 				case "ECAT Slave ESI Creation": {
 					ControllerResource controller = tag as ControllerResource;
 					if (controller == null) {
+						return;
+					}
+					// the utilities keep their files in the project's folder
+					if (QBProject.Instance.ProjectName == null) {
+						Error("The EtherCAT slave utilities need a saved project.\nPlease save the project and try again.");
 						return;
 					}
 					ECATSlaveEsiCreation esiCreation = new ECATSlaveEsiCreation(controller);
