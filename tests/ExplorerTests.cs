@@ -20,17 +20,12 @@ namespace Tests
 			this.controller = controller;
 		}
 
-		static T Field<T>(object o, string name)
-		{
-			return (T)o.GetType().GetField(name, Ui.Any).GetValue(o);
-		}
-
 		/// <summary>
 		/// Lets the window's queued work (connect, list, commands) finish.
 		/// </summary>
 		static void Settle(Form f)
 		{
-			CTCThreadLib.Threading.WorkQueue work = Field<CTCThreadLib.Threading.WorkQueue>(f, "work");
+			CTCThreadLib.Threading.WorkQueue work = QuickScopeTests.Get<CTCThreadLib.Threading.WorkQueue>(f, "work");
 			for (int i = 0; i < 400 && (work.Count > 0 || i < 4); i++)
 			{
 				Application.DoEvents();
@@ -40,8 +35,8 @@ namespace Tests
 
 		static void Click(Form f, string button)
 		{
-			Field<Control>(f, button).Focus();
-			((IButtonControl)Field<Control>(f, button)).PerformClick();
+			QuickScopeTests.Get<Control>(f, button).Focus();
+			((IButtonControl)QuickScopeTests.Get<Control>(f, button)).PerformClick();
 			Settle(f);
 		}
 
@@ -63,7 +58,7 @@ namespace Tests
 		{
 			Form ce = Opened("Publish", "Controller Explorer").ceWindow;
 			Settle(ce);
-			UltraTree tree = Field<UltraTree>(ce, "tree");
+			UltraTree tree = QuickScopeTests.Get<UltraTree>(ce, "tree");
 			Assert.Equal("Controller[_system[files[foe],project (cached)[_version.ver,V0.000],project.sym],ramdisk]", Ui.Tree(tree.Nodes[0]));
 			UltraTreeNode project = tree.Nodes[0].Nodes[0].Nodes[1];
 			Assert.Equal(Infragistics.Win.DefaultableBoolean.True, project.Override.NodeAppearance.FontData.Bold);
@@ -102,7 +97,7 @@ namespace Tests
 		public void BacnetExplorerUpdatesAPresentValueAndReadsItBack()
 		{
 			Form be = Opened("BACnet Explorer").beWindow;
-			UltraTree tree = Field<UltraTree>(be, "tree");
+			UltraTree tree = QuickScopeTests.Get<UltraTree>(be, "tree");
 			Assert.Equal("Press[(device, 1234) Boiler Plant[(analog-value, 1) Supply Temp,(binary-value, 1) Pump Enable],(device, 5678) Air Handler[(analog-value, 3) Room Temp]]", Ui.Tree(tree.Nodes[0]));
 			tree.Nodes[0].Nodes[0].Nodes[0].Selected = true;
 			MainWindowHost.Dialogs.Enqueue(f =>
@@ -111,12 +106,12 @@ namespace Tests
 				Ui.All(f).OfType<Button>().Single(b => b.Text == "OK").PerformClick();
 			});
 			Click(be, "updateValueButton");
-			Assert.Equal("Present value updated.", Field<ToolStripItem>(be, "statusWindow").Text);
+			Assert.Equal("Present value updated.", QuickScopeTests.Get<ToolStripItem>(be, "statusWindow").Text);
 			Assert.Equal("SUCCESS: 80", PublishTests.Ask("get bacnet data Boiler Plant, 1234, Supply Temp, 1, 2, 85"));
 			// the device changes it; Refresh Present Value shows the new value
 			PublishTests.Ask("set bacnet data Boiler Plant, 1234, Supply Temp, 1, 2, 85, \"81\"");
 			Click(be, "refreshValueButton");
-			QuickBuilder.Project.CustomClass shown = (QuickBuilder.Project.CustomClass)((PropertyGrid)Field<Control>(be, "props")).SelectedObject;
+			QuickBuilder.Project.CustomClass shown = (QuickBuilder.Project.CustomClass)((PropertyGrid)QuickScopeTests.Get<Control>(be, "props")).SelectedObject;
 			Assert.Equal("81", shown.Cast<QuickBuilder.Project.CustomProperty>().Single(p => p.Name == "present-value").Value);
 		}
 
@@ -126,12 +121,12 @@ namespace Tests
 			Form ec = Opened("EtherCAT Explorer").ecWindow;
 			Assert.Equal("Press[Module #1, Slot 1, CTC EtherCAT Master, 2 slaves[Slave 1 [Axis 1], CTC, Servo Drive, AX5000,"
 				+ "Slave 2 [Alias 2], Beckhoff, Digital IO, EL2008[DIN    8,DOUT 8,REGR   3[INTEGERS[100,101],FLOATS[200]],REGW   2[DOUBLES[300,301]]],"
-				+ "Virtual [Axis 2], CTC, Servo Drive, VIRTUAL]]", Ui.Tree(Field<UltraTree>(ec, "tree").Nodes[0]));
+				+ "Virtual [Axis 2], CTC, Servo Drive, VIRTUAL]]", Ui.Tree(QuickScopeTests.Get<UltraTree>(ec, "tree").Nodes[0]));
 			MainWindowHost.Answers.Enqueue("Yes");
 			Click(ec, "restartNetworkButton");
-			Assert.Equal("SUCCESS:  EtherCAT network restarted in slot 1", Field<ToolStripItem>(ec, "statusWindow").Text);
+			Assert.Equal("SUCCESS:  EtherCAT network restarted in slot 1", QuickScopeTests.Get<ToolStripItem>(ec, "statusWindow").Text);
 			Click(ec, "refreshMessages_button");
-			Assert.Equal("Slot 1: network restarted", Field<Control>(ec, "messages").Text.Trim());
+			Assert.Equal("Slot 1: network restarted", QuickScopeTests.Get<Control>(ec, "messages").Text.Trim());
 		}
 
 		[Fact]
@@ -139,16 +134,16 @@ namespace Tests
 		{
 			ControllerResource press = Opened("EtherCAT Explorer");
 			File.WriteAllText(controller.Root + "/_system/files/foe/drive.xml", "<drive/>");
-			Field<UltraTree>(press.ecWindow, "tree").Nodes[0].Nodes[0].Nodes[0].Selected = true;
+			QuickScopeTests.Get<UltraTree>(press.ecWindow, "tree").Nodes[0].Nodes[0].Nodes[0].Selected = true;
 			Click(press.ecWindow, "FOE_Transfer_button");
 			Form foe = press.ceWindow;
 			Settle(foe);
-			UltraTreeNode folder = Field<UltraTree>(foe, "tree").Nodes[0].Nodes[0].Nodes[0].Nodes[0];
+			UltraTreeNode folder = QuickScopeTests.Get<UltraTree>(foe, "tree").Nodes[0].Nodes[0].Nodes[0].Nodes[0];
 			Assert.Equal("foe[drive.xml]", Ui.Tree(folder));
 			folder.Nodes[0].Selected = true;
 			MainWindowHost.Answers.Enqueue("Yes");
 			Click(foe, "FOE_Transfer_button");
-			Assert.Equal("FOE transfer successful. File size = 8 bytes.", Field<ToolStripItem>(foe, "statusText").Text);
+			Assert.Equal("FOE transfer successful. File size = 8 bytes.", QuickScopeTests.Get<ToolStripItem>(foe, "statusText").Text);
 			// the folder's upload asks for the names; the slave's file comes back beside the other
 			folder.Selected = true;
 			MainWindowHost.Dialogs.Enqueue(f => Ui.All(f).OfType<Button>().First(b => b.Text.Contains("OK")).PerformClick());
@@ -165,24 +160,24 @@ namespace Tests
 			Form ec = press.ecWindow;
 			Click(ec, "user_option_button");
 			Form options = press.userWindow;
-			Field<Control>(options, "PDOTimeout_textBox").Text = "500";
+			QuickScopeTests.Get<Control>(options, "PDOTimeout_textBox").Text = "500";
 			MainWindowHost.Answers.Enqueue("Yes");
 			Click(options, "Update_button");
-			Assert.Equal("User Options update succeeded, reboot required.", Field<Control>(options, "Status_textBox").Text);
-			Field<Control>(options, "PDOTimeout_textBox").Text = "";
+			Assert.Equal("User Options update succeeded, reboot required.", QuickScopeTests.Get<Control>(options, "Status_textBox").Text);
+			QuickScopeTests.Get<Control>(options, "PDOTimeout_textBox").Text = "";
 			Click(options, "Refresh_button");
-			Assert.Equal("500", Field<Control>(options, "PDOTimeout_textBox").Text);
+			Assert.Equal("500", QuickScopeTests.Get<Control>(options, "PDOTimeout_textBox").Text);
 			Assert.StartsWith("SUCCESS:  User Options = 0, 500, ", PublishTests.Ask("get ethercat user options slot 1"));
 
 			Click(ec, "license_button");
 			Form licence = press.lcWindow;
 			Assert.Equal(new[] { "00.11.22.33.44.55", "2", "16", "16", "4", "2", "1", "IO License information refreshed." },
-				new[] { "MAC_textBox", "Drives_textbox", "DIN_textbox", "DOUT_textbox", "AIN_textbox", "AOUT_textbox", "Option_textBox", "Status_textBox" }.Select(b => Field<Control>(licence, b).Text));
+				new[] { "MAC_textBox", "Drives_textbox", "DIN_textbox", "DOUT_textbox", "AIN_textbox", "AOUT_textbox", "Option_textBox", "Status_textBox" }.Select(b => QuickScopeTests.Get<Control>(licence, b).Text));
 			// a key that is not the module's is refused
-			Field<Control>(licence, "License_textBox").Text = new string('A', 96);
+			QuickScopeTests.Get<Control>(licence, "License_textBox").Text = new string('A', 96);
 			MainWindowHost.Answers.Enqueue("Yes");
 			Click(licence, "Update_button");
-			Assert.Equal("ERROR:  Invalid license key", Field<Control>(licence, "Status_textBox").Text.Trim());
+			Assert.Equal("ERROR:  Invalid license key", QuickScopeTests.Get<Control>(licence, "Status_textBox").Text.Trim());
 		}
 	}
 }

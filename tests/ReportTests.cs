@@ -18,7 +18,7 @@ namespace Tests
 	{
 		static C1PrintPreviewControl Preview(Form report)
 		{
-			return OnlineTests.Field<C1PrintPreviewControl>(report, "preview");
+			return QuickScopeTests.Get<C1PrintPreviewControl>(report, "preview");
 		}
 
 		static string Outline(Form report)
@@ -33,7 +33,7 @@ namespace Tests
 		{
 			OnlineTests.Wait(0.5);
 			Form report = Application.OpenForms.OfType<QBReport>().Single();
-			for (int i = 0; i < 100 && OnlineTests.Field<System.ComponentModel.BackgroundWorker>(report, "bw").IsBusy; i++)
+			for (int i = 0; i < 100 && QuickScopeTests.Get<System.ComponentModel.BackgroundWorker>(report, "bw").IsBusy; i++)
 				OnlineTests.Wait(0.1);
 			return report;
 		}
@@ -56,7 +56,7 @@ namespace Tests
 			for (int i = 0; i < 200 && !pdf().TrimEnd().EndsWith("%%EOF"); i++)
 				OnlineTests.Wait(0.1);
 			Assert.StartsWith("%PDF", pdf());
-			OnlineTests.Field<ToolStripItem>(report, "saveAsPD").PerformClick();
+			QuickScopeTests.Get<ToolStripItem>(report, "saveAsPD").PerformClick();
 			report.Close();
 
 			// saved with the project and opened from the documentation tree after a reload
@@ -74,9 +74,9 @@ namespace Tests
 			QBMain m = MainWindowTests.Fresh();
 			Ui.Toolbar(m, "Notes");
 			Form notes = Application.OpenForms.OfType<QBNotes>().Single();
-			OnlineTests.Field<TextBox>(notes, "notesTB").Text = "Belt tension checked";
-			OnlineTests.Field<Button>(notes, "addButton").PerformClick();
-			OnlineTests.Field<Button>(notes, "printButton").PerformClick();
+			QuickScopeTests.Get<TextBox>(notes, "notesTB").Text = "Belt tension checked";
+			QuickScopeTests.Get<Button>(notes, "addButton").PerformClick();
+			QuickScopeTests.Get<Button>(notes, "printButton").PerformClick();
 			Form report = Shown();
 			Assert.StartsWith("Notes[]", Outline(report));
 			report.Close();
@@ -90,8 +90,8 @@ namespace Tests
 			TranslateTests.Controller(m, "CTL-3 (programmable controller)", "Press", "count");
 			MainWindowHost.Dialogs.Enqueue(f =>
 			{
-				ListView list = OnlineTests.Field<ListView>(f, "lview");
-				PropertyGrid grid = OnlineTests.Field<PropertyGrid>(f, "pgrid");
+				ListView list = QuickScopeTests.Get<ListView>(f, "lview");
+				PropertyGrid grid = QuickScopeTests.Get<PropertyGrid>(f, "pgrid");
 				list.Items.Cast<ListViewItem>().Single(i => i.Tag is QuickBuilder.Configuration.ReportConfiguration).Selected = true;
 				foreach (string flag in new[] { "Code", "PrintNotes" })
 				{

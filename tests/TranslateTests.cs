@@ -181,11 +181,6 @@ namespace Tests
 			}
 		}
 
-		static T Field<T>(object o, string name)
-		{
-			return (T)o.GetType().GetField(name, Ui.Any).GetValue(o);
-		}
-
 		[Fact]
 		public void AWatchPageShowsAControllerThatDoesNotAnswer()
 		{
@@ -209,20 +204,20 @@ namespace Tests
 			Translated(m, out press);
 			ControllerResource c = (ControllerResource)press;
 			Ui.RightClick(m, press, "Controller Explorer");
-			for (int i = 0; i < 40 && Field<CTCThreadLib.Threading.WorkQueue>(c.ceWindow, "work").Count > 0; i++)
+			for (int i = 0; i < 40 && QuickScopeTests.Get<CTCThreadLib.Threading.WorkQueue>(c.ceWindow, "work").Count > 0; i++)
 			{
 				System.Windows.Forms.Application.DoEvents();
 				System.Threading.Thread.Sleep(50);
 			}
-			Assert.Equal("Unable to connect to controller: Refresh connection to reconnect", Field<System.Windows.Forms.ToolStripItem>(c.ceWindow, "statusText").Text);
-			Assert.True(Field<System.Windows.Forms.ToolStripItem>(c.ceWindow, "refreshButton").Enabled);
+			Assert.Equal("Unable to connect to controller: Refresh connection to reconnect", QuickScopeTests.Get<System.Windows.Forms.ToolStripItem>(c.ceWindow, "statusText").Text);
+			Assert.True(QuickScopeTests.Get<System.Windows.Forms.ToolStripItem>(c.ceWindow, "refreshButton").Enabled);
 			Ui.RightClick(m, press, "BACnet Explorer");
 			Ui.RightClick(m, press, "EtherCAT Explorer");
 			c.openEtherCATLicense(1, 1);
 			c.openUserOptions(1, 1);
 			Assert.Equal(new[] { "ERROR:  No connection.", "ERROR:  No connection.", "ERROR:  No connection.", "ERROR:  No connection." }, new[] {
-				Field<System.Windows.Forms.ToolStripItem>(c.beWindow, "statusWindow").Text, Field<System.Windows.Forms.ToolStripItem>(c.ecWindow, "statusWindow").Text,
-				Field<System.Windows.Forms.Control>(c.lcWindow, "Status_textBox").Text, Field<System.Windows.Forms.Control>(c.userWindow, "Status_textBox").Text });
+				QuickScopeTests.Get<System.Windows.Forms.ToolStripItem>(c.beWindow, "statusWindow").Text, QuickScopeTests.Get<System.Windows.Forms.ToolStripItem>(c.ecWindow, "statusWindow").Text,
+				QuickScopeTests.Get<System.Windows.Forms.Control>(c.lcWindow, "Status_textBox").Text, QuickScopeTests.Get<System.Windows.Forms.Control>(c.userWindow, "Status_textBox").Text });
 		}
 	}
 }

@@ -13,11 +13,6 @@ namespace Tests
 	[Collection("publish")]
 	public class WatchTests
 	{
-		static T Field<T>(object o, string name)
-		{
-			return OnlineTests.Field<T>(o, name);
-		}
-
 		static void Wait(double seconds)
 		{
 			OnlineTests.Wait(seconds);
@@ -90,9 +85,9 @@ namespace Tests
 			// an axis asks which property groups to show
 			MainWindowHost.Dialogs.Enqueue(f =>
 			{
-				Field<ListBox>(f, "hidelist").SelectedItem = "position";
-				Field<Button>(f, "showButton").PerformClick();
-				Field<Button>(f, "okButton").PerformClick();
+				QuickScopeTests.Get<ListBox>(f, "hidelist").SelectedItem = "position";
+				QuickScopeTests.Get<Button>(f, "showButton").PerformClick();
+				QuickScopeTests.Get<Button>(f, "okButton").PerformClick();
 			});
 			Drop(grid, Ui.Nodes(press).First(n => n.Text.StartsWith("axis1")));
 			Wait(2);
@@ -126,15 +121,15 @@ namespace Tests
 			Func<string, object> onAxis = name => c.get1vWithError(BinaryConnection.IPO_ACCESS_VARIABLE, BinaryConnection.VARIANT_DOUBLE, 0, Convert.ToInt32(GlobalData.getRowForVname(name)["vnum"]));
 			Ui.RightClick(m, axis, "Tune");
 			Form tune = Application.OpenForms.OfType<ServoTune>().Single();
-			TrackBar bandwidth = Field<TrackBar>(tune, "trackBW");
+			TrackBar bandwidth = QuickScopeTests.Get<TrackBar>(tune, "trackBW");
 			bandwidth.Value = (bandwidth.Minimum + 2 * bandwidth.Maximum) / 3;
 			Wait(1);
 			// kv and ki follow the bandwidth, and the updater puts them on the axis
-			string[] shown = Field<TextBox>(tune, "info").Lines;
+			string[] shown = QuickScopeTests.Get<TextBox>(tune, "info").Lines;
 			Assert.Equal(shown[0], "kv = " + ((double)onAxis("kv")).ToString("####0.00000"));
 			Assert.Equal(shown[1], "ki = " + ((double)onAxis("ki")).ToString("####0.00000"));
-			Assert.Equal("Updated at:", Field<TextBox>(tune, "status").Lines[0]);
-			Field<Button>(tune, "btnCommit").PerformClick();
+			Assert.Equal("Updated at:", QuickScopeTests.Get<TextBox>(tune, "status").Lines[0]);
+			QuickScopeTests.Get<Button>(tune, "btnCommit").PerformClick();
 			Assert.Equal(1.0, onAxis("nonvolatile"));
 			tune.Close();
 		}
@@ -194,14 +189,14 @@ namespace Tests
 			string[] shown = null;
 			MainWindowHost.Dialogs.Enqueue(f =>
 			{
-				Field<RadioButton>(f, "rb_set1").PerformClick();
-				Field<RadioButton>(f, "rb_clear0").PerformClick();
-				shown = new[] { "text_Decimal", "text_Hex", "text_Binary" }.Select(b => Field<TextBox>(f, b).Text)
+				QuickScopeTests.Get<RadioButton>(f, "rb_set1").PerformClick();
+				QuickScopeTests.Get<RadioButton>(f, "rb_clear0").PerformClick();
+				shown = new[] { "text_Decimal", "text_Hex", "text_Binary" }.Select(b => QuickScopeTests.Get<TextBox>(f, b).Text)
 					.Concat(new[] { "" + c.get1vWithError(register, BinaryConnection.VARIANT_INTEGER, 0, 0) }).ToArray();
 				// a change on the controller reaches the open editor
 				c.put1v(register, BinaryConnection.VARIANT_INTEGER, 0, 0, 12);
 				Wait(2);
-				shown = shown.Concat(new[] { Field<TextBox>(f, "text_Decimal").Text }).ToArray();
+				shown = shown.Concat(new[] { QuickScopeTests.Get<TextBox>(f, "text_Decimal").Text }).ToArray();
 				f.Close();
 			});
 			RowMenu(Ui.All(watch).OfType<DataGridView>().First(), 0, "Read/Write Binary");
