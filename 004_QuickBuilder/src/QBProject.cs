@@ -91,7 +91,8 @@ namespace QuickBuilder
         private SFCPageNode selectedPage;
         private ProjectNode selectedController;
         private string pagename;
-        private string controllername;
+        // the selected controller's name as its pages show it now, so a rename follows
+        private string controllername { get { return selectedController == null ? null : selectedController.Text; } }
         private bool ignoreUndefinedReferences;
 
         public bool edited = false;
@@ -324,7 +325,6 @@ namespace QuickBuilder
             set
             {
                 selectedController = value;
-                controllername = value==null ? null : value.Text;
             }
         }
         public ResourceNode Controllers

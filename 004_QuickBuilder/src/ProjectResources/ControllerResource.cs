@@ -183,9 +183,6 @@ namespace QuickBuilder.ProjectResources
 			{
 				friendlyName=value??"";
 				updateText();
-				// the project keeps the selected controller's name; the editor finds its pages by it
-				if(pages!=null&&QBProject.Instance!=null&&QBProject.Instance.SelectedController==pages)
-					QBProject.Instance.SelectedController=pages;
 				firePropertyChange();
 				fireUpdateFNCalled();
 			}
