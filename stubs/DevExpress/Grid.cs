@@ -982,6 +982,8 @@ namespace DevExpress.XtraGrid.Views.Grid
 				{
 					PropertyDescriptor p = props == null ? null : props.Find(c.FieldName, true);
 					c.Col = p != null && p.PropertyType == typeof(bool) ? (DataGridViewColumn)new DataGridViewCheckBoxColumn() : new DataGridViewTextBoxColumn();
+					// Mono's grid binds a column to its property when the column is added
+					c.Col.DataPropertyName = c.FieldName;
 					dgv.Columns.Add(c.Col);
 				}
 				DataGridViewColumn d = c.Col;
