@@ -1845,7 +1845,11 @@ namespace QuickBuilder.Project
                     { //if in FOE mode, expand branches available
                         try
                         {
-                            ce.root.ExpandAll();
+                            // on the window's thread, like the other changes of the tree here
+                            ce.Invoke((MethodInvoker)delegate()
+                            {
+                                ce.root.ExpandAll();
+                            });
                         }
                         catch(Exception eft3)
                         {
