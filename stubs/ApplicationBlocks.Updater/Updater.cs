@@ -1,6 +1,6 @@
 // Stand-in for Microsoft's Updater Application Block (Microsoft.ApplicationBlocks.Updater), without a
 // server: update manifests are read from the folder that the appSettings key "UpdaterManifestFolder"
-// names. A manifest is a text file *.manifest: its first line is the description (the new version),
+// of the program's .config file names (read at each check). A manifest is a text file *.manifest: its first line is the description (the new version),
 // each further line names a file beside it. Download copies a manifest and its files into the folder
 // "updates" beside the program; Activate moves the files from there into the program's folder.
 using System;
@@ -73,11 +73,13 @@ namespace Microsoft.ApplicationBlocks.Updater
 		}
 
 		/// <summary>
-		/// The manifests in the folder that the setting names; none when it names none.
+		/// The manifests in the folder that the setting names; none when it names none. The file is
+		/// read again each time, so a changed setting serves the next check.
 		/// </summary>
 		public Manifest[] CheckForUpdates()
 		{
-			return ReadManifests(ConfigurationManager.AppSettings["UpdaterManifestFolder"]);
+			KeyValueConfigurationElement folder = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).AppSettings.Settings["UpdaterManifestFolder"];
+			return ReadManifests(folder == null ? null : folder.Value);
 		}
 
 		private static Manifest[] ReadManifests(string folder)
