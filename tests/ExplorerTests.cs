@@ -23,7 +23,7 @@ namespace Tests
 		/// <summary>
 		/// Lets the window's queued work (connect, list, commands) finish.
 		/// </summary>
-		static void Settle(Form f)
+		internal static void Settle(Form f)
 		{
 			CTCThreadLib.Threading.WorkQueue work = QuickScopeTests.Get<CTCThreadLib.Threading.WorkQueue>(f, "work");
 			for (int i = 0; i < 400 && (work.Count > 0 || i < 4); i++)

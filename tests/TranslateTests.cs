@@ -189,8 +189,7 @@ namespace Tests
 			Translated(m, out press);
 			Ui.RightClick(m, QBProject.Instance.DebugPages, "New watch page");
 			System.Windows.Forms.Form watch = System.Windows.Forms.Application.OpenForms.OfType<QuickBuilder.Project.DebugWatchWindow>().Single();
-			typeof(System.Windows.Forms.Control).GetMethod("OnDragDrop", Ui.Any).Invoke(Ui.All(watch).Single(x => x.Name == "grid"),
-				new object[] { new System.Windows.Forms.DragEventArgs((System.Windows.Forms.IDataObject)Ui.Nodes(press).First(n => n.Text == "count"), 0, 0, 0, System.Windows.Forms.DragDropEffects.Copy, System.Windows.Forms.DragDropEffects.Copy) });
+			WatchTests.Drop(Ui.All(watch).Single(x => x.Name == "grid"), Ui.Nodes(press).First(n => n.Text == "count"));
 			OnlineTests.Wait(4);
 			Assert.Equal("<unknown/offline>", Ui.All(watch).OfType<System.Windows.Forms.DataGridView>().First().Rows[0].Cells[3].Value);
 			watch.Close();
@@ -204,11 +203,7 @@ namespace Tests
 			Translated(m, out press);
 			ControllerResource c = (ControllerResource)press;
 			Ui.RightClick(m, press, "Controller Explorer");
-			for (int i = 0; i < 40 && QuickScopeTests.Get<CTCThreadLib.Threading.WorkQueue>(c.ceWindow, "work").Count > 0; i++)
-			{
-				System.Windows.Forms.Application.DoEvents();
-				System.Threading.Thread.Sleep(50);
-			}
+			ExplorerTests.Settle(c.ceWindow);
 			Assert.Equal("Unable to connect to controller: Refresh connection to reconnect", QuickScopeTests.Get<System.Windows.Forms.ToolStripItem>(c.ceWindow, "statusText").Text);
 			Assert.True(QuickScopeTests.Get<System.Windows.Forms.ToolStripItem>(c.ceWindow, "refreshButton").Enabled);
 			Ui.RightClick(m, press, "BACnet Explorer");

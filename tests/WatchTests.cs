@@ -13,11 +13,6 @@ namespace Tests
 	[Collection("publish")]
 	public class WatchTests
 	{
-		static void Wait(double seconds)
-		{
-			OnlineTests.Wait(seconds);
-		}
-
 		static string Rows(DataGridView grid)
 		{
 			return string.Join(" | ", grid.Rows.Cast<DataGridViewRow>().Select(r => string.Join(";", r.Cells.Cast<DataGridViewCell>().Select(c => "" + c.Value))));
@@ -63,7 +58,7 @@ namespace Tests
 			Ui.RightClick(m, press, "Publish");
 		}
 
-		static void Drop(Control grid, UltraTreeNode node)
+		internal static void Drop(Control grid, UltraTreeNode node)
 		{
 			typeof(Control).GetMethod("OnDragDrop", Ui.Any).Invoke(grid, new object[] { new DragEventArgs((IDataObject)node, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy) });
 		}
@@ -90,22 +85,22 @@ namespace Tests
 				QuickScopeTests.Get<Button>(f, "okButton").PerformClick();
 			});
 			Drop(grid, Ui.Nodes(press).First(n => n.Text.StartsWith("axis1")));
-			Wait(2);
+			OnlineTests.Wait(2);
 			DataGridView[] views = Ui.All(watch).OfType<DataGridView>().ToArray();
 			Assert.StartsWith("count;Press;", Rows(views[0]));
 			Assert.Contains(";42;;int scalar", Rows(views[0]));
 			Edit(views[0], 0, "NewValue", "7");
 			Assert.Equal(7, c.get1vWithError(9, BinaryConnection.VARIANT_INTEGER, 0, 0));
-			Wait(1.5);
+			OnlineTests.Wait(1.5);
 			Assert.Contains(";7;", Rows(views[0]));
 			Assert.Matches(@"^Updated: \d\d:\d\d:\d\d$", Ui.All(watch).OfType<ToolStrip>().SelectMany(t => t.Items.Cast<ToolStripItem>()).Last().Text);
 			// the axis's rows show under it; a writable one is written
 			views[0].CurrentCell = views[0].Rows[1].Cells[0];
-			Wait(1);
+			OnlineTests.Wait(1);
 			Assert.Equal("inposw=0,tpos=0,fpos=0,sfpos=0,perr=0", Values(views[1]));
 			Edit(views[1], 0, "NewValue", "3");
 			Assert.Equal(3.0, c.get1vWithError(BinaryConnection.IPO_ACCESS_VARIABLE, BinaryConnection.VARIANT_DOUBLE, 0, 27));
-			Wait(1.5);
+			OnlineTests.Wait(1.5);
 			Assert.StartsWith("inposw=3,", Values(views[1]));
 			watch.Close();
 		}
@@ -123,7 +118,7 @@ namespace Tests
 			Form tune = Application.OpenForms.OfType<ServoTune>().Single();
 			TrackBar bandwidth = QuickScopeTests.Get<TrackBar>(tune, "trackBW");
 			bandwidth.Value = (bandwidth.Minimum + 2 * bandwidth.Maximum) / 3;
-			Wait(1);
+			OnlineTests.Wait(1);
 			// kv and ki follow the bandwidth, and the updater puts them on the axis
 			string[] shown = QuickScopeTests.Get<TextBox>(tune, "info").Lines;
 			Assert.Equal(shown[0], "kv = " + ((double)onAxis("kv")).ToString("####0.00000"));
@@ -185,7 +180,7 @@ namespace Tests
 			Ui.RightClick(m, QBProject.Instance.DebugPages, "New watch page");
 			Form watch = Application.OpenForms.OfType<DebugWatchWindow>().Single();
 			Drop(Ui.All(watch).Single(x => x.Name == "grid"), flags);
-			Wait(1.5);
+			OnlineTests.Wait(1.5);
 			string[] shown = null;
 			MainWindowHost.Dialogs.Enqueue(f =>
 			{
@@ -195,7 +190,7 @@ namespace Tests
 					.Concat(new[] { "" + c.get1vWithError(register, BinaryConnection.VARIANT_INTEGER, 0, 0) }).ToArray();
 				// a change on the controller reaches the open editor
 				c.put1v(register, BinaryConnection.VARIANT_INTEGER, 0, 0, 12);
-				Wait(2);
+				OnlineTests.Wait(2);
 				shown = shown.Concat(new[] { QuickScopeTests.Get<TextBox>(f, "text_Decimal").Text }).ToArray();
 				f.Close();
 			});
