@@ -48,6 +48,21 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AReplyInBeforeTheWaitStartsIsReturned()
+		{
+			ScriptingTelnet tel = new ScriptingTelnet(ControllerStandIn.Host, 23, 2000);
+			Assert.True(tel.Connect());
+			tel.WaitForText("Login:  ");
+			tel.SendAndWait("admin", "Password:  ");
+			tel.SendText("");
+			tel.WaitForText("CTC 5300> ");
+			tel.SendText("get status");
+			System.Threading.Thread.Sleep(300);
+			Assert.Contains("Program Status = ", tel.WaitForText("CTC 5300> ", true));
+			tel.Disconnect();
+		}
+
+		[Fact]
 		public void PublishSendsTheProgramAndRunsIt()
 		{
 			QBMain m = MainWindowTests.Fresh();

@@ -194,9 +194,8 @@ namespace QuickBuilder.Util
 			long ncbCurrentTime;
 			ncbStorePtr = DateTime.Now.AddMilliseconds(timeout).Ticks;
 
-			// Clears received text first, so anything that arrived before this call cannot satisfy
-			// the match. The matched text is returned and stays in the buffer.
-			_WorkingData = "";
+			// Matches against everything received since the last clear, then clears it and returns
+			// the text it matched in.
 			while (_WorkingData.ToLower().IndexOf(DataToWaitFor.ToLower()) == -1)
 			{
 				ncbCurrentTime = DateTime.Now.Ticks;
@@ -206,7 +205,9 @@ namespace QuickBuilder.Util
 				System.Threading.Thread.Sleep(1);
 			}
 
-			return _WorkingData;
+			string received = _WorkingData;
+			_WorkingData = "";
+			return received;
 		}
 
 		public void WaitForText(string DataToWaitFor)
