@@ -143,6 +143,23 @@ namespace Tests
 		}
 
 		[Fact]
+		public void SystemVariablesAreNoResourcesButAnUnknownNameStopsTheTranslation()
+		{
+			QBMain m = MainWindowTests.Fresh();
+			UltraTreeNode sysv = Controller(m, "CTL-3 (programmable controller)", "Sysv", "level");
+			Add<SFCStep>(m, "Step", "level = $REGISTERS[126];\n$DINPUTS[3] = 1;\n");
+			string dir = Translate(m);
+			Assert.StartsWith("Sysv[Undefined,Variables[level]", Ui.Tree(sysv));
+			Assert.Contains("Translation Time (NO ERRORS)", CodeTests.Errors());
+			Assert.Contains("/* $DINPUTS[3]=1 */ _IW(task,-3,", File.ReadAllText(dir + "/Sysv/qs4.c"));
+
+			Add<SFCStep>(m, "Step", "lvl = 1;\n");
+			Assert.StartsWith("Sysv[Undefined[lvl],", Ui.Tree(sysv));
+			Ui.Toolbar(m, "Translate");
+			Assert.Equal(2010, QS4ErrorDS.Instance[0].ErrorNo);
+		}
+
+		[Fact]
 		public void LegacyTranslationCompilesTheStepProgram()
 		{
 			QBMain m = MainWindowTests.Fresh();

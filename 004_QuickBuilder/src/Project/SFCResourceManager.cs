@@ -40,7 +40,8 @@ namespace QuickBuilder.Project
                 return;
             foreach (QS4ParseVar v in vars)
             {
-                if (!v.isLocal())
+                // "$" names are system variables and "#" names TFE parameters, which the translator resolves
+                if (!v.isLocal() || v.var[0] == '$' || v.var[0] == '#')
                     continue;
                 ResourceObjectNode n = folder.getObjectInResObjs(v.var);
                 if (n == null)
