@@ -1098,6 +1098,10 @@ namespace C1.C1Preview
 				line = new List<Tuple<string, Run, float, float>>();
 				x = height = 0;
 			};
+			// words are measured at ten times the size: a width measured at 96 dpi is rounded to
+			// whole pixels and comes out narrower than the text drawn at the print's zoom
+			GraphicsState state = g.Save();
+			g.ScaleTransform(10, 10);
 			foreach (Run r in runs)
 			{
 				float fh = r.Font.GetHeight(g);
@@ -1126,12 +1130,22 @@ namespace C1.C1Preview
 					{
 						end();
 					}
-					line.Add(Tuple.Create(word, r, x, w));
+					// the words of one run on a line are drawn as one text, so they keep their spaces
+					Tuple<string, Run, float, float> last = line.Count > 0 ? line[line.Count - 1] : null;
+					if (last != null && last.Item2 == r)
+					{
+						line[line.Count - 1] = Tuple.Create(last.Item1 + word, r, last.Item3, x + w - last.Item3);
+					}
+					else
+					{
+						line.Add(Tuple.Create(word, r, x, w));
+					}
 					x += w;
 					height = Math.Max(height, fh);
 					i = j;
 				}
 			}
+			g.Restore(state);
 			if (line.Count > 0)
 			{
 				end();
