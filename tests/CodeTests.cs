@@ -126,6 +126,17 @@ namespace Tests
 			named("commitButton").Focus();
 			((Button)named("commitButton")).PerformClick();
 			Assert.Equal("a = 1;\nb = Count;\n", step.Code.Text);
+
+			// the step editor's Undo shows the statement as the code reads again, and Apply replaces it
+			((Button)named("undoButton")).PerformClick();
+			Assert.Equal("a = 1;\nb = 5;\n", step.Code.Text);
+			Assert.Equal("b = 5;", named("codeTB").Text);
+			value = Ui.All(editor).OfType<TextBox>().Single(t => t.Name == "" && t.Text == "5");
+			value.Focus();
+			value.Text = "7";
+			named("commitButton").Focus();
+			((Button)named("commitButton")).PerformClick();
+			Assert.Equal("a = 1;\nb = 7;\n", step.Code.Text);
 		}
 
 		[Fact]

@@ -79,6 +79,17 @@ namespace QuickBuilder.QS
         }
 
         /// <summary>
+        /// A change made by Undo is parsed like a typed one, also when the step editor's Undo
+        /// button makes it and the code pane hasn't the focus.
+        /// </summary>
+        public new void Undo()
+        {
+            base.Undo();
+            if (!Focused && QS4Document != null)
+                Parse(QS4Document);
+        }
+
+        /// <summary>
         /// Selects the first text from start on; with wrap the search goes on from the top.
         /// </summary>
         public void Find(string text, bool wrap, int start)
