@@ -35,27 +35,31 @@ namespace Tests
 		/// </summary>
 		internal static string Ask(string command)
 		{
-			ScriptingTelnet tel = new ScriptingTelnet(ControllerStandIn.Host, 23, 5000);
-			Assert.True(tel.Connect());
-			tel.WaitForText("Login:  ");
-			tel.SendAndWait("admin", "Password:  ");
-			tel.SendText("");
-			tel.WaitForText("CTC 5300> ");
+			ScriptingTelnet tel = LoggedIn();
 			tel.SendText(command);
 			tel.WaitForText("CTC 5300> ");
 			tel.Disconnect();
 			return tel.FindStringBetween(command + "\r\n", "\r\n", null);
 		}
 
-		[Fact]
-		public void AReplyInBeforeTheWaitStartsIsReturned()
+		/// <summary>
+		/// A session on the controller's command line, logged in and at its prompt.
+		/// </summary>
+		static ScriptingTelnet LoggedIn()
 		{
-			ScriptingTelnet tel = new ScriptingTelnet(ControllerStandIn.Host, 23, 2000);
+			ScriptingTelnet tel = new ScriptingTelnet(ControllerStandIn.Host, 23, 5000);
 			Assert.True(tel.Connect());
 			tel.WaitForText("Login:  ");
 			tel.SendAndWait("admin", "Password:  ");
 			tel.SendText("");
 			tel.WaitForText("CTC 5300> ");
+			return tel;
+		}
+
+		[Fact]
+		public void AReplyInBeforeTheWaitStartsIsReturned()
+		{
+			ScriptingTelnet tel = LoggedIn();
 			tel.SendText("get status");
 			System.Threading.Thread.Sleep(300);
 			Assert.Contains("Program Status = ", tel.WaitForText("CTC 5300> ", true));
