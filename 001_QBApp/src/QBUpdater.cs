@@ -48,8 +48,8 @@ namespace QBApp
 					Manifest task = tasks[0];
 					string newVersion = task.Description;
 					string curVersion = (typeof(QuickBuilder.QBMain)).Assembly.GetName().Version.ToString();
-					// Compares version strings as text, not as numbers.
-					if (newVersion.CompareTo(curVersion) <= 0)
+					// Compares versions as numbers, not as text.
+					if (new Version(newVersion).CompareTo(new Version(curVersion)) <= 0)
 					{
 						QuickBuilder.QBMain.MainForm.setStatusMessage("No updates available.");
 						QuickBuilder.QBMain.MainForm.setStatusProgress(0);
