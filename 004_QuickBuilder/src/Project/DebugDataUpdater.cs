@@ -31,8 +31,11 @@ namespace QuickBuilder.Project
             {
                 // This takes care of multi-threading - rebuild array of keys
                 //  so that modifying the dictionary by another thread is taken into account.
-                keys = new string[window.debugData.Keys.Count];
-                window.debugData.Keys.CopyTo(keys, 0);
+                lock (window)
+                {
+                    keys = new string[window.debugData.Keys.Count];
+                    window.debugData.Keys.CopyTo(keys, 0);
+                }
                 this.i = 0; // new thru
                 // The first pass starts at once; later passes wait timeout ms, which follows the
                 // controller's Timeout_DEBUG_WINDOW once one is seen (500 ms until then).
@@ -46,7 +49,10 @@ namespace QuickBuilder.Project
                 DebugWatchWindow.DebugDataInfo info;
                 // The key may have been removed since the snapshot was taken, so a missing entry
                 // is skipped, not an error.
-                if (window.debugData.TryGetValue(keys[this.i], out info))
+                bool found;
+                lock (window)
+                    found = window.debugData.TryGetValue(keys[this.i], out info);
+                if (found)
                 {
                     ControllerResource cr = info.node.RootController;
                     if (cr != null) this.timeout = cr.Timeout_DEBUG_WINDOW;
