@@ -326,7 +326,7 @@ namespace QuickBuilder.Project
                 MemoryStream settingsStream = new MemoryStream();
                 gridview.SaveLayoutToStream(settingsStream);
 
-                return Persist.toBase64(settingsStream.GetBuffer());
+                return Persist.toBase64(settingsStream.ToArray());
             }
 
             set
