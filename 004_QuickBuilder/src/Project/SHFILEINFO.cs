@@ -20,7 +20,7 @@ namespace QuickBuilder.Project
 	public struct SHFILEINFO
 	{
 		public IntPtr hIcon;
-		public IntPtr iIcon;
+		public int iIcon;
 		public uint dwAttributes;
 		[MarshalAs(System.Runtime.InteropServices.UnmanagedType.ByValTStr, SizeConst = 260)]
 		public string szDisplayName;
