@@ -476,10 +476,17 @@ namespace QuickBuilder.Project
 
 			try
 			{
-				// Set false by FormClosing; workers still queued on the mutex release it and leave
-				// without touching the session or the closed form.
+				// Set false by FormClosing; workers still queued on the mutex close the session,
+				// release it and leave without touching the closed form.
 				if (!xrunning)
 				{
+					if (st != null)
+						try
+						{
+							st.Disconnect ();
+						}
+						catch (Exception) { }
+					st = null;
 					inClick.ReleaseMutex ();
 					return;
 				}
@@ -1191,7 +1198,7 @@ namespace QuickBuilder.Project
 
 		/// <summary>
 		/// Disables the timer and clears xrunning before the form goes away, so that queued workers
-		/// exit without using the session; the controller breakpoints are cleared first.
+		/// close the session and exit; the controller breakpoints are cleared first.
 		/// </summary>
 		private void StatusAndConfigure_FormClosing (object sender, FormClosingEventArgs e)
 		{
@@ -1199,11 +1206,12 @@ namespace QuickBuilder.Project
 			update.Enabled = false;
 			try
 			{
-				if (worker.IsBusy)
+				if (worker != null && worker.IsBusy)
 					worker.CancelAsync ();
 			}
 			catch (InvalidOperationException) { }
 			xrunning = false;
+			doUpdate ();
 			node.scWindow = null;
 			// The online debugger is turned off only if set() turned it on.
 			if (editorMonitorStarted)
