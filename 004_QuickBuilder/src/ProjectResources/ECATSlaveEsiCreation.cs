@@ -507,8 +507,8 @@ namespace QuickBuilder.ProjectResources
             textBox_FullPath.Text = file;
 
             //--- Open the selected resource and verify the existence
-            string[] lines = File.ReadAllLines(file);
-            // An empty file returns null instead of an empty list. Callers test for null before
+            string[] lines = File.Exists(file) ? File.ReadAllLines(file) : new string[0];
+            // An empty or missing file returns null instead of an empty list. Callers test for null before
             // using the count.
             if (lines.Count() == 0)
             {
@@ -594,12 +594,12 @@ namespace QuickBuilder.ProjectResources
             //--- check the ModuleIdents to make sure that no module ident entries exist in the xml loaded files...
             foreach (int midfromlist in moduleIdentsStart)
             {
-                // A new range is rejected only when it lies entirely inside one already added
-                // range, meaning its start is at or above that start and its end is at or below
-                // that end. Example: with 100..107 stored, 102..105 is refused, while 104..112
-                // passes. The two lists are indexed in step with each other, so they must always
+                // A new range is rejected when it shares any value with an already added range,
+                // meaning its start is at or below that end and its end is at or above that
+                // start. Example: with 100..107 stored, 102..105 and 104..112 are both refused.
+                // The two lists are indexed in step with each other, so they must always
                 // be appended together.
-                if ((moduleIdent_Start >= midfromlist) && (moduleIdent_End <= (int)moduleIdentsEnd[ix]))
+                if ((moduleIdent_Start <= (int)moduleIdentsEnd[ix]) && (moduleIdent_End >= midfromlist))
                 {
                     MessageBox.Show("Module Identification range is already in use.\nRe-translate the program with a different ModuleIdent start # (8 slots reserved).", "Error");
                     return;
