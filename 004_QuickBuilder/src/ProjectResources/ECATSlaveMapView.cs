@@ -488,14 +488,14 @@ namespace QuickBuilder.ProjectResources
                             {
                                 // Updates the existing constant in place, so its references are
                                 // kept. If Index is not an integer, the value is left unchanged,
-                                // and clearing friendlyName is skipped, so a new constant is also
-                                // created below.
+                                // and no new constant is created below.
                                 y.XValue = Convert.ToInt32(x.Index);
                             }
                             catch (Exception)
                             {
                                 // Removing the name means it is not reported as unavailable.
                                 myList.Remove(y.FriendlyName);
+                                friendlyName = "";
                                 break;
                             }
                             myList.Remove(y.FriendlyName);
