@@ -82,7 +82,7 @@ namespace QuickBuilder.ProjectResources
             foreach (DataRow row in this.DataRows)
             {
                 // only show those that have showpw == true
-                if (row["showpw"] == null) continue;
+                if (row.IsNull("showpw")) continue;
                 if (!Convert.ToBoolean(row["showpw"])) continue;
                 ResourceObjectProperties prop = new ResourceObjectProperties(Convert.ToString(row["vname"]), Convert.ToString(row["descr"]), typeof(double), Convert.ToDouble(row["defval"]));
                 prop.typeConverter = getTypeConverterName(Convert.ToString(row["vname"]));
@@ -138,7 +138,7 @@ namespace QuickBuilder.ProjectResources
             foreach (DataRow row in DataRows)
             {
                 // only show those that have showpw == true
-                if (row["showpw"] == null) continue;
+                if (row.IsNull("showpw")) continue;
                 if (!Convert.ToBoolean(row["showpw"])) continue;
                 string name = Convert.ToString(row["vname"]);
                 if (properties.ContainsKey(name))
