@@ -156,6 +156,9 @@ namespace QuickBuilder.ProjectResources
 					return true;
 			}
 
+			if (expr.Equals(PWM1.localName) || expr.Equals(PWM2.localName))
+				return false;
+
 			if (expr.Length == 0)
 				return false;
 
@@ -381,9 +384,8 @@ namespace QuickBuilder.ProjectResources
 
 				code.Add("const char* " + prefix + "_Names[] = {");
 				code.Add("\t\"" + prefix + "\",");
-				// This loop never runs for XVar, whose property array is empty.
-				for (int i = 0; i < properties.Length; i++)
-					code.Add("\t\"value\"");
+				// XVar's single name entry is its value field.
+				code.Add("\t\"value\"");
 				code.Add("};");
 				code.Add("");
 
