@@ -20,8 +20,8 @@ namespace QuickBuilder
 			//
 			InitializeComponent();
 			data=new QBPDB();
-			// Subscribes to the main form's resource tree for the life of this form; Dispose does
-			// not unsubscribe.
+			// Subscribes to the main form's resource tree for the life of this form; Dispose
+			// unsubscribes.
 			QBMain.MainForm.resTree.PropertyChanged+=new Infragistics.Win.PropertyChangedEventHandler(resTree_PropertyChanged);
 			QBMain.MainForm.resTree.Nodes.SubObjectPropChanged+=new Infragistics.Shared.SubObjectPropChangeEventHandler(Nodes_SubObjectPropChanged);
 			
@@ -37,6 +37,8 @@ namespace QuickBuilder
 		{			
 			if( disposing )
 			{
+				QBMain.MainForm.resTree.PropertyChanged-=new Infragistics.Win.PropertyChangedEventHandler(resTree_PropertyChanged);
+				QBMain.MainForm.resTree.Nodes.SubObjectPropChanged-=new Infragistics.Shared.SubObjectPropChangeEventHandler(Nodes_SubObjectPropChanged);
 				if (components != null) 
 				{
 					components.Dispose();
