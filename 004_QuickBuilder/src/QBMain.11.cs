@@ -376,8 +376,8 @@ namespace QuickBuilder
                             int m_row = k;
                             int m_col = -13;
                             int m_rtype = 1;
-                            Object o_ret = debugConnection.get1vWithError(m_axis, m_rtype, m_col, m_row);
-                            if ((int)o_ret != k)
+                            Object o_ret = debuggerEnabled ? debugConnection.get1vWithError(m_axis, m_rtype, m_col, m_row) : null;
+                            if ((o_ret != null) && ((int)o_ret != k))
                             {
                                 String newLogicalName = "axis " + ((int)o_ret).ToString("D3");
                                 foreach (ResourceObjectNode curr_ro_node in ro_collection)
