@@ -426,8 +426,8 @@ namespace QuickBuilder
          */
         public void processMSBInfo()
         {
-            // Runs on the UI thread through Invoke from DebugMSBUpdater, which holds lockMSBList
-            // meanwhile, and shows the msbinfo stored by that pass.
+            // Runs on the UI thread through Invoke from DebugMSBUpdater, under lockMSBList taken
+            // on the UI thread, and shows the msbinfo stored by that pass.
             int aLine = 0;
             int line = 0;
             string file = null;
@@ -879,13 +879,19 @@ namespace QuickBuilder
                     if (info == null)
                         return;
 
-                    // The lock is held across the Invoke so that debugger_ListBox_DoubleClick
-                    // never parses the list while processMSBInfo is refilling it.
+                    // The lock is taken again on the UI thread around processMSBInfo so that
+                    // debugger_ListBox_DoubleClick never parses the list while it is refilled.
                     lock (QBMain.lockMSBList)
                     {
                         instance.msbinfo = info;
-                        instance.Invoke(new MethodInvoker(instance.processMSBInfo));
                     }
+                    instance.Invoke(new MethodInvoker(() =>
+                    {
+                        lock (QBMain.lockMSBList)
+                        {
+                            instance.processMSBInfo();
+                        }
+                    }));
                 }
                 catch (LorriRio.DataError)
                 {
