@@ -291,7 +291,7 @@ namespace QuickBuilder
             // 
             // dockableWindow7
             // 
-            this.dockableWindow7.Controls.Add(this.codePanel);
+            this.dockableWindow7.Controls.Add(codePanel);
             #endregion constructor
 
             return codePanel;
