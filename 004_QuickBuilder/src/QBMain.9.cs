@@ -642,6 +642,8 @@ namespace QuickBuilder {
                     string key = task;
                     if (step.Length > 0) key += "." + step;
                     int offset = QBProject.getBookmarkOffset(ref editorTask, key);
+                    if (offset < 0)
+                        return false;
                     int delta2 = 0;
                     // The text may already hold an adjusted "n<separator>m" line. Only the part
                     // before the separator, the monitor's own line, is used. A separator at index
@@ -668,7 +670,7 @@ namespace QuickBuilder {
                     activeSyntaxEditor.SelectedView.Selection.StartOffset = activeLine.StartOffset;
                     activeSyntaxEditor.SelectedView.Selection.EndOffset = activeLine.EndOffset;
                     activeSyntaxEditor.SelectedView.ScrollToCaret();
-                    // True only when a diagram object matched. Every other path returns false and
+                    // True only when a diagram object and its bookmark were found. Every other path returns false and
                     // leaves activeLine unchanged.
                     return true;
                 }
