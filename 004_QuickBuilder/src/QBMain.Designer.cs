@@ -1759,7 +1759,6 @@ namespace QuickBuilder
             appearance49.Image = resources.GetObject("appearance49.Image");
             buttonTool95.SharedPropsInternal.AppearancesSmall.Appearance = appearance49;
             buttonTool95.SharedPropsInternal.Caption = "Print Configuration";
-            buttonTool95.SharedPropsInternal.Shortcut = Shortcut.CtrlShiftS;
             popupMenuTool21.SharedPropsInternal.Caption = "Help";
             buttonTool97.InstanceProps.IsFirstInGroup = true;
             popupMenuTool21.Tools.AddRange(new Toolbars.ToolBase[] { buttonTool96, popupMenuTool22, buttonTool97 });
