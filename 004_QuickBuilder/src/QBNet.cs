@@ -748,6 +748,7 @@ namespace QuickBuilder {
 			// the caret is outside any step and nothing is found.
 			if (!currentLine.StartsWith("// !!") || !currentLine.Contains(":")) {
 				int i;
+				startofLine = init_offset;
 				for (i = currentDocumentLine.Index - 1; i >= 0; --i) {
 					currentDocumentLine = activeSyntaxEditor.Document.Lines[i];
 					string testLine = currentDocumentLine.Text;
@@ -802,6 +803,7 @@ namespace QuickBuilder {
 			String step = null;
 
 			if (activeSyntaxEditor.isMSB) {
+				currentDocumentLine = activeSyntaxEditor.SelectedView.CurrentDocumentLine;
 				task = activeSyntaxEditor.QS4Document.ActiveTask;
 				return QBProject.findEditorGoObject(task, step, ref activeEditor, ref node);
 			}
@@ -966,7 +968,7 @@ namespace QuickBuilder {
 				// An existing outgoing link is moved onto the new step; when its target is another
 				// step, a new link then joins the new step to that target, so the new step is
 				// inserted between them.
-				if (firstLink != null) {
+				if (firstLink != null && firstLink.ToNode is IVObject) {
 					if (firstLink.ToNode is IVObject) {
 						go = firstLink.ToNode.GoObject;
 						nextStep = go as SFCBase;
