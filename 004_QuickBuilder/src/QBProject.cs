@@ -1156,7 +1156,7 @@ namespace QuickBuilder
                                         SFCBase sfc = (SFCBase)go2;
                                         names.Add(sfc.FullName);
                                     }
-                                    else if (go is SFCStep && goType is SFCStep)
+                                    else if (go2 is SFCStep && goType is SFCStep)
                                     {
                                         SFCBase sfc = (SFCBase)go2;
                                         int pos = sfc.FullName.IndexOf('.');
@@ -1164,7 +1164,7 @@ namespace QuickBuilder
                                         string stepname = sfc.FullName.Substring(pos+1);
                                         if ( taskname.Equals(taskName) ) names.Add( stepname );
                                     }
-                                    else if (go is SFCCStep && goType is SFCCStep)
+                                    else if (go2 is SFCCStep && goType is SFCCStep)
                                     {
                                         SFCBase sfc = (SFCBase)go2;
                                         int pos = sfc.FullName.IndexOf('.');
