@@ -846,6 +846,7 @@ namespace QuickBuilder
 			string step =null;
 			if (activeSyntaxEditor.isMSB)
 			{
+				currentDocumentLine = activeSyntaxEditor.SelectedView.CurrentDocumentLine;
 				task = activeSyntaxEditor.QS4Document.ActiveTask;
 				GoObject result = QBProject.findEditorGoObject(task, step, ref activeEditor, ref node);
 				return result;
@@ -961,6 +962,9 @@ namespace QuickBuilder
 				QBMain.Error("Can't append after a DONE block!");
 				return;
 			}
+			// An object without a bottom port (an MSB block) takes no linked insert.
+			if (linked && (SelectedObject as IVObject)?.myBottomPort() == null)
+				return;
 			newStepOrTransition = SelectedObject as SFCBase;
 			if (!QBProject.Instance.SelectedPage.Equals(newStepOrTransition.Page))
 				QBMain.MainForm.changePage(newStepOrTransition.Page);
@@ -1015,7 +1019,7 @@ namespace QuickBuilder
 				GoLabeledLink link = en.First as GoLabeledLink;
 				string name = "";
 				GoObject lo = obj.GoObject;
-				if (link!=null)
+				if (link!=null && link.ToNode is IVObject)
 				{
 					if (link.ToNode is IVObject)
 					{
