@@ -582,7 +582,6 @@ namespace QuickBuilder.QS {
             if (name==null) { bop[1]=0xffff;  bop[4]=0x0000;
             } else { loc=1; }
             bop[3]=(ushort)(fg?1:0);
-            loc=1;
         }
     }
 
