@@ -135,7 +135,7 @@ namespace QuickBuilder.QS
 
 			// Interpret QC message format if there is a token check.
 			int n = p.message.IndexOf( "KW " );
-			if( n >= 0 )
+			if( n > 0 )
 			{
 				// The character just before "KW " is dropped and the "KW" itself is cut. For
 				// example, "X KW foo" becomes "'X' foo".
