@@ -485,7 +485,10 @@ namespace ActiproSoftware.SyntaxEditor
 			if (d[1] == 0 && d[2] == 0)
 				return;
 			syncing = true;
+			// removed, then inserted: Mono's RichTextBox throws in UpdateCaret on some one-step
+			// replacements that end a line before an empty one
 			Select(d[0], d[1]);
+			SelectedText = "";
 			SelectedText = text.Substring(d[0], d[2]);
 			syncing = false;
 			Invalidate();

@@ -154,7 +154,7 @@ namespace QuickBuilder.QS
         }
 
         /// <summary>
-        /// Sets Parent, Previous and Next links. A block is passed as its own parent for its
+        /// Sets Parent, Previous and Next links. A block is the parent of its
         /// children, and statements embedded in a statement's data.sd are added as its children and
         /// linked recursively.
         /// </summary>
@@ -172,7 +172,7 @@ namespace QuickBuilder.QS
                 prev = child;
                 if (isBlock(child))
                 {
-                    buildSubTree(child, child);
+                    buildSubTree(child, stmt);
                 }
                 else
                 {
@@ -342,7 +342,7 @@ namespace QuickBuilder.QS
         {
             string ref0 = "";
             int start = bors.pos;
-            int end = bors.endpos;
+            int end = bors.endpos + 1;
             int lineNo = doc.OffsetToPosition(start).Line;
 
             // Within a statement, leave an empty block in its place
