@@ -140,9 +140,9 @@ namespace QuickBuilder.QS
 			system["PROP_BACNET_ADJUST_VALUE"]        = new QS2Resource(ResourceObjectNode.oType.@int, ResourceObjectNode.oAccessTypes.constant, 176);
 			system["PROP_BACNET_COUNT"]               = new QS2Resource(ResourceObjectNode.oType.@int, ResourceObjectNode.oAccessTypes.constant, 177);
 			system["PROP_BACNET_COUNT_BEFORE_CHANGE"] = new QS2Resource(ResourceObjectNode.oType.@int, ResourceObjectNode.oAccessTypes.constant, 178);
-			// This value is also used by PROP_BACNET_SCALE below. The table keys on name, so both
-			// entries are kept and both resolve to the same number.
-			system["PROP_BACNET_INPUT_REFERENCE"]     = new QS2Resource(ResourceObjectNode.oType.@int, ResourceObjectNode.oAccessTypes.constant, 187);
+			// This value is distinct from PROP_BACNET_SCALE below. The table keys on name, so both
+			// entries are kept and each resolves to its own number.
+			system["PROP_BACNET_INPUT_REFERENCE"]     = new QS2Resource(ResourceObjectNode.oType.@int, ResourceObjectNode.oAccessTypes.constant, 181);
 			system["PROP_BACNET_PRESCALE"]            = new QS2Resource(ResourceObjectNode.oType.@int, ResourceObjectNode.oAccessTypes.constant, 185);
 			system["PROP_BACNET_PULSE_RATE"]          = new QS2Resource(ResourceObjectNode.oType.@int, ResourceObjectNode.oAccessTypes.constant, 186);
 			system["PROP_BACNET_SCALE"]               = new QS2Resource(ResourceObjectNode.oType.@int, ResourceObjectNode.oAccessTypes.constant, 187);
