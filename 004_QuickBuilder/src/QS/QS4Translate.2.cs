@@ -1,6 +1,7 @@
 #region using
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using QuickBuilder.Project;
 using QuickBuilder.ProjectResources;
@@ -46,17 +47,17 @@ namespace QuickBuilder.QS {
                                     dval = 0;
                                 }
                                 obj.InitialValue = dval.ToString();
-                                // The double and float values are concatenated with the current
-                                // culture's formatting, as is the value stored back into
-                                // InitialValue.
-                                itable.Add("_DW(task," + pair.Value.QS2RegNum + ",0,0," + dval + ");");
+                                // The double and float values are emitted with invariant
+                                // formatting; the value stored back into InitialValue keeps the
+                                // current culture's formatting.
+                                itable.Add("_DW(task," + pair.Value.QS2RegNum + ",0,0," + dval.ToString(CultureInfo.InvariantCulture) + ");");
                                 break;
                             case ResourceObjectNode.oType.float32:
                                 if (!float.TryParse(initial, out fval)) {
                                     fval = 0;
                                 }
                                 obj.InitialValue = fval.ToString();
-                                itable.Add("_FW(task," + pair.Value.QS2RegNum + ",0,0," + fval + ");");
+                                itable.Add("_FW(task," + pair.Value.QS2RegNum + ",0,0," + fval.ToString(CultureInfo.InvariantCulture) + ");");
                                 break;
                             case ResourceObjectNode.oType.@string:
                                 // String variables get no start-up register write; their initial
@@ -180,6 +181,10 @@ namespace QuickBuilder.QS {
                     bytecount += step.bc;
                 }
                 if (g is QS2_Label) {
+                    if (bytecount > 254) {
+                        QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, QS4ErrorType.error,
+                                                                       "Step too complex: break into multiple steps"));
+                    }
                     bytecount = 2;
                 }
                 checkByteLimits(sfc, g.ecode);
