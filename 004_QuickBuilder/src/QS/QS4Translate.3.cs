@@ -1593,24 +1593,25 @@ namespace QuickBuilder.QS
 
                         // The type is checked again on the plain lookup. This is needed when the
                         // names were not already handled as Variables above.
-                        if (getResourceForString(firstName).type != ResourceObjectNode.oType.@int)
+                        if (!isResourceDefined(firstName) || getResourceForString(firstName).type != ResourceObjectNode.oType.@int)
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "Variable must be integer in rotate: " + firstName));
                             return;
                         }
 
-                        if (getResourceForString(lastName).type != ResourceObjectNode.oType.@int)
+                        if (!isResourceDefined(lastName) || getResourceForString(lastName).type != ResourceObjectNode.oType.@int)
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "Variable must be integer in rotate: " + lastName));
                             return;
                         }
 
-                        // Both ends must fall in one group of 32, compared as first/32 against
-                        // (last-1)/32. For example, first 5 and last 32 give 0 and 0, which is
-                        // accepted. First 5 and last 33 give 0 and 1, which is rejected.
-                        if (firstFlag / 32 != (lastFlag - 1) / 32)
+                        // Both ends must fall in one group of 32 (flags 1..32, 33..64, ...),
+                        // compared as (first-1)/32 against (last-1)/32. For example, first 5 and
+                        // last 32 give 0 and 0, which is accepted. First 32 and last 33 give 0
+                        // and 1, which is rejected.
+                        if ((firstFlag - 1) / 32 != (lastFlag - 1) / 32)
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "'rotate' attempted on non flag register: " + lastName));
