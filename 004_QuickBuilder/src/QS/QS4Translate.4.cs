@@ -169,10 +169,9 @@ namespace QuickBuilder.QS
                                     index = ((DigitalInput)resobj).ModuleName.IndexOf(' ');
                                     if (index > 0)
                                     {
-                                        // Takes the module name up to one character before the
-                                        // first space, so "AB1 (slot2)" gives "AB" with the
-                                        // character before the space also dropped.
-                                        hw = ((DigitalInput)resobj).ModuleName.Substring(0, index - 1);
+                                        // Takes the module name up to the first space, so
+                                        // "AB1 (slot2)" gives "AB1".
+                                        hw = ((DigitalInput)resobj).ModuleName.Substring(0, index);
                                         index = ((DigitalInput)resobj).ModuleName.IndexOf('(');
                                         if (index > 0)
                                         {
@@ -194,7 +193,7 @@ namespace QuickBuilder.QS
                                     index = ((DigitalOutput)resobj).ModuleName.IndexOf(' ');
                                     if (index > 0)
                                     {
-                                        hw = ((DigitalOutput)resobj).ModuleName.Substring(0, index - 1);
+                                        hw = ((DigitalOutput)resobj).ModuleName.Substring(0, index);
                                         index = ((DigitalOutput)resobj).ModuleName.IndexOf('(');
                                         if (index > 0)
                                         {
@@ -213,7 +212,7 @@ namespace QuickBuilder.QS
                                     index = ((AnalogInput)resobj).ModuleName.IndexOf(' ');
                                     if (index > 0)
                                     {
-                                        hw = ((AnalogInput)resobj).ModuleName.Substring(0, index - 1);
+                                        hw = ((AnalogInput)resobj).ModuleName.Substring(0, index);
                                         index = ((AnalogInput)resobj).ModuleName.IndexOf('(');
                                         if (index > 0)
                                         {
@@ -233,7 +232,7 @@ namespace QuickBuilder.QS
                                     index = ((AnalogOutput)resobj).ModuleName.IndexOf(' ');
                                     if (index > 0)
                                     {
-                                        hw = ((AnalogOutput)resobj).ModuleName.Substring(0, index - 1);
+                                        hw = ((AnalogOutput)resobj).ModuleName.Substring(0, index);
                                         index = ((AnalogOutput)resobj).ModuleName.IndexOf('(');
                                         if (index > 0)
                                         {
@@ -251,7 +250,7 @@ namespace QuickBuilder.QS
                                     index = resobj.ModuleName.IndexOf(' ');
                                     if (index > 0)
                                     {
-                                        hw = resobj.ModuleName.Substring(0, index - 1);
+                                        hw = resobj.ModuleName.Substring(0, index);
                                         index = resobj.ModuleName.IndexOf('(');
                                         if (index > 0)
                                         {
