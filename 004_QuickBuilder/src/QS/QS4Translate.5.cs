@@ -1425,7 +1425,8 @@ namespace QuickBuilder.QS
                     slaveXml = new StreamWriter(debugdir + "QB_ECAT_Slave.xml", false, System.Text.Encoding.ASCII, 65536);
                 }
 
-                if (e_slave_read_REG_INT.Count > 0 || e_slave_read_REG_FLOAT.Count > 0 || e_slave_read_REG_DOUBLE.Count > 0)
+                if (e_slave_read_REG_INT.Count > 0 || e_slave_read_REG_FLOAT.Count > 0 || e_slave_read_REG_DOUBLE.Count > 0
+                    || e_slave_write_REG_INT.Count > 0 || e_slave_write_REG_FLOAT.Count > 0 || e_slave_write_REG_DOUBLE.Count > 0)
                 {
                     if (slaveXml != null)
                     {
