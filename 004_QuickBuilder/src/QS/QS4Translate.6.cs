@@ -94,6 +94,9 @@ namespace QuickBuilder.QS
                 }
                 while (!cmd.HasExited);
 
+                // The untimed wait also lets the redirected output and error readers finish.
+                cmd.WaitForExit();
+
                 pr.exitCode = cmd.ExitCode;
 
                 cmd.Close();
