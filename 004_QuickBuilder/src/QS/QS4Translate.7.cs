@@ -429,6 +429,13 @@ namespace QuickBuilder.QS
                         }
 
                         resNum = volVar++;
+                        if (resNum > 36700)
+                        {
+                            //ran out of registers!!! ERROR!
+                            QS4ErrorDS.Instance.addError(
+                                new QS4ErrorInfo(controller, QS4ErrorType.error, 2015));
+                            return false;
+                        }
                     }
                     desiredType = node.ObjectType;
                 }
@@ -511,31 +518,39 @@ namespace QuickBuilder.QS
                     }
                     else
                     {
-                        //if user assigned a value, we use the value, but we still make sure it is in the right range
-                        if (node.Assignment != null)
+                        if (node.QS2RegisterOverride > 0)
                         {
-                            // Non-ram integers have no override branch here. An override is only
-                            // honoured through the usedRegisters reservation made in
-                            // initAllocator.
-                            if (node.Assignment.QS2RegNum >= 36701 && node.Assignment.QS2RegNum <= 36800)
-                            {
-                                node.Assignment.type = node.ObjectType;
-                                node.Assignment.storage = node.ObjectStorage;
-                                rtable[node.FriendlyName] = node.Assignment;
-                                return true;
-                            }
-                            //else ignore assignment!
+                            chosen = true;
+                            resNum = (int)node.QS2RegisterOverride;
+                            addEtherCAT_RegReference(node, resNum);
                         }
-
-                        // Non-ram integers share the nvVar counter with the floating and string
-                        // retained types.
-                        resNum = nvVar++;
-                        if (resNum > 36800)
+                        else
                         {
-                            //ran out of registers!!! ERROR!
-                            QS4ErrorDS.Instance.addError(
-                                new QS4ErrorInfo(controller, QS4ErrorType.error, 2016));
-                            return false;
+                            //if user assigned a value, we use the value, but we still make sure it is in the right range
+                            if (node.Assignment != null)
+                            {
+                                // Non-ram integer assignments are kept only inside the retained
+                                // 36701..36800 area.
+                                if (node.Assignment.QS2RegNum >= 36701 && node.Assignment.QS2RegNum <= 36800)
+                                {
+                                    node.Assignment.type = node.ObjectType;
+                                    node.Assignment.storage = node.ObjectStorage;
+                                    rtable[node.FriendlyName] = node.Assignment;
+                                    return true;
+                                }
+                                //else ignore assignment!
+                            }
+
+                            // Non-ram integers share the nvVar counter with the floating and string
+                            // retained types.
+                            resNum = nvVar++;
+                            if (resNum > 36800)
+                            {
+                                //ran out of registers!!! ERROR!
+                                QS4ErrorDS.Instance.addError(
+                                    new QS4ErrorInfo(controller, QS4ErrorType.error, 2016));
+                                return false;
+                            }
                         }
                     }
                     desiredType = node.ObjectType;
