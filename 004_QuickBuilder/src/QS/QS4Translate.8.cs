@@ -174,7 +174,12 @@ namespace QuickBuilder.QS
                 aoEtherCAT[expectedSize - 1] = ((AnalogOutput)resource).IsEtherCAT ? 1 : 0;
 
                 if (((AnalogOutput)resource).EtherCAT_Slave == AnalogOutput.EtherCAT_SlaveEnum.Read)
-                    this.e_slave_read_AOUT.Add(reg);
+                {
+                    if (controller.Controller.ECATMode == ControllerResource.ecatModeTypes.TwinCAT_QBMode)
+                        this.addEtherCAT_RegReference(resource, resource.Assignment.QS2RegNum);
+                    else
+                        this.e_slave_read_AOUT.Add(reg);
+                }
                 else if (((AnalogOutput)resource).EtherCAT_Slave == AnalogOutput.EtherCAT_SlaveEnum.Write)
                 {
                     if (controller.Controller.ECATMode == ControllerResource.ecatModeTypes.TwinCAT_QBMode)
