@@ -716,14 +716,15 @@ namespace QuickBuilder.QS
 
           if (line0.StartsWith("// [") && line1.StartsWith("// ["))
           {
-            string label = line1.Substring(line1.IndexOf("\t") + 1);
+            string label = line1.Substring(line1.IndexOf("\n") + 1);
+            label = label.Substring(0, label.Length - 1);
 
             if (callback != null)
               callback.SetText("Optimizing GOTO: " + label);
 
             // When two headers are three entries apart, the first step ends without a jump, so an
             // explicit goto to the next label is added.
-            QS2code.Insert(i, "\t\tgoto " + label + ":");
+            QS2code.Insert(i, "\t\tgoto " + label + ";");
 
             optimized = true;
             optimizationPosition = 3;
