@@ -530,8 +530,12 @@ namespace QuickBuilder.QS
                         if (!sb.Value.GetType().Equals(related.GetType()))
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sb.Value, QS4ErrorType.error, 2026));
+                            error = true;
                         }
                 }
+
+                if (error)
+                    return true;
             }
 
             return false;
@@ -852,6 +856,7 @@ namespace QuickBuilder.QS
             int p = newInfo.IndexOf('@');
             if (p > 0)
                 line = line.Substring(0, p);
+            line = line.Replace("\\\"", "?");
             line = line.Replace("\"", "\\\"");
             OPTIMIZED_LINE_ENTRY le = new OPTIMIZED_LINE_ENTRY(type, line);
             // Negative types are exception lines. They are always recorded and always set
