@@ -30,6 +30,7 @@ namespace QuickBuilder.QS
                 // The allocator is set up from the same list that is walked below, so the counts
                 // and register table it fills are based on this controller only.
                 initAllocator(resList);
+                List<ResourceObjectNode> firstPassMapped = new List<ResourceObjectNode>();
 
                 // The first pass allocates registers and validates types. The first hard error
                 // ends the whole method with false.
@@ -95,6 +96,8 @@ namespace QuickBuilder.QS
                             // Either way the loop moves on without raising an error.
                             if (controller.Controller.ECATMode == ControllerResource.ecatModeTypes.TwinCAT_QBMode)
                             {
+                                if (obj is DigitalInput || obj is DigitalOutput)
+                                    firstPassMapped.Add(obj);
                                 if (obj is QuickBuilder.ProjectResources.DigitalInput)
                                 {
                                     DigitalInput dIn = obj as DigitalInput;
@@ -196,8 +199,14 @@ namespace QuickBuilder.QS
                     }
                     else if (obj is QuickBuilder.ProjectResources.IQS4Object)
                     {
-                        // Dictionary.Add throws ArgumentException when two QS4 objects share a
-                        // FriendlyName, because no earlier check guards this call.
+                        // A QS4 object whose FriendlyName is already registered is reported like
+                        // a duplicate IPO name and stops translation.
+                        if (QS4Objects.ContainsKey(obj.FriendlyName))
+                        {
+                            //LNG:2024 - Unknown name: 'name'.
+                            QS4ErrorDS.Instance.addError(new QS4ErrorInfo(controller, QS4ErrorType.error, 2024, "Unknown name:  "));
+                            return false;
+                        }
                         QS4Objects.Add(obj.FriendlyName, obj as IQS4Object);
                     }
                     else if (obj is QuickBuilder.ProjectResources.SegmentedMove
@@ -217,8 +226,8 @@ namespace QuickBuilder.QS
                 }
 
                 // The second pass runs after every resource has been seen, so the int and float
-                // register counts used for the offsets above are final. Physical resources are
-                // mapped here in TwinCAT mode whatever the first pass did with them.
+                // register counts used for the offsets above are final. Physical resources not
+                // already mapped by the first pass are mapped here in TwinCAT mode.
                 foreach (ResourceObjectNode tempR in resList)
                 {
                     //physical bits are allocated separately
@@ -227,7 +236,7 @@ namespace QuickBuilder.QS
                                 || tempR is QuickBuilder.ProjectResources.AnalogInput
                                 || tempR is QuickBuilder.ProjectResources.AnalogOutput)
                     {
-                        if (controller.Controller.ECATMode == ControllerResource.ecatModeTypes.TwinCAT_QBMode)
+                        if (controller.Controller.ECATMode == ControllerResource.ecatModeTypes.TwinCAT_QBMode && !firstPassMapped.Contains(tempR))
                         {
                             if (tempR is QuickBuilder.ProjectResources.DigitalInput)
                             {
