@@ -860,7 +860,7 @@ namespace QuickBuilder.QS
             {
                 // Whether a statement is new is judged from the commit button's caption "Insert",
                 // which checkButtonState sets only when isNew is true.
-                if (commitButton.Text.Equals("Insert")) { commitButton_Click(this, null); }
+                if (editingDocument != null && commitButton.Text.Equals("Insert")) { commitButton_Click(this, null); }
                 // Ctrl+N first inserts any pending new statement, then opens the add-below menu
                 // again. This only happens when the panel has an anchor statement (not AT) and
                 // focus is not meant to go back to the editor, so repeated presses chain
@@ -871,7 +871,7 @@ namespace QuickBuilder.QS
             }
             if (e.KeyCode == Keys.N && e.Control && e.Shift)
             {
-                if (commitButton.Text.Equals("Insert")) { commitButton_Click(this, null); }
+                if (editingDocument != null && commitButton.Text.Equals("Insert")) { commitButton_Click(this, null); }
                 // The condition checks addAfterButton, not addBeforeButton. checkButtonState and
                 // disable always set both to the same value, except when no statement is loaded
                 // and only the add-below button is enabled.
