@@ -441,14 +441,15 @@ namespace QuickBuilder.QS
 			int nerr = parse.errors.Count;
             ParseError e = parse.errors[0];
 			int pos = e.pos;
-            // The first bound at or past the error position belongs to the entry after the faulty
-            // one, so the index steps back by one; at index 0 it stays put. If the entry found is
+            // A first bound past the error position belongs to the entry after the faulty one, so
+            // the index steps back by one; a field that starts at the error position is the faulty
+            // entry, and at index 0 it stays put. If the entry found is
             // fixed text, nothing is marked and the error text keeps its previous value.
             for (int i = 0; i < pos_ss.Length; i++)
             {
                 if (pos <= pos_ss[i])
                 {
-                    if (i > 0) i--;
+                    if (i > 0 && !(pos == pos_ss[i] && ss[i] is GridColumn)) i--;
                     if (!(ss[i] is GridColumn)) break;
                     String name = (ss[i] as GridColumn).Tag as string;
                     String caption = (ss[i] as GridColumn).Caption;
@@ -482,9 +483,9 @@ namespace QuickBuilder.QS
 				{
                     cardview.FocusedRowHandle = hi.RowHandle;
                     cardview.FocusedColumn = hi.Column;
-                    // Bit 4 of KeyState is the Ctrl key: holding it shows a copy, and on drop
+                    // Bit 8 of KeyState is the Ctrl key: holding it shows a copy, and on drop
                     // appends to the field rather than replacing it.
-                    if ((e.KeyState & 4) > 0)
+                    if ((e.KeyState & 8) > 0)
 					{
 						e.Effect = DragDropEffects.Copy;
 					}
@@ -522,7 +523,7 @@ namespace QuickBuilder.QS
                     e.Effect = DragDropEffects.None;
                     return;
                 }
-                if ((e.KeyState & 4) > 0)
+                if ((e.KeyState & 8) > 0)
                 {
                     data = (cells.Rows[0][hi.Column.FieldName] as String) + data;
                 }
@@ -591,9 +592,9 @@ namespace QuickBuilder.QS
             cardview.FocusedRowHandle = 0;
             cardview.FocusedColumn = p.lastFocusedColumn;
             cardview.ShowEditor();
-            // ac is used before the null check, so the check only guards the text edit branch.
+            // ac is null when no editor is active, so every use of it is guarded.
             BaseEdit ac = cardview.ActiveEditor as BaseEdit;
-            ac.Focus();
+            if (ac != null) ac.Focus();
 			if (ac != null && ac is TextEdit)
 			{
                 (ac as TextEdit).SelectionStart = p.caretStart;
