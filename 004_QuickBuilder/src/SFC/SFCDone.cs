@@ -154,6 +154,7 @@ namespace QuickBuilder.SFC
             // Example: with initialWidth 68, a name measuring 40 keeps the width at 68, and one
             // measuring 90 gives 90.
             SizeF size = g.MeasureString(stepname.Text, stepname.Font);
+            g.Dispose();
 
             if(size.Width < initialWidth)
                 ItemWidth = initialWidth;
