@@ -112,6 +112,13 @@ class SFCEvent : TFE
 		// Builds a fresh condition text object and puts it back at item 3, replacing whatever the
 		// base copy placed there.
 		obj.condition = GoTextQB.CreateText(obj.condition.Text, true, 2);
+		obj.condition.TextColor = Color.Black;
+		obj.condition.BackgroundColor = Color.LightGray;
+		obj.condition.Wrapping = true;
+		obj.condition.WrappingWidth = condition.WrappingWidth;
+		obj.condition.FontSize = 8f;
+		obj.condition.Italic = true;
+		obj.condition.AutoResizes = true;
 		obj.SetItem(3, obj.condition);
 
 		return obj;
