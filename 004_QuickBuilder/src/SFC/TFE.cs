@@ -385,6 +385,11 @@ abstract class TFE : SFCBase
 				local.Remove("#" + r.localName);
 		}
 
+		List<KeyValuePair<string, QS2Resource>> kept = new List<KeyValuePair<string, QS2Resource>>(local);
+		local.Clear();
+		foreach(KeyValuePair<string, QS2Resource> kv in kept)
+			local.Add(kv.Key, kv.Value);
+
 		updatePT(true);
 	}
 
