@@ -463,7 +463,8 @@ namespace QuickBuilder {
 		private void ServoTune_FormClosing(object sender, FormClosingEventArgs e)
 		{
 			closing = true;
-			axis.tuningWindow = null;
+			if (axis != null)
+				axis.tuningWindow = null;
 			updater.stop();
 		}
 
