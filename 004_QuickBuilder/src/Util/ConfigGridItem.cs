@@ -197,11 +197,11 @@ namespace QuickBuilder.Util
             return hundreths / 100.0;
         }
         /// <summary>
-        /// Truncates toward zero: 0.999 becomes 99, not 100.
+        /// Rounds to the nearest hundredth: 0.57 becomes 57.
         /// </summary>
         static int doubleToH(double dbl)
         {
-            return (int)(dbl * 100);
+            return (int)Math.Round(dbl * 100);
         }
         #endregion
     }
