@@ -122,7 +122,7 @@ namespace QuickBuilder.Util
 				if (addresses.Length == 0) return false;
 				IPEndPoint ipEndPoint = new IPEndPoint(addresses[0], port);
 
-				s = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+				s = new Socket(ipEndPoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
 
 				// If the socket is still unconnected after 5000 ms, the timer closes it. The
 				// blocking Connect then throws and this method returns false.
@@ -131,8 +131,15 @@ namespace QuickBuilder.Util
 				t.Interval = 5000;
 				connectionTimedOut = false;
 				t.Enabled = true;
-				s.Connect(ipEndPoint);
-				t.Enabled = false;
+				try
+				{
+					s.Connect(ipEndPoint);
+				}
+				finally
+				{
+					t.Enabled = false;
+					t.Dispose();
+				}
 
 				if (connectionTimedOut) return false;
 
