@@ -760,7 +760,7 @@ namespace QuickBuilder.QS
             //replace "KW " with "" in p.message and wrap it with ''
 
             int kwpos = p.message.IndexOf("KW ");
-            if (kwpos >= 0)
+            if (kwpos > 0)
             {
                 p.message = "'" + p.message.Substring(0, kwpos - 1) +
                      "'" + p.message.Substring(kwpos + 2);
