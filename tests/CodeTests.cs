@@ -137,6 +137,16 @@ namespace Tests
 			named("commitButton").Focus();
 			((Button)named("commitButton")).PerformClick();
 			Assert.Equal("a = 1;\nb = 7;\n", step.Code.Text);
+
+			// Delete takes the statement with its semicolon and the blank after it
+			m.code.Focus();
+			m.code.SelectAll();
+			Ui.Keys(m.code, "if (b > 1) then { x = 1; y = 2; }\n");
+			m.code.Select(19, 0);
+			Ui.Mouse(m.code, MouseButtons.Left, m.code.GetPositionFromCharIndex(19));
+			Assert.Equal("x = 1;", named("codeTB").Text);
+			((Button)named("deleteButton")).PerformClick();
+			Assert.Equal("if (b > 1) then { y = 2; }\n", step.Code.Text);
 		}
 
 		[Fact]

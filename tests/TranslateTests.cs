@@ -136,6 +136,15 @@ namespace Tests
 			Assert.StartsWith("Cannot find Destination: destination @ [page 1].name.step0 | ", CodeTests.Errors());
 			Assert.False(File.Exists(dir + "/Press/project.gz"));
 
+			// two objects of a controller that share a name (both unnamed)
+			m = MainWindowTests.Fresh();
+			Controller(m, "CTL-3 (programmable controller)", "Press", "count");
+			Ui.Menu(m, "New", "Object", "PID", "in Press");
+			Ui.Menu(m, "New", "Object", "PID", "in Press");
+			Add<SFCStep>(m, "Step", "count = 1;\n");
+			Translate(m);
+			Assert.StartsWith("Unknown name:  Invalid/Duplicate Axis/IPM name", CodeTests.Errors());
+
 			// a project without controllers translates nothing
 			m = MainWindowTests.Fresh();
 			Translate(m);
