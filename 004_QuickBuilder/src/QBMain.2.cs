@@ -113,16 +113,13 @@ namespace QuickBuilder {
             GlobalData.QMvartbl = ds_qmvar.vtable;
             GlobalData.QCvartbl = ds_qcvar.vtable;
             string connectionString = @"Data Source=" + Path.GetDirectoryName(Application.ExecutablePath) + Path.DirectorySeparatorChar + @"qb.db";
-            Mono.Data.Sqlite.SqliteConnection oleDbCN = new Mono.Data.Sqlite.SqliteConnection(connectionString);
-            Mono.Data.Sqlite.SqliteDataAdapter oleDbDA1 = new Mono.Data.Sqlite.SqliteDataAdapter("SELECT * from restbl", oleDbCN);
-            Mono.Data.Sqlite.SqliteCommandBuilder builder1 = new Mono.Data.Sqlite.SqliteCommandBuilder(oleDbDA1);
-            Mono.Data.Sqlite.SqliteDataAdapter oleDbDA4 = new Mono.Data.Sqlite.SqliteDataAdapter("SELECT * from vtableQM", oleDbCN);
-            Mono.Data.Sqlite.SqliteCommandBuilder builder4 = new Mono.Data.Sqlite.SqliteCommandBuilder(oleDbDA4);
-            Mono.Data.Sqlite.SqliteDataAdapter oleDbDA5 = new Mono.Data.Sqlite.SqliteDataAdapter("SELECT * from vtableQC", oleDbCN);
-            Mono.Data.Sqlite.SqliteCommandBuilder builder5 = new Mono.Data.Sqlite.SqliteCommandBuilder(oleDbDA5);
-            oleDbDA1.Fill(ds_restbl.restbl);
-            oleDbDA4.Fill(ds_qmvar.vtable);
-            oleDbDA5.Fill(ds_qcvar.vtable);
+            Mono.Data.Sqlite.SqliteConnection connection = new Mono.Data.Sqlite.SqliteConnection(connectionString);
+            Mono.Data.Sqlite.SqliteDataAdapter restblAdapter = new Mono.Data.Sqlite.SqliteDataAdapter("SELECT * from restbl", connection);
+            Mono.Data.Sqlite.SqliteDataAdapter qmVarAdapter = new Mono.Data.Sqlite.SqliteDataAdapter("SELECT * from vtableQM", connection);
+            Mono.Data.Sqlite.SqliteDataAdapter qcVarAdapter = new Mono.Data.Sqlite.SqliteDataAdapter("SELECT * from vtableQC", connection);
+            restblAdapter.Fill(ds_restbl.restbl);
+            qmVarAdapter.Fill(ds_qmvar.vtable);
+            qcVarAdapter.Fill(ds_qcvar.vtable);
 
             log.Info("Initializing project manager...");
             QuickBuilder.Util.SplashScreen.SetStatus("Initializing project manager...");

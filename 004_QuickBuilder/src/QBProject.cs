@@ -671,20 +671,20 @@ namespace QuickBuilder
             QS4ErrorDS.Instance.ClearTranslationErrors();
             if (QS4ErrorDS.Instance.ErrorsExist())
             {
-                object patient;
+                object errorObject;
                 string where = "";
                 int i = QS4ErrorDS.Instance.Count;
                 bool scrpad = false ;
                 bool errorfound = false ;
                 for (int j = 0; j != i; j++)
                 {
-                    patient = QS4ErrorDS.Instance[j].errorObject;
-                    if ((patient as SFCBase).Page.QualifiedName.Equals("[Scratchpad]"))
+                    errorObject = QS4ErrorDS.Instance[j].errorObject;
+                    if ((errorObject as SFCBase).Page.QualifiedName.Equals("[Scratchpad]"))
                     {
                         // Allow user to continue (ignore all errors in scratchpad)
                         if (scrpad)
                             continue ;
-                        where = (patient as SFCBase).Page.QualifiedName + "." + (patient as SFCBase).FullName ;
+                        where = (errorObject as SFCBase).Page.QualifiedName + "." + (errorObject as SFCBase).FullName ;
                         DialogResult result = QBMain.getYesNo("One or more errors exists in Scratchpad page (" + where + "), ignore all and continue?\n(Once ignored Scratchpad page will not report existing errors until exit QB, new will be reported)" );
                         if ( result == DialogResult.No )
                         {
@@ -692,10 +692,10 @@ namespace QuickBuilder
                             return retValue;
                         }
                         scrpad = true ;
-                        QS4ErrorDS.Instance.ClearErrorsForObject(patient);
+                        QS4ErrorDS.Instance.ClearErrorsForObject(errorObject);
                         break;
                     }
-                    where = "[" + (patient as SFCBase).Page.ToString() + "]." + (patient as SFCBase).FullName + "\n" + QS4ErrorDS.Instance[j].Message;
+                    where = "[" + (errorObject as SFCBase).Page.ToString() + "]." + (errorObject as SFCBase).FullName + "\n" + QS4ErrorDS.Instance[j].Message;
                     errorfound = true;
                     break;
                 }

@@ -1798,8 +1798,8 @@ namespace QuickBuilder.Project
                     });
 
                     ce.ftpClient.ChangeCurrentFolder("/");
-                    FtpItemInfoList juniRoot = ce.ftpClient.GetFolderContents();
-                    foreach (FtpItemInfo fj in juniRoot)
+                    FtpItemInfoList rootItems = ce.ftpClient.GetFolderContents();
+                    foreach (FtpItemInfo fj in rootItems)
                     {
 						if( !status )
 						{

@@ -2191,10 +2191,10 @@ namespace QuickBuilder.Project
                                     {
                                         if (valu.Length > 0)
                                         {
-											EtherCATDeviceObjectNode regsles_node = new EtherCATDeviceObjectNode("", ce, valu, 23);
-											regsles_node.imageIndex = (int)ImageIcons.DOC; 
-											regsles_node.updateIcon();
-											regs_node.Nodes.Add(regsles_node);
+											EtherCATDeviceObjectNode value_node = new EtherCATDeviceObjectNode("", ce, valu, 23);
+											value_node.imageIndex = (int)ImageIcons.DOC; 
+											value_node.updateIcon();
+											regs_node.Nodes.Add(value_node);
                                         }
                                     }
                                 }
@@ -2243,10 +2243,10 @@ namespace QuickBuilder.Project
                                     {
                                         if (valu.Length > 0)
                                         {
-											EtherCATDeviceObjectNode regsles_node = new EtherCATDeviceObjectNode("", ce, valu, 6);
-											regsles_node.imageIndex = (int)ImageIcons.DOC; 
-											regsles_node.updateIcon();
-											regs_node.Nodes.Add(regsles_node);
+											EtherCATDeviceObjectNode value_node = new EtherCATDeviceObjectNode("", ce, valu, 6);
+											value_node.imageIndex = (int)ImageIcons.DOC; 
+											value_node.updateIcon();
+											regs_node.Nodes.Add(value_node);
                                         }
                                     }
                                 }
