@@ -905,14 +905,14 @@ namespace QuickBuilder.QS
 
                         // The debug info is built now but added inside the evaluation block, so it
                         // is shown each time the condition is evaluated, not only once.
-                        QS2_INFO ifeep = null;
+                        QS2_INFO ifDebugInfo = null;
                         if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "if ");
                             switch (ss.id)
                             {
                                 case Q4.SFC4_IF_GOTO:
-                                    ifeep = new QS2_INFO(debugHeaderUpdate(h + ss.sd[0] + " goto " + ss.sd[1], false) + debugTrailer(false));
+                                    ifDebugInfo = new QS2_INFO(debugHeaderUpdate(h + ss.sd[0] + " goto " + ss.sd[1], false) + debugTrailer(false));
                                     code.Add(new QS2_TLOCK());
                                     break;
                             }
@@ -922,9 +922,9 @@ namespace QuickBuilder.QS
 
                         code.Add(e);
                         string icond = conditional(ss.sd[0] as string);
-                        if (ifeep != null)
+                        if (ifDebugInfo != null)
                         {
-                            e.ecode.Add(ifeep);
+                            e.ecode.Add(ifDebugInfo);
                         }
 
                         // Evaluate, lock, branch to the destination step on non-zero, otherwise
@@ -965,14 +965,14 @@ namespace QuickBuilder.QS
                             }
                         }
 
-                        QS2_INFO ifeep = null;
+                        QS2_INFO ifDebugInfo = null;
                         if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "if ");
                             switch (ss.id)
                             {
                                 case Q4.SFC4_IF_THEN:
-                                    ifeep = new QS2_INFO(debugHeaderUpdate(h + ss.sd[0] + " then " + ss.sd[1], false) + debugTrailer(false));
+                                    ifDebugInfo = new QS2_INFO(debugHeaderUpdate(h + ss.sd[0] + " then " + ss.sd[1], false) + debugTrailer(false));
                                     code.Add(new QS2_TLOCK());
                                     break;
                             }
@@ -982,9 +982,9 @@ namespace QuickBuilder.QS
 
                         code.Add(e);
                         string icond = conditional(ss.sd[0] as string);
-                        if (ifeep != null)
+                        if (ifDebugInfo != null)
                         {
-                            e.ecode.Add(ifeep);
+                            e.ecode.Add(ifDebugInfo);
                         }
 
                         e.ecode.Add(new QS2_Store36991(icond));
@@ -1015,14 +1015,14 @@ namespace QuickBuilder.QS
                         QS2ES g = new QS2ES(uniqueSN);
                         QS2_Label x = new QS2_Label(uniqueSN);
 
-                        QS2_INFO ifeep = null;
+                        QS2_INFO ifDebugInfo = null;
                         if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "if ");
                             switch (ss.id)
                             {
                                 case Q4.SFC4_IF_THEN_ELSE:
-                                    ifeep = new QS2_INFO(debugHeaderUpdate(h + ss.sd[0] + " then " + ss.sd[1] + " else " + ss.sd[2], false) + debugTrailer(false));
+                                    ifDebugInfo = new QS2_INFO(debugHeaderUpdate(h + ss.sd[0] + " then " + ss.sd[1] + " else " + ss.sd[2], false) + debugTrailer(false));
                                     code.Add(new QS2_TLOCK());
                                     break;
                             }
@@ -1032,9 +1032,9 @@ namespace QuickBuilder.QS
                         code.Add(e);
 
                         string icond = conditional(ss.sd[0] as string);
-                        if (ifeep != null)
+                        if (ifDebugInfo != null)
                         {
-                            e.ecode.Add(ifeep);
+                            e.ecode.Add(ifDebugInfo);
                         }
 
                         e.ecode.Add(new QS2_Store36991(icond));
@@ -1391,7 +1391,7 @@ namespace QuickBuilder.QS
                         code.Add(new QS2_TLOCK());
                         // Outside Legacy mode, the reset uses the noFirstPass form, so the timer
                         // reset is not repeated on the first pass.
-                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//ZZZ2776 Legacy Opt Check
+                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//Legacy Opt Check
                             code.Add(new QS2_Store36990(assign(
                                 "$_DELAYTIMER",
                                 "=", "0")));
@@ -1427,7 +1427,7 @@ namespace QuickBuilder.QS
                 // rejected in Legacy mode.
                 case Q4.SFC4_TIMEOUT:
                     {
-                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//ZZZ2776 Legacy Opt Check
+                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//Legacy Opt Check
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "'timeout' not supported in Legacy Mode."));
@@ -1486,7 +1486,7 @@ namespace QuickBuilder.QS
                 case Q4.SFC4_ROTATE:
                 case Q4.SFC4_SHIFT:
                     {
-                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//ZZZ2776 Legacy Opt Check
+                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//Legacy Opt Check
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "'rotate' not supported in Legacy Mode."));
@@ -1654,7 +1654,7 @@ namespace QuickBuilder.QS
                 case Q4.SFC4_COUNTERUP:
                     {
 
-                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//ZZZ2776 Legacy Opt Check
+                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//Legacy Opt Check
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "'counter' not supported in Legacy Mode."));
@@ -1709,8 +1709,8 @@ namespace QuickBuilder.QS
                         string h = "";
                         if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
-                            string pfeh = debugHeaderEmbedded(parentTFE, sfc, stmt, "count up ");
-                            code.Add(new QS2_INFO(debugHeaderUpdate(h = pfeh + ss.sd[0], true) + debugTrailer(true)));
+                            string embeddedHeader = debugHeaderEmbedded(parentTFE, sfc, stmt, "count up ");
+                            code.Add(new QS2_INFO(debugHeaderUpdate(h = embeddedHeader + ss.sd[0], true) + debugTrailer(true)));
                         }
 
                         // The unused trailing arguments are zero. Only START fills them.
@@ -1722,7 +1722,7 @@ namespace QuickBuilder.QS
                 case Q4.SFC4_COUNTERDOWN:
                     {
 
-                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//ZZZ2776 Legacy Opt Check
+                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//Legacy Opt Check
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "'counter' not supported in Legacy Mode."));
@@ -1775,8 +1775,8 @@ namespace QuickBuilder.QS
                         string h = "";
                         if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
-                            string pfeh = debugHeaderEmbedded(parentTFE, sfc, stmt, "count up ");
-                            code.Add(new QS2_INFO(debugHeaderUpdate(h = pfeh + ss.sd[0], true) + debugTrailer(true)));
+                            string embeddedHeader = debugHeaderEmbedded(parentTFE, sfc, stmt, "count up ");
+                            code.Add(new QS2_INFO(debugHeaderUpdate(h = embeddedHeader + ss.sd[0], true) + debugTrailer(true)));
                         }
 
                         string scode = "\t_softcounter(" + ciIndex + ",__CTC_SOFTCOUNTER_DOWN,0,0,0,0);";
@@ -1788,7 +1788,7 @@ namespace QuickBuilder.QS
                 case Q4.SFC4_COUNTERDISABLE:
                     {
 
-                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//ZZZ2776 Legacy Opt Check
+                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//Legacy Opt Check
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "'counter' not supported in Legacy Mode."));
@@ -1841,8 +1841,8 @@ namespace QuickBuilder.QS
                         string h = "";
                         if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
-                            string pfeh = debugHeaderEmbedded(parentTFE, sfc, stmt, "count up ");
-                            code.Add(new QS2_INFO(debugHeaderUpdate(h = pfeh + ss.sd[0], true) + debugTrailer(true)));
+                            string embeddedHeader = debugHeaderEmbedded(parentTFE, sfc, stmt, "count up ");
+                            code.Add(new QS2_INFO(debugHeaderUpdate(h = embeddedHeader + ss.sd[0], true) + debugTrailer(true)));
                         }
 
                         string scode = "\t_softcounter(" + ciIndex + ",__CTC_SOFTCOUNTER_DISABLE,0,0,0,0);";
@@ -1854,7 +1854,7 @@ namespace QuickBuilder.QS
                 case Q4.SFC4_COUNTERENABLE:
                     {
 
-                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//ZZZ2776 Legacy Opt Check
+                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//Legacy Opt Check
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "'counter' not supported in Legacy Mode."));
@@ -1907,8 +1907,8 @@ namespace QuickBuilder.QS
                         string h = "";
                         if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
-                            string pfeh = debugHeaderEmbedded(parentTFE, sfc, stmt, "count up ");
-                            code.Add(new QS2_INFO(debugHeaderUpdate(h = pfeh + ss.sd[0], true) + debugTrailer(true)));
+                            string embeddedHeader = debugHeaderEmbedded(parentTFE, sfc, stmt, "count up ");
+                            code.Add(new QS2_INFO(debugHeaderUpdate(h = embeddedHeader + ss.sd[0], true) + debugTrailer(true)));
                         }
 
                         string scode = "\t_softcounter(" + ciIndex + ",__CTC_SOFTCOUNTER_ENABLE,0,0,0,0);";
@@ -1920,7 +1920,7 @@ namespace QuickBuilder.QS
                 case Q4.SFC4_COUNTERRESET:
                     {
 
-                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//ZZZ2776 Legacy Opt Check
+                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//Legacy Opt Check
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "'counter' not supported in Legacy Mode."));
@@ -1973,8 +1973,8 @@ namespace QuickBuilder.QS
                         string h = "";
                         if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
-                            string pfeh = debugHeaderEmbedded(parentTFE, sfc, stmt, "count up ");
-                            code.Add(new QS2_INFO(debugHeaderUpdate(h = pfeh + ss.sd[0], true) + debugTrailer(true)));
+                            string embeddedHeader = debugHeaderEmbedded(parentTFE, sfc, stmt, "count up ");
+                            code.Add(new QS2_INFO(debugHeaderUpdate(h = embeddedHeader + ss.sd[0], true) + debugTrailer(true)));
                         }
 
                         string scode = "\t_softcounter(" + ciIndex + ",__CTC_SOFTCOUNTER_RESET,0,0,0,0);";
@@ -1989,7 +1989,7 @@ namespace QuickBuilder.QS
                 case Q4.SFC4_COUNTERSTART:
                     {
 
-                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//ZZZ2776 Legacy Opt Check
+                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//Legacy Opt Check
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "'counter' not supported in Legacy Mode."));
@@ -2114,8 +2114,8 @@ namespace QuickBuilder.QS
                         string fh = "";
                         if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
-                            string pfeh = debugHeaderEmbedded(parentTFE, sfc, stmt, "count start ");
-                            code.Add(new QS2_INFO(debugHeaderUpdate(fh = pfeh + ss.sd[0] + h, true) + debugTrailer(true)));
+                            string embeddedHeader = debugHeaderEmbedded(parentTFE, sfc, stmt, "count start ");
+                            code.Add(new QS2_INFO(debugHeaderUpdate(fh = embeddedHeader + ss.sd[0] + h, true) + debugTrailer(true)));
                         }
 
                         string scode = "\t_softcounter(" + ciIndex + ",__CTC_SOFTCOUNTER_START," + mval + "," + upc + ","
@@ -2128,7 +2128,7 @@ namespace QuickBuilder.QS
                 // value a hard stop.
                 case Q4.SFC4_START_MOTION:
                     {
-                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//ZZZ2776 Legacy Opt Check
+                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//Legacy Opt Check
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "'motion' not supported in Legacy Mode."));
@@ -2196,7 +2196,7 @@ namespace QuickBuilder.QS
                 // Search-and-home uses the same axis lookup and only changes the command constant.
                 case Q4.SFC4_SEARCH_AND_HOME_MOTION:
                     {
-                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//ZZZ2776 Legacy Opt Check
+                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//Legacy Opt Check
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "'motion' not supported in Legacy Mode."));
@@ -2249,7 +2249,7 @@ namespace QuickBuilder.QS
                 // Zero motion uses the same axis lookup.
                 case Q4.SFC4_ZERO_MOTION:
                     {
-                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//ZZZ2776 Legacy Opt Check
+                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//Legacy Opt Check
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "'motion' not supported in Legacy Mode."));
@@ -2304,7 +2304,7 @@ namespace QuickBuilder.QS
                 case Q4.SFC4_TURN_MOTION:
                     {
 
-                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//ZZZ2776 Legacy Opt Check
+                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//Legacy Opt Check
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "'motion' not supported in Legacy Mode."));
@@ -2364,7 +2364,7 @@ namespace QuickBuilder.QS
                 case Q4.SFC4_RTURN_MOTION:
                     {
 
-                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//ZZZ2776 Legacy Opt Check
+                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//Legacy Opt Check
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "'motion' not supported in Legacy Mode."));
@@ -2430,7 +2430,7 @@ namespace QuickBuilder.QS
                 // Every field is then rewritten as an int expression.
                 case Q4.SFC4_PROFILE_SERVO_POSITION:
                     {
-                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//ZZZ2776 Legacy Opt Check
+                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//Legacy Opt Check
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "'motion' not supported in Legacy Mode."));
@@ -2546,7 +2546,7 @@ namespace QuickBuilder.QS
                 // servo-at-position.
                 case Q4.SFC4_PROFILE_OFF_POSITION:
                     {
-                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//ZZZ2776 Legacy Opt Check
+                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//Legacy Opt Check
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "'motion' not supported in Legacy Mode."));
@@ -2660,7 +2660,7 @@ namespace QuickBuilder.QS
                 // slot instead of a 0, and ratio is last.
                 case Q4.SFC4_PROFILE_DEADBAND_POSITION:
                     {
-                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//ZZZ2776 Legacy Opt Check
+                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//Legacy Opt Check
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "'motion' not supported in Legacy Mode."));
@@ -2784,7 +2784,7 @@ namespace QuickBuilder.QS
                 // Tension profile. It uses the same layout as servo-at-position.
                 case Q4.SFC4_PROFILE_TENSION_POSITION:
                     {
-                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//ZZZ2776 Legacy Opt Check
+                        if (activeController.Controller.Optimization == ControllerResource.optimizeTypes.none)//Legacy Opt Check
                         {
                             QS4ErrorDS.Instance.addError(new QS4ErrorInfo(sfc, stmt,
                                 "'motion' not supported in Legacy Mode."));
@@ -3711,21 +3711,21 @@ namespace QuickBuilder.QS
                         code.Add(new QS2_Goto(e));
                         code.Add(e);
 
-                        QS2_INFO ifeep = null;
+                        QS2_INFO ifDebugInfo = null;
                         if (activeController.Controller.Optimization >= ControllerResource.optimizeTypes.optimized_no_debug)
                         {
                             string h = debugHeaderEmbedded(parentTFE, sfc, stmt, "when ");
                             switch (ss.id)
                             {
                                 case Q4.SFC4_WHEN_GOTO:
-                                    ifeep = new QS2_INFO(debugHeaderUpdate(h + ss.sd[0] + " goto " + ss.sd[1], false) + debugTrailer(false));
+                                    ifDebugInfo = new QS2_INFO(debugHeaderUpdate(h + ss.sd[0] + " goto " + ss.sd[1], false) + debugTrailer(false));
                                     break;
                             }
                         }
 
-                        if (ifeep != null)
+                        if (ifDebugInfo != null)
                         {
-                            e.ecode.Add(ifeep);
+                            e.ecode.Add(ifDebugInfo);
                         }
                         string icond = conditional(ss.sd[0] as string);
                         e.ecode.Add(new QS2_Store36991(icond));
