@@ -63,8 +63,8 @@ namespace Tests
 			Assert.Equal("store 5 to count;\ndo (Task_PACK);\ngoto RUNNING;", Code(m, "MAIN"));
 			Assert.Equal("lamp = 1;\nstore count + 1 to total;\nturn X__1 to 500;\ntimeout ( (2*1000) ) ms goto WAITING;", Code(m, "RUNNING"));
 			Assert.Equal("lamp = 0;\nif start_pb==1 goto RUNNING;", Code(m, "WAITING"));
-			// a line it can't convert is marked; the data table's init stays in the start task (S10)
-			// and a counter's name keeps its last letter (S11)
+			// a line it can't convert is marked; the data table's init stays in the start task
+			// and a counter's name keeps its last letter
 			Assert.Equal("scount parts up pk:1;\n// start parts up pk:1\nscount start parts up pk;\n// MUST HANDLE MANUALLY:   frobnicate the widget;\ngoto BOXED;", Code(m, "PACK"));
 			Assert.StartsWith("store 0 to _data_table 0;", Code(m, "Task_MAIN"));
 			// a servo: its axis, the motion library's monitor MSB started from the first task, a move

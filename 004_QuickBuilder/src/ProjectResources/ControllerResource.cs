@@ -429,7 +429,7 @@ namespace QuickBuilder.ProjectResources
 		{
 			if(isExpansion)
 				return ((ControllerResource)Parent).getFolderForNewlyDefined(obj);
-			return (ResourceNode)findInsertFolder(obj)??(ResourceNode)unassigned??this;
+			return findInsertFolder(obj)??(ResourceNode)unassigned??this;
 		}
 
 		/// <summary>

@@ -483,7 +483,7 @@ namespace QuickBuilder.QS
 				{
                     cardview.FocusedRowHandle = hi.RowHandle;
                     cardview.FocusedColumn = hi.Column;
-                    // Bit 8 of KeyState is the Ctrl key: holding it shows a copy, and on drop
+                    // The value 8 in KeyState is the Ctrl key: holding it shows a copy, and on drop
                     // appends to the field rather than replacing it.
                     if ((e.KeyState & 8) > 0)
 					{
