@@ -1,5 +1,5 @@
 // Stand-in for the controller (a device that can't be had here). It listens on 127.0.0.1 only:
-// the register link over UDP and TCP (framing in 002_LorriRio/src/BinaryNetwork.cs, port 21900 or
+// the register link over UDP and TCP (framing in LorriRio/src/BinaryNetwork.cs, port 21900 or
 // --port N) and discovery on UDP 21896. Registers, objects and axis properties live in memory;
 // the symbol table is read from --symbols FILE (lines "register,property,type,name"), read again
 // when the file changes, and each read gives the table a new GUID, until a program runs. A capture samples, once a
