@@ -439,14 +439,24 @@ namespace QuickBuilder.Project
 				}
 				catch (Exception)
 				{
-					try
-					{
-						st.Disconnect ();
-					}
-					catch (Exception) { }
-					st = null;
+					closeTelnetSession ();
 				}
 			}
+		}
+
+		/// <summary>
+		/// Ends the session, if there is one, and drops it; a session that fails to quit is dropped
+		/// all the same.
+		/// </summary>
+		private void closeTelnetSession ()
+		{
+			if (st != null)
+				try
+				{
+					st.Disconnect ();
+				}
+				catch (Exception) { }
+			st = null;
 		}
 
 		public bool breakpointRequestBusy ()
@@ -480,13 +490,7 @@ namespace QuickBuilder.Project
 				// release it and leave without touching the closed form.
 				if (!xrunning)
 				{
-					if (st != null)
-						try
-						{
-							st.Disconnect ();
-						}
-						catch (Exception) { }
-					st = null;
+					closeTelnetSession ();
 					inClick.ReleaseMutex ();
 					return;
 				}
@@ -1029,13 +1033,7 @@ namespace QuickBuilder.Project
 				}
 				// Any exception during the pass drops the session, so the next pass logs in
 				// afresh.
-				if (st != null)
-					try
-					{
-						st.Disconnect ();
-					}
-					catch (Exception) { }
-				st = null;
+				closeTelnetSession ();
 			}
 
 			// custom scan delay
