@@ -130,9 +130,27 @@ namespace QuickBuilder {
             if (obj64.Length == 0) return null;
 
             BinaryFormatter f = new BinaryFormatter();
+            f.Binder = new SavedTypesBinder();
             MemoryStream ms = new MemoryStream(
                 Convert.FromBase64String(obj64));
             return f.Deserialize(ms);
+        }
+
+        /// <summary>
+        /// Binds only the types that are written as Base64: byte arrays (a watch page's grid
+        /// layout) and the search history's value list with its items. Any other type named in
+        /// the data is refused before it is created.
+        /// </summary>
+        class SavedTypesBinder : System.Runtime.Serialization.SerializationBinder {
+            public override Type BindToType(string assemblyName, string typeName) {
+                Type list = typeof(Infragistics.Win.ValueList);
+                string assembly = new System.Reflection.AssemblyName(assemblyName).Name;
+                if (typeName == typeof(byte[]).FullName && assembly == typeof(byte[]).Assembly.GetName().Name)
+                    return typeof(byte[]);
+                if (assembly == list.Assembly.GetName().Name && typeName.StartsWith(list.Namespace + ".") && typeName.IndexOf('`') < 0)
+                    return list.Assembly.GetType(typeName, true);
+                throw new System.Runtime.Serialization.SerializationException("Type '" + typeName + "' is not read from saved data.");
+            }
         }
 
         public enum OBJS {
