@@ -760,7 +760,7 @@ namespace QuickBuilder.Project
                     break;
                 }
                 int re = newTag.IndexOf("\r\n");
-                if (re <= 0)
+                if (re < 0)
                 {
                     break;
                 }
