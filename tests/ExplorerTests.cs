@@ -56,7 +56,8 @@ namespace Tests
 		[Fact]
 		public void ControllerExplorerListsUploadsAndDeletes()
 		{
-			Form ce = Opened("Publish", "Controller Explorer").ceWindow;
+			ControllerResource press = Opened("Publish", "Controller Explorer");
+			Form ce = press.ceWindow;
 			Settle(ce);
 			UltraTree tree = QuickScopeTests.Get<UltraTree>(ce, "tree");
 			Assert.Equal("Controller[_system[files[foe],project (cached)[_version.ver,V0.000],project.sym],ramdisk]", Ui.Tree(tree.Nodes[0]));
@@ -89,6 +90,20 @@ namespace Tests
 			Click(ce, "deleteButton");
 			Assert.False(File.Exists(controller.Root + "/ramdisk/recipe.txt"));
 			Assert.Matches(@"^ramdisk\r\d+kb of [1-9]\d*kb total$", ((QuickBuilder.Project.CENode)tree.Nodes[0].Nodes[1]).ToolTipText);
+
+			// the command-line step of a refresh fails (the controller answers as the other target): Refresh stays usable and reconnects
+			ControllerResource.compilerTypes compiler = press.Compiler;
+			press.Compiler = ControllerResource.compilerTypes.PC_Realtime;
+			ToolStripItem refresh = QuickScopeTests.Get<ToolStripItem>(ce, "refreshButton");
+			refresh.PerformClick();
+			Settle(ce);
+			Assert.Equal("Wrong Compiler Setting for device", QuickScopeTests.Get<ToolStripItem>(ce, "statusText").Text);
+			Assert.True(refresh.Enabled);
+			press.Compiler = compiler;
+			refresh.PerformClick();
+			Settle(ce);
+			Assert.Equal("Connected", QuickScopeTests.Get<ToolStripItem>(ce, "statusText").Text);
+			Assert.True(tree.Enabled);
 			Ui.Menu(ce, "File", "Exit");
 			Assert.False(ce.Visible);
 		}

@@ -1559,8 +1559,8 @@ namespace QuickBuilder.Project
 
         /// <summary>
         /// Reads encryption state and the startup project over telnet, then redraws the root icon
-        /// and the project highlighting. Any failure resets both values, drops FTP and leaves the
-        /// UI disabled with the error text shown.
+        /// and the project highlighting. Any failure resets both values, drops FTP and the
+        /// connection and shows the error text; Refresh stays usable to reconnect.
         /// </summary>
         private class CeUpdateTelnetInfo : WorkItem
         {
@@ -1633,7 +1633,8 @@ namespace QuickBuilder.Project
 				        }
 						
 						ce.setStatusText( err.Message );
-					    ce.enableUI( false );
+						ce.connected = false;
+					    ce.enableUI( true );
 
 						try
 						{
