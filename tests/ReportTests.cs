@@ -48,6 +48,11 @@ namespace Tests
 			Form report = Shown();
 			// notes are left out, as the configuration says
 			Assert.Equal("Code[CTL-3 [Press]],SFC[CTL-3 [Press]],Reports[Resource XREF]", Outline(report));
+			// the Resource XREF pages fit the body that the paper's margins, header (0.45in) and footer (0.25in) leave
+			System.Drawing.Printing.PageSettings page = QBProject.Instance.PageSettings;
+			float body = ((page.Landscape ? page.PaperSize.Width : page.PaperSize.Height) - page.Margins.Top - page.Margins.Bottom) / 100f - 0.7f;
+			C1.C1Preview.OutlineNode xref = ((C1.C1Preview.C1PrintDocument)Preview(report).PreviewPane.Document).Outlines.Single(o => o.Text == "Reports").Children.Single();
+			Assert.All(xref.Children, p => Assert.InRange(((C1.C1Preview.RenderImage)p.Location).Image.Height / 96f, 1, body));
 			string pdfs = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "PDF");
 			int printed = Directory.Exists(pdfs) ? Directory.GetFiles(pdfs).Length : 0;
 			MainWindowHost.Answers.Enqueue("Print");

@@ -640,10 +640,11 @@ namespace QuickBuilder
                         // preview's margins, header and footer are taken out. So top and left are
                         // zero, and the full vertical and horizontal allowances go to the bottom
                         // and right margins. For example, 0.5in top and bottom margins plus 0.45in
-                        // header and 0.25in footer give a 1.7in bottom margin.
-                        c1Report.Layout.MarginBottom = pdoc.PageLayout.PageSettings.TopMargin.ConvertUnit(UnitTypeEnum.Inch) + pdoc.PageLayout.PageSettings.BottomMargin.ConvertUnit(UnitTypeEnum.Inch) + headerHeight.ConvertUnit(UnitTypeEnum.Inch) + footerHeight.ConvertUnit(UnitTypeEnum.Inch);
+                        // header and 0.25in footer give a 1.7in bottom margin. The report's layout
+                        // is in twips, 1440 to the inch.
+                        c1Report.Layout.MarginBottom = (pdoc.PageLayout.PageSettings.TopMargin.ConvertUnit(UnitTypeEnum.Inch) + pdoc.PageLayout.PageSettings.BottomMargin.ConvertUnit(UnitTypeEnum.Inch) + headerHeight.ConvertUnit(UnitTypeEnum.Inch) + footerHeight.ConvertUnit(UnitTypeEnum.Inch)) * 1440;
                         c1Report.Layout.MarginLeft = 0;
-                        c1Report.Layout.MarginRight = pdoc.PageLayout.PageSettings.LeftMargin.ConvertUnit(UnitTypeEnum.Inch) + pdoc.PageLayout.PageSettings.RightMargin.ConvertUnit(UnitTypeEnum.Inch);
+                        c1Report.Layout.MarginRight = (pdoc.PageLayout.PageSettings.LeftMargin.ConvertUnit(UnitTypeEnum.Inch) + pdoc.PageLayout.PageSettings.RightMargin.ConvertUnit(UnitTypeEnum.Inch)) * 1440;
 
                         QBPDB data = new QBPDB();
                         data.ConnectDataSetToReport(c1Report);
@@ -1061,7 +1062,7 @@ namespace QuickBuilder
             ((C1PrintDocument)preview.PreviewPane.Document).Save(stream);
             // The document is turned into a UTF-8 string, and ReaderInstance decodes it with the
             // same encoding.
-            docNode.Save(System.Text.Encoding.UTF8.GetString(stream.GetBuffer()));
+            docNode.Save(System.Text.Encoding.UTF8.GetString(stream.ToArray()));
         }
 	}
 	

@@ -838,7 +838,7 @@ namespace C1.C1Preview
 		{
 			MemoryStream m = new MemoryStream();
 			stream.CopyTo(m);
-			XElement root = XElement.Parse(Encoding.UTF8.GetString(m.ToArray()).Trim('\0', '\uFEFF'));
+			XElement root = XElement.Parse(Encoding.UTF8.GetString(m.ToArray()).Trim('\uFEFF'));
 			Clear();
 			List<RenderImage> images = new List<RenderImage>();
 			foreach (XElement e in root.Elements("page"))

@@ -22,7 +22,7 @@
 // A subreport field draws its report at the field's Left, below the rest of the section, with the
 // records whose Link column equals this record's. CanGrow wraps a text and lets the field grow;
 // CanShrink drops the height of an empty field. Sections are not split; a page holds what fits
-// inside the layout's margins (inches), and a page image is that part of the page at 96 dpi.
+// inside the layout's margins (twips), and a page image is that part of the page at 96 dpi.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -40,10 +40,10 @@ namespace C1.C1Report
 	public class ReportLayout
 	{
 		public PaperKind PaperSize { get; set; } = PaperKind.Letter;
-		public double MarginTop { get; set; } = 1;
-		public double MarginBottom { get; set; } = 1;
-		public double MarginLeft { get; set; } = 1;
-		public double MarginRight { get; set; } = 1;
+		public double MarginTop { get; set; } = 1440;
+		public double MarginBottom { get; set; } = 1440;
+		public double MarginLeft { get; set; } = 1440;
+		public double MarginRight { get; set; } = 1440;
 	}
 
 	public class ReportDataSource
@@ -215,8 +215,8 @@ namespace C1.C1Report
 		{
 			PageImages.Clear();
 			SizeF paper = Layout.PaperSize == PaperKind.A4 ? new SizeF(8.27f, 11.69f) : Layout.PaperSize == PaperKind.A3 ? new SizeF(11.69f, 16.54f) : Layout.PaperSize == PaperKind.Legal ? new SizeF(8.5f, 14) : new SizeF(8.5f, 11);
-			int w = (int)((paper.Width - Layout.MarginLeft - Layout.MarginRight) * 96);
-			int h = (int)((paper.Height - Layout.MarginTop - Layout.MarginBottom) * 96);
+			int w = (int)((paper.Width - (Layout.MarginLeft + Layout.MarginRight) / 1440) * 96);
+			int h = (int)((paper.Height - (Layout.MarginTop + Layout.MarginBottom) / 1440) * 96);
 			using (Bitmap b = new Bitmap(1, 1))
 			using (Graphics mg = Graphics.FromImage(b))
 			{
