@@ -2184,10 +2184,11 @@ namespace QuickBuilder.ProjectResources
             ControllerResource cr = src.RootController;
 
             objUnassign(src); //free up register
-            objDelete(src, true);  //now get rid of node
 
-            /* now create dest Obj */    
+            /* now create dest Obj, before the node is disposed and loses its references */    
             ResourceObjectNode destRes = coerce(src, destType);
+
+            objDelete(src, true);  //now get rid of node
 
             // add the node
             ResourceNode p = cr.getFolderForNewlyDefined(destRes);
